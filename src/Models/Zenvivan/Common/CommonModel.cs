@@ -1,0 +1,6 @@
+namespace SollaRia.Models.Zenvivan.Common
+{
+    public class CommonModel
+    {
+    }
+}

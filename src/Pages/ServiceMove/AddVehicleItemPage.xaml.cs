@@ -1,0 +1,16 @@
+using SollaRia.ViewModels.ServiceMove;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SollaRia.Views.ServiceMove
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AddVehicleItemPage : ContentPage
+    {
+        public AddVehicleItemPage()
+        {
+            InitializeComponent();
+        }
+    }
+
+}

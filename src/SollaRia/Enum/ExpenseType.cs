@@ -1,0 +1,10 @@
+using System;
+
+namespace SollaRia.Enum
+{
+    public enum ExpenseType
+    {
+        mobility,
+        bt
+    }
+}

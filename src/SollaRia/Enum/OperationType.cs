@@ -1,0 +1,11 @@
+using System;
+
+namespace SollaRia.Enum
+{
+    public enum OperationType
+    {
+        Route,
+        Aérien,
+        Maritime
+    }
+}

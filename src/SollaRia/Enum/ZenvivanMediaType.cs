@@ -1,0 +1,8 @@
+namespace SollaRia.Enum
+{
+    public enum ZenvivanMediaType
+    {
+        video,
+        photo
+    }
+}

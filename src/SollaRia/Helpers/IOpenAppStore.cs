@@ -1,0 +1,8 @@
+namespace SollaRia.Helpers
+{
+    public interface IOpenAppStore
+    {
+        void OpenAppStore();
+    }
+    
+}

@@ -1,0 +1,35 @@
+using SollaRia.Services.DataStore;
+using SollaRia.Services.DataStore.Models;
+using SollaRia.Services.DataStore.Models.LocalDB;
+using SollaRia.Services.Navigation;
+using SollaRia.ViewModels;
+using SollaRia.ViewModels.Args;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.XForms.Buttons;
+using Acr.UserDialogs;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Syncfusion.SfChat.XForms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+
+namespace SollaRia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ToDosPage : ContentPage
+    {
+        private ToDosViewModel viewModel;
+
+        public ToDosPage()
+        {
+            InitializeComponent();
+
+            NavigationPage.SetHasNavigationBar(this, false);
+            topNavBar.Init(this, true, i18n.AppResource.TODOS_ALL_TO_DOS, false);
+            viewModel = new ToDosViewModel(Navigation, UserDialogs.Instance, PopupNavigation.Instance);
+            BindingContext = viewModel;
+        }
+
+
+    }
+}

@@ -1,0 +1,17 @@
+using SollaRia.Utils.i18n;
+using SollaRia.ViewModels.ServiceSchool;
+using SollaRia.Views.CustomViews;
+using Newtonsoft.Json;
+using Syncfusion.ListView.XForms;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace SollaRia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SchoolListPage : ContentPage, SchoolListViewModel.IHasSfListView
+    {
+
+    }
+}
