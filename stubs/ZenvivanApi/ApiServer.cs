@@ -81,13 +81,8 @@ public sealed class Req(HttpContext http, Store store, JsonNode body)
     public static Exception Refuse(string message) => new ApiError(903, message);
     public static Exception Unauthorised(string message = "Not authorised") => new ApiError(901, message);
 
-    // The family sending a Login body (BusinessLogic.ConstructDataPostEncryted): its session must be the one issued at login.
-    public JsonObject Session()
-    {
-        var fam = S.Get("families", "FAM_N_ID", B.N("FAM_N_ID")) ?? throw Unauthorised();
-        if (!S.Rows("sessions").Any(s => s.N("idlog") == B.N("idlog") && s.N("FAM_N_ID") == fam.N("FAM_N_ID"))) throw Unauthorised("Session unknown");
-        return fam;
-    }
+    // The family named by a posted Login body (BusinessLogic.ConstructDataPostEncryted), checked against the Base asked.
+    public JsonObject BodyFamily() => Family(B.N("FAM_N_ID"));
 
     // The Base the request names (query or body), checked against the family's or file's own.
     string AskedBase => Q("Base") is { Length: > 0 } q ? q : B.S("Base");

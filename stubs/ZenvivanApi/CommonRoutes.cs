@@ -12,8 +12,9 @@ public static class CommonRoutes
     {
         g.Post("Common/Checklist/ListChecklist", s, r =>
         {
-            r.Session();
+            var fam = r.BodyFamily();
             var file = r.File(r.L("IdFile"));
+            if (file.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised("File of another family");
             long dpr = r.L("IdService"), pab = r.L("PAB_N_ID");
             var lines = s.Rows("checklist", "FAMS_N_ID", file.N("FAMS_N_ID")).Where(l => (dpr == 0 || l.N("DPR_N_ID") == dpr)
                 && (pab == 0 || s.Get("services", "DPR_N_ID", l.N("DPR_N_ID"))?.N("PAB_N_ID") == pab));

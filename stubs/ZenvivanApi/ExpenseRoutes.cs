@@ -19,9 +19,11 @@ public static class ExpenseRoutes
             var b = r.B;
             var bank = s.Get("banks", "FRI_N_ID", b.N("FRI_N_ID"));
             if (bank == null && b.N("FRI_N_ID") != 0) throw Req.Refuse("Unknown bank account");
-            // The owner: named in the body, else the account's, else the family last logged in on that base.
+            // The owner (the app's ExpenseBank names none): named in the body, else the account's, else the family last
+            // logged in on that base, else the only family of that base (a saved login outlives a server restart).
             var famId = b.N("FAM_N_ID") != 0 ? b.N("FAM_N_ID") : b.N("IdFamily") != 0 ? b.N("IdFamily") : bank?.N("FAM_N_ID")
-                ?? s.Rows("sessions").Select(x => s.Get("families", "FAM_N_ID", x.N("FAM_N_ID"))).LastOrDefault(f => f != null && f.S("Base") == b.S("Base"))?.N("FAM_N_ID") ?? 0;
+                ?? s.Rows("sessions").Select(x => s.Get("families", "FAM_N_ID", x.N("FAM_N_ID"))).LastOrDefault(f => f != null && f.S("Base") == b.S("Base"))?.N("FAM_N_ID")
+                ?? (s.Rows("families").Where(f => f.S("Base") == b.S("Base")).ToList() is [var only] ? only.N("FAM_N_ID") : 0);
             var fam = r.Family(famId);
             if (bank != null && bank.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
             if (b.S("FRI_CH_ACTIF") == "False")
@@ -90,7 +92,7 @@ public static class ExpenseRoutes
 
         g.Post("Expense/Claim/InfosExpense", s, r =>
         {
-            var fam = r.Session();
+            var fam = r.BodyFamily();
             var e = s.Get("expenses", "EXP_N_ID", r.L("Idexp")) ?? throw Req.Refuse("Unknown expense");
             if (s.Get("files", "FAMS_N_ID", s.Get("claims", "EXR_N_ID", e.N("EXR_N_ID"))?.N("FAMS_N_ID") ?? 0)?.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
             var o = ExpenseOut(r, e);

@@ -21,7 +21,7 @@ public static class HousingRoutes
 
         g.Post(P + "ListMedia", s, r =>
         {
-            var fam = r.Session();
+            var fam = r.BodyFamily();
             var p = s.Get("properties", "MVL_N_ID", r.L("IdProperty"));
             if (p == null || s.Get("files", "FAMS_N_ID", p.N("FAMS_N_ID"))?.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Refuse("Unknown property");
             return Api.Ok(r.OutList(s.Rows("media", "MVL_N_ID", p.N("MVL_N_ID"))));

@@ -65,7 +65,7 @@ public static class ReferenceRoutes
             var vals = b.Select(kv => J.S(kv.Value)).ToList();
             string Arg(string name, int i) => b.S(name) ?? b.S("Item" + (i + 1)) ?? b.S("param" + (i + 1)) ?? (i < vals.Count ? vals[i] : null);
             string number = Arg("FileNumber", 0), type = Arg("Type", 1), rating = Arg("Rating", 2), comment = Arg("Comment", 3);
-            JsonObject Fail(string m) => J.Obj(("Status", "error"), ("Data", null), ("Message", m));
+            JsonObject Fail(string m) => J.Obj(("Status", "error"), ("Errors", new JsonArray(m)), ("Result", null));
             var f = Tracking(s, number);
             if (f == null) return Fail("Unknown file number");
             if (type is not ("OS" or "DS") || J.Date(f["EmailSent" + type]) == null) return Fail("No survey sent for this type");
@@ -77,7 +77,7 @@ public static class ReferenceRoutes
             rec["Rating"] = stars.ToString();
             rec["Comment"] = comment ?? "";
             rec["Date"] = J.Iso(DateTimeOffset.Now);
-            return J.Obj(("Status", "success"), ("Data", rec.N("QQ_ID").ToString()), ("Message", ""));
+            return J.Obj(("Status", "success"), ("Errors", new JsonArray()), ("Result", rec.N("QQ_ID").ToString()));
         }, bare: true);
     }
 

@@ -23,6 +23,10 @@ public static class TravelRoutes
                     var o = r.OutObj(t);
                     o["TMT_CH_MOTIF"] = r.Text(s.Get("travelReasons", "TMO_N_ID", t.N("TRA_N_MOTIF"))?["TMT_CH_MOTIF"]);
                     if (J.Date(t["TRA_DT_RETOUR"]) == null) o["TRA_DT_RETOUR"] = J.NoDate;
+                    o["CountryDeparture"] = Country(r, t.S("PA_CH_CODE_DEPART"));
+                    o["CountryArrival"] = Country(r, t.S("PA_CH_CODE_DESTINATION"));
+                    o["CountryHotel"] = Country(r, t.S("PA_CH_CODE_HOTEL"));
+                    o["StatusColor"] = J.Date(t["TRA_DT_DEPART"]) < DateTimeOffset.Now ? "#41B983" : "#FBB32D";
                     foreach (var k in new[] { "travelTravellers", "travelsDemandesConjoints", "travelsDemandesEnfants" }) o[k] ??= new JsonArray();
                     return (JsonNode)o;
                 }).ToArray()));
@@ -70,6 +74,10 @@ public static class TravelRoutes
             return Api.Ack();
         });
     }
+
+    // A country's name in the asked language, by its ISO2 code (the app's PA_CH_CODE_*).
+    static string Country(Req r, string iso) => string.IsNullOrEmpty(iso) ? null
+        : r.Text(r.S.Rows("countries").FirstOrDefault(c => string.Equals(c.S("COU_CH_ISO2"), iso, StringComparison.OrdinalIgnoreCase))?["TCOU_CH_NAME"]);
 
     // The family member as a traveller (type "main"); dates are never null (1900-01-01 = not given).
     static JsonObject MainTraveller(JsonObject fam) => J.Obj(("type", "main"), ("FAM_N_ID", fam.N("FAM_N_ID")), ("FAMC_N_ID", null), ("FAME_N_ID", null), ("Base", fam.S("Base")),
