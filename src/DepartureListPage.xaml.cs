@@ -4,12 +4,14 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\DepartureListPage.xaml")]
     public partial class DepartureListPage : global::Xamarin.Forms.ContentPage
     {
+        private object LoadServiceItemTemplate() => new DepartureItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
+
         private sealed partial class DepartureItemTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var frame = new global::Xamarin.Forms.Frame();

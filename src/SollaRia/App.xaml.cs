@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using FFImageLoading;
-using FFImageLoading.Config;
 using FFImageLoading.Forms;
 using SollaRia.Helpers;
 using SollaRia.i18n;

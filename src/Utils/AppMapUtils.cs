@@ -11,7 +11,7 @@ namespace SollaRia.Utils
     {
         public static IUserDialogs dialogs = Acr.UserDialogs.UserDialogs.Instance;
 
-        public static async Task OpenMapByLocation( double latitude, double longitude, string addressName, bool inDrivingMode )
+        public static async Task OpenMapByLocation( double latitude, double longitude, string addressName = null, bool inDrivingMode = false )
         {
             dialogs.ShowLoading(AppResource.LOADING_MAP_MSG);
             var location = new Xamarin.Essentials.Location(latitude, longitude);

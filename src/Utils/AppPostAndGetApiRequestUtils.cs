@@ -28,8 +28,8 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
     public delegate Task<double> OnRequestObjSuccess<T>(ApiResponseBase<T> resultBase);
 
 
-    public delegate Task<ApiResponseBaseMitator<T>> PostRequestApiResponceBaseMitator<T>();
-    public delegate Task<double> OnRequestObjSuccessMitator<T>(ApiResponseBaseMitator<T> resultBase);
+    public delegate Task<ApiResponseBaseArcania<T>> PostRequestApiResponceBaseArcania<T>();
+    public delegate Task<double> OnRequestObjSuccessArcania<T>(ApiResponseBaseArcania<T> resultBase);
 
 
 
@@ -42,7 +42,7 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
         public static async Task<bool> GetData(  IUserDialogs Dialogs,
             string loadingMsg,
             GetRequest getRequest,
-            DisplayLocalRequest displayLocalRequest
+            DisplayLocalRequest displayLocalRequest = null
            )
         {
             try
@@ -160,7 +160,7 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
          IUserDialogs Dialogs, string loadingMsg,
          GetRequestApiResponceBaseList<T> getRequest,
          OnRequestListSuccess<T> onRequestSuccess,
-           bool displayNoFoundMsg
+           bool displayNoFoundMsg = false
         )
         {
 
@@ -402,11 +402,11 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
             return false;
         }
 
-        public static async Task<bool> PostDataObjMitator<T>(IPopupNavigation popupNavigation,
+        public static async Task<bool> PostDataObjArcania<T>(IPopupNavigation popupNavigation,
          bool NoInternetConnectivityCheck,
           IUserDialogs Dialogs, string loadingMsg,
-        PostRequestApiResponceBaseMitator<T> postRequest,
-          OnRequestObjSuccessMitator<T> onRequestSuccess
+        PostRequestApiResponceBaseArcania<T> postRequest,
+          OnRequestObjSuccessArcania<T> onRequestSuccess
          )
         {
 
@@ -418,7 +418,7 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
                 {
                     try
                     {
-                        ApiResponseBaseMitator<T> apiResponseBaseResult = await postRequest();
+                        ApiResponseBaseArcania<T> apiResponseBaseResult = await postRequest();
                         if (apiResponseBaseResult != null)
                         {
                             List<string> result = apiResponseBaseResult.Errors;

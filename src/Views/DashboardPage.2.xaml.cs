@@ -1,19 +1,15 @@
 using FFImageLoading.Forms;
 using SollaRia.Models;
 using SollaRia.Services;
-using SollaRia.Services.App;
 using SollaRia.Utils;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
-using SollaRia.ViewModels.Base;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage
     {
         private static readonly Color TextColor = Color.FromHex("#1A1A1A");

@@ -1,9 +1,8 @@
 using Acr.UserDialogs;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
-using SollaRia.Settings;
+using SollaRia.Helpers;
 using SollaRia.Utils;
-using SollaRia.Utils.ZenvivanLogger;
 using SollaRia.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.ComboBox;

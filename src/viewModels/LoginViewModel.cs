@@ -7,7 +7,7 @@ using SollaRia.Utils;
 using SollaRia.Views;
 using SollaRia.Views.Popups;
 using Xamarin.Forms;
-using Constants = SollaRia.Utils.Constants;
+using Constants = SollaRia.Constants;
 using SollaRia.Helpers;
 using System;
 
@@ -214,7 +214,7 @@ namespace SollaRia.ViewModels
 
         async System.Threading.Tasks.Task<double> ResetPwdAsync()
         {
-            var data = new Core.Tuples.Tuple<long, string, string, string>(Settings.FamNId, Settings.Base, ChangePwdOld, ChangePwdNew);
+            var data = new RequestParams<long, string, string, string>(Settings.FamNId, Settings.Base, ChangePwdOld, ChangePwdNew);
             var response = await _apiService.ResetPwd(data);
 
             if (response != null)

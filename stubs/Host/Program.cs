@@ -1,11 +1,20 @@
-// Stand-in for the phone: starts Xamarin.Forms the way the Android head project would.
+// Stand-in for the phone: starts the app as the Android head project would, shows the screen as text and reads the finger's
+// commands from standard input (see Phone.Commands).
+using System;
+
 namespace SollaRia.Host
 {
     public static class Program
     {
         public static void Main(string[] args)
         {
-            Xamarin.Forms.Forms.Init();
+            using (var phone = Phone.Start())
+            {
+                Console.WriteLine(phone.Show());
+                string line;
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+                    Console.WriteLine(phone.Do(line));
+            }
         }
     }
 }

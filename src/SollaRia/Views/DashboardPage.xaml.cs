@@ -1,11 +1,9 @@
 using Acr.UserDialogs;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using SollaRia.Services.Roles;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
 using PanCardView;
-using PanCardView.EventArgs;
 using PanCardView.Extensions;
 using Xamarin.Forms.PancakeView;
 using System;
@@ -15,16 +13,10 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage
     {
         public static DashboardPage dashboardPage;
         public static NavBars.TopNavBar topNavBar;
-
-        public DashboardPage()
-        {
-            InitializeComponent();            
-        }
 
         private void InitializeComponent()
         {
@@ -286,7 +278,7 @@ namespace SollaRia.Views
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 15 },
-                ItemTemplate = new DataTemplate(new ToDoTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = CreateMenuItemTemplate()
             };
             toDosList.SetBinding(ItemsView.ItemsSourceProperty, "AllToDos");
 
@@ -387,7 +379,7 @@ namespace SollaRia.Views
                     HorizontalItemSpacing = 10,
                     VerticalItemSpacing = 10
                 },
-                ItemTemplate = new DataTemplate(new ServiceTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = CreateServiceTemplate()
             };
             servicesList.SetBinding(VisualElement.HeightRequestProperty, new Binding("ServicesListHeight", BindingMode.TwoWay));
             servicesList.SetBinding(ItemsView.ItemsSourceProperty, "AllServices");
@@ -429,7 +421,7 @@ namespace SollaRia.Views
                     Span = 1,
                     VerticalItemSpacing = 13
                 },
-                ItemTemplate = new DataTemplate(new FileTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(CreateFileItemView)
             };
             filesList.SetBinding(ItemsView.ItemsSourceProperty, "AllFiles");
 

@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using SollaRia.Models.enm;
 using SollaRia.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -7,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DepartureListPage : ContentPage
     {
-        public DepartureListPage()
-        {
-            InitializeComponent();
-        }
-
         private static View LoadDepartureItemTemplate()
         {
             var grid0 = new Grid { RowSpacing = 0, ColumnSpacing = 0 };

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using SollaRia.Helpers;
 using SollaRia.Utils;
 using PanCardView;
-using PanCardView.EventArgs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SollaRia.Services;

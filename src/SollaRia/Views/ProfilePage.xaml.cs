@@ -14,6 +14,8 @@ namespace SollaRia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePage : ContentPage
     {
+        public enum RequestOf { BackPage = 2, ChangePassword }
+
         ProfileViewModel viewModel;
 
         public ProfilePage()

@@ -1,8 +1,6 @@
 using Acr.UserDialogs;
-using SollaRia.Constants;
 using SollaRia.Helpers;
 using SollaRia.i18n;
-using SollaRia.Interfaces;
 using SollaRia.Models.Zenvivan;
 using SollaRia.Models.Zenvivan.Dashboard;
 using SollaRia.Services;
@@ -36,7 +34,7 @@ namespace SollaRia.Views.FlyoutMenu
         {
             InitializeComponent();
             Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
-            topNavBar.Init(this, true, AppResource.QUICK_LINKS, enumConstantBackArrow: true);
+            topNavBar.Init(this, true, AppResource.QUICK_LINKS);
             CurrentPage = this;
             _apiService = new ApiService(new Services.RequestProvider.RequestProvider());
         }

@@ -22,7 +22,7 @@ namespace SollaRia.Views.ServiceMove
             InitializeComponent();
 
             NavigationPage.SetHasNavigationBar(this, false);
-            topNavBar.Init(this, layoutViewModel: true, i18n.AppResource.MOVE_ALL_VEHICLE_LIST);
+            topNavBar.Init(this, hasBackButton: true, i18n.AppResource.MOVE_ALL_VEHICLE_LIST);
             viewModel = new MoveVehicleListViewModel(Navigation, UserDialogs.Instance, PopupNavigation.Instance, new Services.ApiService(new Services.RequestProvider.RequestProvider()));
             BindingContext = viewModel;
             SetXNameToVM();

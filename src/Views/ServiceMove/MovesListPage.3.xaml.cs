@@ -3,9 +3,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using SollaRia.ViewModels;
 using Acr.UserDialogs;
-using NorvatoApp.WS;
-using Norvato.ViewModels;
-using SollaRia.ViewModels.MoveViewModels;
 using SollaRia.Services;
 using Syncfusion.ListView.XForms;
 using FFImageLoading.Forms;
@@ -15,11 +12,6 @@ namespace SollaRia.Views.ServiceMove
 {
     public partial class MovesListPage : ContentPage, MovesListViewModel.IHasSfListView
     {
-        public MovesListPage()
-        {
-            InitializeComponent();
-        }
-
         private Grid LoadRoomGroupTemplate()
         {
             var grid = new Grid
@@ -100,7 +92,7 @@ namespace SollaRia.Views.ServiceMove
                 Orientation = Syncfusion.ListView.XForms.Orientation.Vertical,
                 ItemSpacing = new Thickness(8),
                 IsScrollBarVisible = false,
-                ItemTemplate = new DataTemplate(LoadRoomItemTemplate)
+                ItemTemplate = new DataTemplate(new de.df().LoadDataTemplate)
             };
             Grid.SetRow(roomsListView, 1);
             Grid.SetColumn(roomsListView, 0);

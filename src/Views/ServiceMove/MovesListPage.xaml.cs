@@ -1,26 +1,21 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
-using SollaRia.Services.Session;
 using SollaRia.ViewModels;
-using SollaRia.Views.FilledInventory;
 using SollaRia.Views.NavBars;
 using SollaRia.Views.CustomViews;
 using SollaRia.Utils.i18n;
 using Point = System.Drawing.Point;
 using Syncfusion.XForms.TabView;
 using Syncfusion.ListView.XForms;
-using SollaRia.ViewModels.MovesListViewModel;
 
 namespace SollaRia.Views.ServiceMove
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class MovesListPage : ContentPage, IHasSfListView
+	public partial class MovesListPage : ContentPage, MovesListViewModel.IHasSfListView
 	{
 		#region MARK: - Fields
 
 		private bool _isFirstVisit = true;
-		private MoveViewModel _movesViewModel;
 		private bool _isUserMove = false;
 		#endregion
 
@@ -32,15 +27,6 @@ namespace SollaRia.Views.ServiceMove
 		private SfListView OperationsLV;
 		private CustomChecklistCollectionView customServiceView;
 		private SfListView ServicesLvValueInventory;
-
-		#endregion
-
-		#region MARK: - Init
-		public MovesListPage()
-		{
-			InitializeComponent();
-			LoadTheme();
-		}
 
 		#endregion
 
@@ -244,7 +230,7 @@ namespace SollaRia.Views.ServiceMove
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				ItemSpacing = new Thickness(0, 8),
 				IsScrollBarVisible = false,
-				ItemTemplate = new DataTemplate(CreateRoomSummaryItem)
+				ItemTemplate = new DataTemplate(LoadRoomGroupTemplate)
 			};
 			roomSummaryListView.SetBinding(SfListView.ItemsSourceProperty, "AllRoomSummary", BindingMode.TwoWay);
 			summaryGrid.Children.Add(roomSummaryListView);
@@ -318,6 +304,218 @@ namespace SollaRia.Views.ServiceMove
 		private static string Translate(string key)
 		{
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+		}
+
+		#endregion
+
+		#region MARK: - Templates
+
+		private object CreateOperationItem()
+		{
+			return CreateOperationCard("BindingContext.OnTapOperationCommand");
+		}
+
+		private object CreateValuedOperationItem()
+		{
+			return CreateOperationCard("BindingContext.OnTapValuedOperationCommand");
+		}
+
+		private Grid CreateOperationCard(string commandPath)
+		{
+			var itemGrid = new Grid
+			{
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				RowSpacing = 0,
+				ColumnSpacing = 0
+			};
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(13) });
+
+			var contentGrid = new Grid();
+			Grid.SetColumn(contentGrid, 0);
+			var tapGesture = new TapGestureRecognizer();
+			tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(commandPath, source: movesListPage));
+			tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+			contentGrid.GestureRecognizers.Add(tapGesture);
+			contentGrid.Children.Add(new ContentView
+			{
+				Content = new CustomOperation
+				{
+					VerticalOptions = LayoutOptions.FillAndExpand,
+					HorizontalOptions = LayoutOptions.FillAndExpand
+				}
+			});
+			itemGrid.Children.Add(contentGrid);
+			return itemGrid;
+		}
+
+		private object CreateMoveItem()
+		{
+			var itemGrid = new Grid
+			{
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				RowSpacing = 0,
+				ColumnSpacing = 0
+			};
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(52) });
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(12) });
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(12) });
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(2) });
+			itemGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+			var dateGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+			dateGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+			dateGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(24) });
+			var dateLabel = new Label
+			{
+				FontSize = 14.0,
+				Margin = new Thickness(0, 0, 0, 8),
+				LineBreakMode = LineBreakMode.TailTruncation,
+				TextColor = Color.FromHex("#1A1A1A"),
+				FontFamily = "RobotoRegular"
+			};
+			dateLabel.SetBinding(Label.TextProperty, new Binding("TheDate", stringFormat: "{0:dd MMM}"));
+			dateGrid.Children.Add(dateLabel);
+			Grid.SetColumn(dateGrid, 0);
+			itemGrid.Children.Add(dateGrid);
+
+			var timelineGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+			timelineGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(4) });
+			timelineGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(12) });
+			timelineGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(8) });
+			timelineGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+			var dot = new Xamarin.Forms.PancakeView.PancakeView
+			{
+				CornerRadius = 6,
+				Border = new Xamarin.Forms.PancakeView.Border { Color = Color.FromHex("#5B5E62"), Thickness = 1 },
+				Content = new BoxView { BackgroundColor = Color.Transparent }
+			};
+			Grid.SetRow(dot, 1);
+			timelineGrid.Children.Add(dot);
+			var lineGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+			lineGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			lineGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1) });
+			lineGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			var line = new BoxView
+			{
+				HorizontalOptions = LayoutOptions.CenterAndExpand,
+				BackgroundColor = Color.FromHex("#000000"),
+				Opacity = 0.2
+			};
+			Grid.SetColumn(line, 1);
+			lineGrid.Children.Add(line);
+			Grid.SetRow(lineGrid, 3);
+			timelineGrid.Children.Add(lineGrid);
+			Grid.SetColumn(timelineGrid, 2);
+			itemGrid.Children.Add(timelineGrid);
+
+			var cardGrid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+			cardGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(16) });
+			cardGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+			cardGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(16) });
+			cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(16) });
+			cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(16) });
+			cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
+			cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(16) });
+			var nameLabel = new Label
+			{
+				VerticalOptions = LayoutOptions.CenterAndExpand,
+				FontFamily = "RobotoRegular",
+				FontSize = 16.0,
+				TextColor = Color.FromHex("#1A1A1A")
+			};
+			nameLabel.SetBinding(Label.TextProperty, "Name");
+			Grid.SetRow(nameLabel, 1);
+			Grid.SetColumn(nameLabel, 1);
+			cardGrid.Children.Add(nameLabel);
+			var icon = new FFImageLoading.Forms.CachedImage
+			{
+				HeightRequest = 20,
+				VerticalOptions = LayoutOptions.Center,
+				Aspect = Aspect.AspectFit
+			};
+			icon.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "IconSource");
+			Grid.SetRow(icon, 1);
+			Grid.SetColumn(icon, 3);
+			cardGrid.Children.Add(icon);
+
+			var frame = new Frame
+			{
+				BackgroundColor = Color.White,
+				CornerRadius = 20,
+				Padding = 0,
+				HasShadow = false,
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				Content = cardGrid
+			};
+			Grid.SetColumn(frame, 4);
+			itemGrid.Children.Add(frame);
+			return itemGrid;
+		}
+
+		private object CreateCurrencyItem()
+		{
+			var tapGesture = new TapGestureRecognizer();
+			tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OnTapCurrencyCommand", source: this));
+			tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+
+			var frame = new Frame
+			{
+				Padding = new Thickness(20),
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				CornerRadius = 20,
+				HasShadow = false
+			};
+			frame.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BackgroundColor"));
+			frame.GestureRecognizers.Add(tapGesture);
+
+			var grid = new Grid
+			{
+				RowSpacing = 0,
+				ColumnSpacing = 0,
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+			grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+			var titleLabel = new Label
+			{
+				FontFamily = "RobotoBold",
+				FontSize = 45,
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalTextAlignment = TextAlignment.Center,
+				HorizontalTextAlignment = TextAlignment.Center
+			};
+			Grid.SetRow(titleLabel, 0);
+			titleLabel.SetBinding(Label.TextProperty, new Binding("CurrencyTitle"));
+			titleLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor"));
+			grid.Children.Add(titleLabel);
+
+			var textLabel = new Label
+			{
+				FontFamily = "RobotoRegular",
+				TextTransform = TextTransform.Uppercase,
+				FontSize = 18,
+				Opacity = 0.87,
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalTextAlignment = TextAlignment.Center,
+				HorizontalTextAlignment = TextAlignment.Center
+			};
+			Grid.SetRow(textLabel, 1);
+			textLabel.SetBinding(Label.TextProperty, new Binding("CurrencyText"));
+			textLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor"));
+			grid.Children.Add(textLabel);
+
+			frame.Content = grid;
+			return frame;
 		}
 
 		#endregion

@@ -184,7 +184,7 @@ namespace SollaRia.Views
 
                 var addressTitleLabel = new Label
                 {
-                    Text = "ACCOMMODATION_LIST_ADDRESS".Translate(),
+                    Text = LanguageManager.SharedInstance().Localize("ACCOMMODATION_LIST_ADDRESS", null),
                     FontFamily = "RobotoRegular",
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.Start,
@@ -301,7 +301,7 @@ namespace SollaRia.Views
                 };
                 directionsGrid.Children.Add(new Label
                 {
-                    Text = "ACCOMMODATION_LIST_GET_DIRECTIONS".Translate(),
+                    Text = LanguageManager.SharedInstance().Localize("ACCOMMODATION_LIST_GET_DIRECTIONS", null),
                     FontFamily = "RobotoRegular",
                     FontSize = 12,
                     TextColor = Color.FromHex("#5B5E62"),
@@ -352,7 +352,7 @@ namespace SollaRia.Views
                 };
                 infoGrid.Children.Add(new Label
                 {
-                    Text = "ACCOMMODATION_LIST_MORE_INFO".Translate(),
+                    Text = LanguageManager.SharedInstance().Localize("ACCOMMODATION_LIST_MORE_INFO", null),
                     FontFamily = "RobotoRegular",
                     FontSize = 12,
                     TextColor = Color.FromHex("#5B5E62"),

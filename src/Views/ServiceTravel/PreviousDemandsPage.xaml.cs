@@ -1,6 +1,4 @@
 using FFImageLoading.Forms;
-using SollaRia.Bootstrap;
-using SollaRia.Models.ServiceTravel;
 using SollaRia.Utils;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
@@ -14,10 +12,11 @@ namespace SollaRia.Views
     /// <summary>
     /// Page des demandes antérieures
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreviousDemandsPage : ContentPage
     {
         private static readonly Color LegendTextColor = Color.FromHex("#5B5E62");
+
+        private PreviousDemandsPage previousDemandsPage;
 
         private void InitializeComponent()
         {
@@ -217,6 +216,199 @@ namespace SollaRia.Views
         private static string Translate(string key)
         {
             return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+        }
+
+        private object LoadDemandItemTemplate()
+        {
+            var cardGrid = new Grid
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                RowSpacing = 0,
+                ColumnSpacing = 0
+            };
+            foreach (var height in new[] { 15, -1, 1, -1, 13, 7, 13, -1, 13, -1, 1, -1, 17, 56 })
+                cardGrid.RowDefinitions.Add(new RowDefinition { Height = height < 0 ? GridLength.Auto : new GridLength(height) });
+            cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
+            cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
+
+            // Informations generales
+            var codeTitleGrid = CreateDemandGrid(GridLength.Star);
+            codeTitleGrid.Children.Add(CreateDemandTitle("PREVIOUS_DEMANDS_CODE", LayoutOptions.Start), 0, 0);
+            codeTitleGrid.Children.Add(CreateDemandTitle("PREVIOUS_DEMANDS_DEMAND_DATE", LayoutOptions.End), 1, 0);
+            cardGrid.Children.Add(codeTitleGrid, 1, 1);
+
+            var codeGrid = CreateDemandGrid(new GridLength(100));
+            codeGrid.Children.Add(CreateDemandValue("TRA_CH_CODE", null, LayoutOptions.Start), 0, 0);
+            codeGrid.Children.Add(CreateDemandValue("TRA_DT_DATE", "{0:dd/MM/yyyy}", LayoutOptions.End), 1, 0);
+            cardGrid.Children.Add(codeGrid, 1, 3);
+
+            // Status
+            var statusBox = new BoxView
+            {
+                CornerRadius = new CornerRadius(4),
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand
+            };
+            statusBox.SetBinding(BackgroundColorProperty, "StatusColor");
+            cardGrid.Children.Add(statusBox, 1, 5);
+
+            // Villes
+            var citiesGrid = new Grid
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                RowSpacing = 0,
+                ColumnSpacing = 0
+            };
+            citiesGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            citiesGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            citiesGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            citiesGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            citiesGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(18) });
+            citiesGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            citiesGrid.Children.Add(CreateDemandCity("PA_CH_CODE_DEPART", null, 16, LayoutOptions.Start), 0, 0);
+            var arrowImage = new CachedImage
+            {
+                WidthRequest = 18,
+                HeightRequest = 14,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                Aspect = Aspect.AspectFit,
+                Source = "right_arrow"
+            };
+            Grid.SetRowSpan(arrowImage, 2);
+            citiesGrid.Children.Add(arrowImage, 1, 0);
+            citiesGrid.Children.Add(CreateDemandCity("PA_CH_CODE_DESTINATION", null, 16, LayoutOptions.End), 2, 0);
+            citiesGrid.Children.Add(CreateDemandCity("TRA_CH_DEPART_VILLE", null, 13, LayoutOptions.Start), 0, 1);
+            citiesGrid.Children.Add(CreateDemandCity("TRA_CH_DESTINATION_VILLE", null, 13, LayoutOptions.End), 2, 1);
+            var departureAirportLabel = CreateDemandCity("TRA_CH_DEPART_AEROPORT", "({0:F0})", 13, LayoutOptions.StartAndExpand);
+            departureAirportLabel.SetBinding(IsVisibleProperty, "AreAirportsVisible");
+            citiesGrid.Children.Add(departureAirportLabel, 0, 2);
+            var destinationAirportLabel = CreateDemandCity("TRA_CH_DESTINATION_AEROPORT", "({0:F0})", 13, LayoutOptions.EndAndExpand);
+            destinationAirportLabel.HorizontalTextAlignment = TextAlignment.End;
+            destinationAirportLabel.SetBinding(IsVisibleProperty, "AreAirportsVisible");
+            citiesGrid.Children.Add(destinationAirportLabel, 2, 2);
+            cardGrid.Children.Add(citiesGrid, 1, 7);
+
+            // Dates
+            var datesTitleGrid = CreateDemandGrid(GridLength.Star);
+            datesTitleGrid.Children.Add(CreateDemandTitle("PREVIOUS_DEMANDS_DEPARTURE_DATE", LayoutOptions.Start), 0, 0);
+            datesTitleGrid.Children.Add(CreateDemandTitle("PREVIOUS_DEMANDS_RETURN_DATE", LayoutOptions.End), 1, 0);
+            cardGrid.Children.Add(datesTitleGrid, 1, 9);
+
+            var datesGrid = CreateDemandGrid(GridLength.Star);
+            datesGrid.Children.Add(CreateDemandValue("TRA_DT_DEPART", "{0:dd/MM/yyyy}", LayoutOptions.Start), 0, 0);
+            var returnDateLabel = CreateDemandValue("TRA_DT_RETOUR", "{0:dd/MM/yyyy}", LayoutOptions.End);
+            returnDateLabel.SetBinding(IsVisibleProperty, "Is_TRA_DT_RETOUR_Visible");
+            datesGrid.Children.Add(returnDateLabel, 1, 0);
+            var returnDateNALabel = CreateDemandValue(null, null, LayoutOptions.End);
+            returnDateNALabel.Text = Translate("NEW_TRIP_RECAP_RETURN_DATE_NA");
+            returnDateNALabel.SetBinding(IsVisibleProperty, "Is_NA_Visible");
+            datesGrid.Children.Add(returnDateNALabel, 1, 0);
+            cardGrid.Children.Add(datesGrid, 1, 11);
+
+            // infos supp.
+            var moreInfoGrid = new Grid
+            {
+                BackgroundColor = Color.FromHex("#F7F7F7"),
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                RowSpacing = 0,
+                ColumnSpacing = 0
+            };
+            var moreInfoTap = new TapGestureRecognizer();
+            moreInfoTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OnTapMoreInfoCommand", source: previousDemandsPage));
+            moreInfoTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            moreInfoGrid.GestureRecognizers.Add(moreInfoTap);
+            moreInfoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
+            moreInfoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            moreInfoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(18) });
+            moreInfoGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
+            moreInfoGrid.Children.Add(new Label
+            {
+                Text = Translate("PREVIOUS_DEMANDS_MORE_INFO"),
+                FontFamily = "RobotoRegular",
+                FontSize = 12,
+                TextColor = LegendTextColor,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalOptions = LayoutOptions.Start
+            }, 1, 0);
+            moreInfoGrid.Children.Add(new CachedImage
+            {
+                WidthRequest = 18,
+                HeightRequest = 18,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                Aspect = Aspect.AspectFit,
+                Source = "info"
+            }, 2, 0);
+            Grid.SetColumnSpan(moreInfoGrid, 3);
+            cardGrid.Children.Add(moreInfoGrid, 0, 13);
+
+            return new Frame
+            {
+                BackgroundColor = Color.White,
+                HasShadow = Device.RuntimePlatform == Device.Android,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Padding = 0,
+                CornerRadius = 30,
+                Content = cardGrid
+            };
+        }
+
+        private static Grid CreateDemandGrid(GridLength secondColumnWidth)
+        {
+            var grid = new Grid
+            {
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                RowSpacing = 0,
+                ColumnSpacing = 0
+            };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = secondColumnWidth });
+            return grid;
+        }
+
+        private static Label CreateDemandTitle(string textKey, LayoutOptions horizontalOptions)
+        {
+            return new Label
+            {
+                Text = Translate(textKey),
+                FontFamily = "RobotoRegular",
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = horizontalOptions,
+                VerticalTextAlignment = TextAlignment.Center,
+                FontSize = 12,
+                TextColor = Color.FromHex("#1A1A1A"),
+                Opacity = 0.54
+            };
+        }
+
+        private static Label CreateDemandValue(string path, string stringFormat, LayoutOptions horizontalOptions)
+        {
+            var label = CreateDemandCity(path, stringFormat, 16, horizontalOptions);
+            label.VerticalTextAlignment = TextAlignment.Start;
+            return label;
+        }
+
+        private static Label CreateDemandCity(string path, string stringFormat, double fontSize, LayoutOptions horizontalOptions)
+        {
+            var label = new Label
+            {
+                FontFamily = "RobotoRegular",
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HorizontalOptions = horizontalOptions,
+                FontSize = fontSize,
+                TextColor = Color.FromHex("#1A1A1A"),
+                Opacity = 0.87
+            };
+            if (path != null)
+                label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: stringFormat));
+            return label;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using SollaRia.Models.Zenvivan.ServiceMove;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
-using SollaRia.Services.ServiceMove;
 using SollaRia.ViewModels.ServiceMove;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.ComboBox;

@@ -8,5 +8,9 @@ namespace Microsoft.AppCenter
         public static void Start(string appSecret, params Type[] services)
         {
         }
+
+        public static void SetUserId(string userId)
+        {
+        }
     }
 }

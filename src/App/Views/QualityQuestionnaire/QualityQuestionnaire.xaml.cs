@@ -20,7 +20,7 @@ namespace SollaRia.Views.QualityQuestionnaire
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
 
-            topNavBar.Init(this, isHideBackBtn: true, title: i18n.AppResource.ACCOMMODATION_QUALITY_SURVEY, isWithTransparentBackground: false);
+            topNavBar.Init(this, hasBackButton: false, title: i18n.AppResource.ACCOMMODATION_QUALITY_SURVEY, isWhite: true);
 
             viewModel = new QQViewModel(Navigation, Acr.UserDialogs.UserDialogs.Instance, PopupNavigation.Instance, new Services.ApiService(new Services.RequestProvider.RequestProvider()));
             BindingContext = viewModel;

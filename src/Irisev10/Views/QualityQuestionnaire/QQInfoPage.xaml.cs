@@ -15,7 +15,7 @@ namespace SollaRia.Views.QualityQuestionnaire
         public QQInfoPage(DashboardViewModel VM)
         {            
             InitializeComponent();
-            topNavBar.Init(this, canBack: true, AppResource.ACCOMMODATION_QUALITY_SURVEY);
+            topNavBar.Init(this, hasBackButton: true, AppResource.ACCOMMODATION_QUALITY_SURVEY);
             ViewModel = VM;            
             BindingContext = ViewModel;
         }

@@ -148,12 +148,12 @@ namespace SollaRia.ViewModels
     
             if(PopupNavigation?.PopupStack.Count > 0)
             {
-                AppCenterUtils.TrackTriggerEvent(this, message: null, properties: new System.Collections.Generic.Dictionary<string, string>
+                AppCenterUtils.TrackTriggerEvent(this, functionName: null, properties: new System.Collections.Generic.Dictionary<string, string>
     {
 { "PopupNavigation?.PopupStack", PopupNavigation?.PopupStack.Count.ToString() },
 });
                 await PopupNavigation?.PopAllAsync(false);
-                AppCenterUtils.TrackTriggerEvent(this, message: null, properties: new System.Collections.Generic.Dictionary<string, string>
+                AppCenterUtils.TrackTriggerEvent(this, functionName: null, properties: new System.Collections.Generic.Dictionary<string, string>
     {
 { "PopupNavigation?.PopupStack", PopupNavigation?.PopupStack.Count.ToString() },
 });

@@ -307,12 +307,12 @@ namespace SollaRia.ViewModels
                 }
                 else
                 {
-                    int fnReq = (int)ConfirmPopupFnRequests.PROFILE_LEAVE;
+                    int fnReq = (int)ProfilePage.RequestOf.BackPage;
                     ConfirmationPopupOptions options = new ConfirmationPopupOptions();
                     switch (action)
                     {
                         case ApiRequestConstants.Actions.PROFILE_CHANGE_PWD:
-                            fnReq = (int)ConfirmPopupFnRequests.CHANGE_PWD;
+                            fnReq = (int)ProfilePage.RequestOf.ChangePassword;
                             break;
 
                         case ApiRequestConstants.Actions.TAB_RESELECTED:

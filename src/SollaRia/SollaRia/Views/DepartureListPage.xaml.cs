@@ -1,7 +1,3 @@
-using SollaRia.Views.Cells;
-using SollaRia.Views.Models;
-using SollaRia.Views.Models.v1.Pax;
-using SollaRia.Views.RestServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

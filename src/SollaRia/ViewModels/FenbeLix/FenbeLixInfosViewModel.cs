@@ -6,7 +6,6 @@ using SollaRia.Services;
 using SollaRia.Utils;
 using SollaRia.Views.FenbeLix;
 using PanCardView;
-using PanCardView.Processors;
 using Rg.Plugins.Popup.Contracts;
 using System;
 using Syncfusion.XForms.ComboBox;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using SollaRia.Extensions;
 using SollaRia.Helpers;
 using SollaRia.Models.FenbeLix;
 using SollaRia.Services;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using SollaRia.Extensions;
 using SollaRia.Helpers;
 using SollaRia.i18n;
 using SollaRia.Models;

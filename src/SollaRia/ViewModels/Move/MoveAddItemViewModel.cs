@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using SollaRia.Helpers;
 using SollaRia.i18n;
 using SollaRia.Models;
-using SollaRia.Models.Enum;
 using SollaRia.Models.Zenvivan.ServiceMove;
 using SollaRia.Models.Local;
 using SollaRia.Services;

@@ -1,5 +1,4 @@
 using System;
-using SollaRia.Popups;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -46,11 +45,11 @@ namespace SollaRia.Views.NAFViews
                         break;
                     
                     case 5:
-                        await Navigation?.PushAsync(new SollaRia.Views.NAFViews.SchoolListPage(),false);
+                        await Navigation?.PushAsync(new SollaRia.Views.SchoolListPage(),false);
                         break;
                     
                     default:
-                        await Navigation?.PushAsync(new SollaRia.Views.NAFViews.ImmigrationListPage(),false);
+                        await Navigation?.PushAsync(new SollaRia.Views.ImmigrationListPage(),false);
                         break;
                 }
                 

@@ -4,19 +4,13 @@ using System.Linq;
 using FFImageLoading.Svg.Forms;
 using SollaRia.Helpers;
 using SollaRia.Models;
-using SollaRia.Models.NAF;
-using SollaRia.Models.QuickAction;
-using SollaRia.Models.ServiceAccommodation.Properties;
-using SollaRia.Models.ServiceMove;
 using SollaRia.Utils;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
 using SollaRia.ViewModels.ServiceMove;
 using SollaRia.Views.FlyoutMenu;
 using SollaRia.Views.NAFViews;
 using SollaRia.Views.ServiceAccommodation.Properties;
-using SollaRia.Views.ServiceInternet;
 using SollaRia.Views.ServiceMove;
-using SollaRia.WebServices.Mapper;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -34,7 +28,7 @@ namespace SollaRia.Views.NavBars
             InitializeComponent();
         }
 
-        public void Init(Page currentPage, bool hasBackButton, String title, bool isWhite)
+        public void Init(Page currentPage, bool hasBackButton, String title, bool isWhite = false)
         {
             currentDisplayedPage = currentPage;
 

@@ -16,12 +16,12 @@ namespace SollaRia.Views.Popups
         bool _canTapClose;
         BaseViewModel _vM;
 
-        public AlertPopup(string text, string buttonType, BaseViewModel viewModel, string titleText = "")
+        public AlertPopup(string message, string buttonType = Constants.BUTTON_TYPE_CLOSE, BaseViewModel isAcceptCallback = null, string titleText = "")
         {
             InitializeComponent();
             title.Text = string.IsNullOrEmpty(titleText) ? AppResource.ALERT_POPUP_ALERT : titleText;
-            bodyMsg.Text = text;
-            _vM = viewModel;
+            bodyMsg.Text = message;
+            _vM = isAcceptCallback;
             imageIcon.IsVisible = false;
             stackLayoutClose.IsVisible = !"NO_CONNECTION".Equals(buttonType);
             if ("NO_CONNECTION".Equals(buttonType))

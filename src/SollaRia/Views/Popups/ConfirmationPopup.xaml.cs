@@ -16,7 +16,7 @@ namespace SollaRia.Views.Popups
         private Page PageFrom;
         private string selectedValueFromPrevPage;
 
-        public ConfirmationPopup(Page P, string title, string message, string type, string selectedValue, int? fnRequest = null, Models.Local.ConfirmationPopupOptions options = null)
+        public ConfirmationPopup(Page P, string title, string message = "", string type = Constants.CONFIRMATION, string selectedValue = null, int? fnRequest = null, Models.Local.ConfirmationPopupOptions options = null)
         {
             InitializeComponent();
 
@@ -53,7 +53,7 @@ namespace SollaRia.Views.Popups
             canClickOnCancel = true;
 
             // Close the Confirmation Popup
-            await PopupNavigationUtils.PopWhenContainsPg(closeLoading: false);
+            await PopupNavigationUtils.PopWhenContainsPg(false);
             canClickOnCancel = false;
         }
 

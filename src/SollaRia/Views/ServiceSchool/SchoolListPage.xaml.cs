@@ -20,6 +20,7 @@ namespace SollaRia.Views
         public SchoolListPage()
         {
             InitializeComponent();
+            Initialize();
             NavigationPage.SetHasNavigationBar(this, false);
             topNavBar.Init(this, true, AppResource.SCHOOL_LIST_SCHOOL, true);
             viewModel = new SchoolListViewModel(Navigation, UserDialogs.Instance, PopupNavigation.Instance,

@@ -20,7 +20,7 @@ namespace SollaRia.Views.ServiceExpense
         {
             InitializeComponent();
 
-            topNavBar.Init(this, showHomeButton: true, title: i18n.AppResource.EXPENSES_EXPENSES);
+            topNavBar.Init(this, hasBackButton: true, title: i18n.AppResource.EXPENSES_EXPENSES);
 
             viewModel = new ExpensesViewModel(Navigation, UserDialogs.Instance, PopupNavigation.Instance);
             BindingContext = viewModel;

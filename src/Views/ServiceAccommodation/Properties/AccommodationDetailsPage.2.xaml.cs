@@ -1,8 +1,6 @@
 using Rg.Plugins.Popup.Services;
-using SollaRia.Models.ServiceAccommodation.Properties;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SollaRia.Views.ServiceAccommodation.Properties.PopUps;
 using Xamarin.Essentials;
 using SollaRia.Enum;
 

@@ -1,15 +1,11 @@
-using SollaRia.Model.Services.Accommodation.Properties;
-using SollaRia.Model.Services.Shared;
 using SollaRia.Views.NavBars;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
-using SollaRia.Views.Shared;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccommodationDetailsPage : ContentPage
     {
 

@@ -415,7 +415,7 @@ namespace SollaRia.Views.ServiceAccommodation.Properties
                 Orientation = Syncfusion.ListView.XForms.Orientation.Vertical,
                 IsScrollBarVisible = false,
                 SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple,
-                ItemTemplate = new DataTemplate(LoadDataTemplate)
+                ItemTemplate = LoadDataTemplate()
             };
             mediaList.SetBinding(SfListView.ItemsSourceProperty, "AllMedias");
             Grid.SetRow(mediaList, 1);

@@ -12,14 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccommodationListPage : ContentPage, AccommodationListViewModel.IHasSfListView
     {
-        public AccommodationListPage()
-        {
-            InitializeComponent();
-        }
-
         protected override void OnAppearing()
         {
             base.OnAppearing();

@@ -1,19 +1,12 @@
 using Syncfusion.ListView.XForms;
 using SollaRia.Utils;
 using Xamarin.Essentials;
-using SollaRia.Resx;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
 using Xamarin.Forms;
-using SollaRia.ViewModels.HomePage;
-using SollaRia.ViewModels.Services.Payment;
 
-using SollaRia.ViewModels.Profile;
-using SollaRia.ViewModels.RecylingManagement;
-using Syncfusion.SfBusyIndicator.XForms;
 using SollaRia.ViewModels;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using SollaRia.Views.CustomPopups;
 using Xamarin.Forms.Xaml;
 using Plugin.FirebasePushNotification;
 using SollaRia.Views.CustomViews;
@@ -23,12 +16,14 @@ using SollaRia.Utils.i18n;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccommodationListPage : ContentPage, AccommodationListViewModel.IHasSfListView
     {
-        public SfListView SfListView
+        private sealed class PreselectedAccommodationTemplate
         {
-            get { return this.accommmodationListPage; }
+            internal AccommodationListPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateAccommodationItemTemplate().CreateContent();
         }
 
         private DataTemplate CreateAccommodationItemTemplate()

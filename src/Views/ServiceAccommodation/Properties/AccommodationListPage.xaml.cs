@@ -1,7 +1,6 @@
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
-using SollaRia.ViewModels.Settings;
 using SollaRia.Views.CustomViews;
 using SollaRia.Views.NavBars;
 using FFImageLoading.Forms;
@@ -14,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccommodationListPage : ContentPage, AccommodationListViewModel.IHasSfListView
     {
         private AccommodationListPage accommmodationListPage;
@@ -23,11 +21,6 @@ namespace SollaRia.Views.ServiceAccommodation.Properties
         private SfListView ServicesListSelection;
         private SfListView ServicesListV;
         private CustomChecklistCollectionView customServiceView;
-
-        public AccommodationListPage()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {

@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SollaRia.SharedViewModels;
 using Syncfusion.XForms.ComboBox;
 using SollaRia.Views;
 using SollaRia.Views.NavBars;
-using SollaRia.Models.Users;
 using Acr.UserDialogs;
 using SollaRia.Utils;
 using SollaRia.Utils.i18n;
 using FFImageLoading.Forms;
-using SollaRia.Constants;
 using static SollaRia.Constants.Enums;
 using SollaRia.Models.ServiceExpense;
 using SollaRia.Views.ServiceExpense.Bank;
@@ -21,57 +18,9 @@ using static SollaRia.Constants.GlobalSettings;
 
 namespace SollaRia.Views.ServiceExpense.Bank
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-
     public partial class BankAccountDetailsPage : ContentPage
     {
-        public BankAccountDetailsPage()
-        {
-            InitializeComponent();
-            if (GlobalSettings.IsDark)
-            {
-                acctName.ContainerBackgroundColor = AppColors.HintDarkColor;
-                iban.ContainerBackgroundColor = AppColors.HintDarkColor;
-                accOwner.ContainerBackgroundColor = AppColors.HintDarkColor;
-                swift.ContainerBackgroundColor = AppColors.HintDarkColor;
-                sfCurrency.ContainerBackgroundColor = AppColors.HintDarkColor;
-            }
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            AdjustSafeArea(this);
-        }
-
-
-        private void OnIbanUnfocused(object sender, FocusEventArgs e)
-        {
-        }
-
-
-        private void OnAcctOwnerUnfocused(object sender, FocusEventArgs e)
-        {
-        }
-
-        private void OnSwiftUnfocused(object sender, FocusEventArgs e)
-        {
-            
-        }
-
-        private void OnCurrencyUnfocused(object sender, FocusEventArgs e)
-        {
-        }
-
-        private void OnAcctNameUnfocused(object sender, FocusEventArgs e)
-        {
-        }
-
-        private void OnCurrencyChange(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
-        {
-            if (currency.SelectedItem != null)
-                 ((BankAccountDetailsViewModel)BindingContext)?.OnCurrencyChangeCommand.Execute(null);
-        }
+        private TopNavBar topNavBar;
 
         private void InitializeComponent()
         {
@@ -147,7 +96,7 @@ namespace SollaRia.Views.ServiceExpense.Bank
                 TextSize = 16,
                 HeightRequest = (double)currencyHeight
             };
-            currencyComboBox.SetBinding(SfComboBox.DataSourceProperty, "AllMitatorCurrencies");
+            currencyComboBox.SetBinding(SfComboBox.DataSourceProperty, "AllArcaniaCurrencies");
             currencyComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedCurrency", BindingMode.TwoWay);
             currencyComboBox.SetBinding(VisualElement.IsEnabledProperty, "IsCurrencyEnabled");
             currencyComboBox.SetBinding(SfComboBox.IsEditableModeProperty, "IsCurrencyEnabled");

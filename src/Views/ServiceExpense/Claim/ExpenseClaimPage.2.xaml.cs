@@ -3,12 +3,9 @@ using Acr.UserDialogs;
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using SollaRia.Models;
-using SollaRia.NetworkService;
 using SollaRia.Utils;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels.ServiceExpense.Claim;
-using SollaRia.Views.APast;
-using SollaRia.Views.NetworkService;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
@@ -16,41 +13,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseClaimPage : ContentPage
     {
-        public ExpenseClaimPage()
-        {
-            var viewModel = new ListExpenseClaimViewModel();
-            viewModel.OnRefreshDataCommand();
-            BindingContext = viewModel;
-            InitializeComponent();
-            NavigationPage.SetBackButtonTitle(this, "");
-        }
-
-        protected override bool OnBackButtonPressed()
-        {
-            ((ListExpenseClaimViewModel) BindingContext).NavigateBackCommand.Execute(null);
-            return true;
-        }
-
-        private void OnTapExpenseOption(object sender, EventArgs e)
-        {
-            if (sender is View view)
-            {
-                var parent = view.Parent;
-                while (parent != null && !(parent is SfPopupLayout))
-                {
-                    parent = parent.Parent;
-                }
-
-                if (parent is SfPopupLayout popupLayout)
-                {
-                    popupLayout.Show();
-                }
-            }
-        }
-
         private View CreateExpenseClaimItemView()
         {
             var grid = new Grid
@@ -108,7 +72,7 @@ namespace SollaRia.Views
                 ShowFooter = false,
                 AutoSizeMode = AutoSizeMode.Height,
                 PopupStyle = new PopupStyle { CornerRadius = 20 },
-                ContentTemplate = new DataTemplate(CreateExpenseOptionsView)
+                ContentTemplate = CreateOptionTemplate()
             };
 
             var optionLayout = new StackLayout

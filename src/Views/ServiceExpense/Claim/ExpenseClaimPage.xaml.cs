@@ -1,4 +1,3 @@
-using SollaRia.ViewModels.Services.ServiceExpense;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,17 +3,14 @@ using SollaRia.Services;
 using SollaRia.Utils;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
-using SollaRia.ViewModels.DepartureListViewModels;
-using SollaRia.ViewModels.ImmigrationListViewModels;
-using SollaRia.ViewModels.ServiceListViewModels;
 using SollaRia.Views.NavBars;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DepartureListPage : ContentPage
     {
         private static readonly Color PageBackgroundColor = Color.FromHex("#F2F2F2");
@@ -25,15 +22,12 @@ namespace SollaRia.Views
         private DepartureListPage immigrationListPage;
         private TopNavBar topNavBar;
 
-        public DepartureListPage()
-        {
-            InitializeComponent();
-            topNavBar.TopNavBarViewModel.NavigationService = new NavigationService();
-        }
-
         private void InitializeComponent()
         {
             immigrationListPage = this;
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("immigrationListPage", this);
 
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
             Shell.SetNavBarIsVisible(this, false);

@@ -1,4 +1,3 @@
-using SollaRia.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -166,7 +166,7 @@ namespace SollaRia.ViewModels.ServiceMove
             CanInitiateOnTapSubmitInventory(false);
 
             AppCenterUtils.TrackTriggerEvent(this);
-            await PopupNavigationUtils.ShowConfirmationPopUp(AppResource.MOVE_CONFIRMATION_SUMMIT_INV_TITLE, AppResource.MOVE_CONFIRMATION_SUMMIT_INV_MSG, OnClickedConfirmed: SubmitInventory);
+            await PopupNavigationUtils.ShowConfirmationPopUp(AppResource.MOVE_CONFIRMATION_SUMMIT_INV_TITLE, AppResource.MOVE_CONFIRMATION_SUMMIT_INV_MSG, onClickedConfirmed: SubmitInventory);
             
             CanInitiateOnTapSubmitInventory(true);
 

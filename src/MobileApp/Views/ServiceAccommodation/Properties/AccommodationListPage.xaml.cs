@@ -2,23 +2,28 @@ using System.Collections.ObjectModel;
 
 using Xamarin.Forms;
 
-using SollaRia.Services.Interfaces;
-using SollaRia.Services.ServiceAccommodation.Dto;
 using SollaRia.Utils;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
-using SollaRia.Utils.Templates;
 using SollaRia.Views.CustomViews;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
     public partial class AccommodationListPage : ContentPage, AccommodationListViewModel.IHasSfListView
     {
-        public ObservableCollection<AccommodationDto> Items { get; private set; }
-        public AccommodationListTemplateFactory templateFactory;
-
-        public AccommodationListPage()
+        private sealed class ServicesTemplate
         {
-            InitializeComponent();
+            internal AccommodationListPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateServiceItemView();
+        }
+
+        private sealed class ServicesSelectionTemplate
+        {
+            internal AccommodationListPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => root.CreateServiceItemView();
         }
 
         private Grid CreateServiceItemView()

@@ -1,16 +1,10 @@
-using SollaRia.Services.DataStore;
-using SollaRia.Services.DataStore.Models;
-using SollaRia.Services.DataStore.Models.LocalDB;
-using SollaRia.Services.Navigation;
 using SollaRia.ViewModels;
-using SollaRia.ViewModels.Args;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.Buttons;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfChat.XForms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace SollaRia.Views

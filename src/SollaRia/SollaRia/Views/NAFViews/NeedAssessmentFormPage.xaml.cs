@@ -11,6 +11,8 @@ namespace SollaRia.Views.NAFViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NeedAssessmentFormPage : ContentPage
     {
+        public enum RequestOf { Skip = 1, ExitForm, SaveForm }
+
         NeedAssessmentFormViewModel viewModel;
         public NeedAssessmentFormPage(NafCDC nafCDC = null)
         {

@@ -2,7 +2,6 @@ using SollaRia.Helpers;
 using SollaRia.Models;
 using SollaRia.Utils.i18n;
 using SollaRia.ViewModels;
-using SollaRia.ViewModels.MoveService;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -14,7 +14,6 @@ using SollaRia.Views.Popups;
 using SollaRia.Views.ServiceExpense.Claim;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Contracts;
-using Syncfusion.SfChat.XForms;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;

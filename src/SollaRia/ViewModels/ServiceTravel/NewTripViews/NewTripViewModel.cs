@@ -32,7 +32,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         int _currentStep = 1;
         int _lastStep = 5;
         string _previousPage = string.Empty;
-        List<MitatorAirports> _orderedMitatorAirportsList = new List<MitatorAirports>();
+        List<ArcaniaAirports> _orderedArcaniaAirportsList = new List<ArcaniaAirports>();
         List<TravelTraveller> _travellersForRecap = new List<TravelTraveller>();
         string _name = string.Empty;
         string _step1BgColor = "#E94041";
@@ -45,8 +45,8 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         bool _isMainCommentVisible = true;
         bool _isGridNextVisible = true;
         TravelTraveller _mainTraveller = new TravelTraveller();
-        ObservableCollection<MitatorTitles> _allMitatorTitles = new ObservableCollection<MitatorTitles>();
-        MitatorTitles _selectedMitatorTitle = new MitatorTitles();
+        ObservableCollection<ArcaniaTitles> _allArcaniaTitles = new ObservableCollection<ArcaniaTitles>();
+        ArcaniaTitles _selectedArcaniaTitle = new ArcaniaTitles();
         ObservableCollection<TravelReason> _allTravelReasons = new ObservableCollection<TravelReason>();
         string _emailErrTxt = string.Empty;
         ObservableCollection<KeyValue> _transportModesList = new ObservableCollection<KeyValue>();
@@ -54,13 +54,13 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         TravelReason _selectedTravelReason = new TravelReason();
         ObservableCollection<TravelTraveller> _allTravellers = new ObservableCollection<TravelTraveller>();
         ObservableCollection<KeyValue> _allClasses = new ObservableCollection<KeyValue>();
-        ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> _allMitatorCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>();
+        ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> _allArcaniaCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>();
         PA_LIST_OF_COUNTRIES_TRAD _selectedDepartureCountry = new PA_LIST_OF_COUNTRIES_TRAD();
-        ObservableCollection<MitatorAirports> _allDepartureMitatorAirports = new ObservableCollection<MitatorAirports>();
-        MitatorAirports _selectedDepartureAirport = new MitatorAirports();
+        ObservableCollection<ArcaniaAirports> _allDepartureArcaniaAirports = new ObservableCollection<ArcaniaAirports>();
+        ArcaniaAirports _selectedDepartureAirport = new ArcaniaAirports();
         PA_LIST_OF_COUNTRIES_TRAD _selectedDestinationCountry = new PA_LIST_OF_COUNTRIES_TRAD();
-        ObservableCollection<MitatorAirports> _allDestinationMitatorAirports = new ObservableCollection<MitatorAirports>();
-        MitatorAirports _selectedDestinationAirport = new MitatorAirports();
+        ObservableCollection<ArcaniaAirports> _allDestinationArcaniaAirports = new ObservableCollection<ArcaniaAirports>();
+        ArcaniaAirports _selectedDestinationAirport = new ArcaniaAirports();
         ObservableCollection<KeyValue> _allTimes = new ObservableCollection<KeyValue>();
         KeyValue _selectedDepartureTime = new KeyValue();
         DateTime _tRA_DT_RETOUR_MinDT = DateTime.Now;
@@ -262,16 +262,16 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _isTravelReasonInvalid, value); }
         }
 
-        public ObservableCollection<MitatorTitles> AllMitatorTitles
+        public ObservableCollection<ArcaniaTitles> AllArcaniaTitles
         {
-            get { return _allMitatorTitles; }
-            set { SetProperty(ref _allMitatorTitles, value); }
+            get { return _allArcaniaTitles; }
+            set { SetProperty(ref _allArcaniaTitles, value); }
         }
 
-        public MitatorTitles SelectedMitatorTitle
+        public ArcaniaTitles SelectedArcaniaTitle
         {
-            get { return _selectedMitatorTitle; }
-            set { SetProperty(ref _selectedMitatorTitle, value); }
+            get { return _selectedArcaniaTitle; }
+            set { SetProperty(ref _selectedArcaniaTitle, value); }
         }
 
         public ObservableCollection<TravelReason> AllTravelReasons
@@ -406,10 +406,10 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _isTRA_CH_HORAIRE_RETOURInvalid, value); }
         }
 
-        public ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> AllMitatorCountries
+        public ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> AllArcaniaCountries
         {
-            get { return _allMitatorCountries; }
-            set { SetProperty(ref _allMitatorCountries, value); }
+            get { return _allArcaniaCountries; }
+            set { SetProperty(ref _allArcaniaCountries, value); }
         }
 
         public bool AreAirportsVisible
@@ -424,13 +424,13 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _selectedDepartureCountry, value); }
         }
 
-        public ObservableCollection<MitatorAirports> AllDepartureMitatorAirports
+        public ObservableCollection<ArcaniaAirports> AllDepartureArcaniaAirports
         {
-            get { return _allDepartureMitatorAirports; }
-            set { SetProperty(ref _allDepartureMitatorAirports, value); }
+            get { return _allDepartureArcaniaAirports; }
+            set { SetProperty(ref _allDepartureArcaniaAirports, value); }
         }
 
-        public MitatorAirports SelectedDepartureAirport
+        public ArcaniaAirports SelectedDepartureAirport
         {
             get { return _selectedDepartureAirport; }
             set { SetProperty(ref _selectedDepartureAirport, value); }
@@ -442,13 +442,13 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _selectedDestinationCountry, value); }
         }
 
-        public ObservableCollection<MitatorAirports> AllDestinationMitatorAirports
+        public ObservableCollection<ArcaniaAirports> AllDestinationArcaniaAirports
         {
-            get { return _allDestinationMitatorAirports; }
-            set { SetProperty(ref _allDestinationMitatorAirports, value); }
+            get { return _allDestinationArcaniaAirports; }
+            set { SetProperty(ref _allDestinationArcaniaAirports, value); }
         }
 
-        public MitatorAirports SelectedDestinationAirport
+        public ArcaniaAirports SelectedDestinationAirport
         {
             get { return _selectedDestinationAirport; }
             set { SetProperty(ref _selectedDestinationAirport, value); }
@@ -1119,7 +1119,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
 
                         if ("main".Equals(traveller.type))
                         {
-                            traveller.TIT_N_ID = SelectedMitatorTitle.TIT_N_ID;
+                            traveller.TIT_N_ID = SelectedArcaniaTitle.TIT_N_ID;
                             traveller.FAM_CH_EMAIL = Traveller.FAM_CH_EMAIL;
                             traveller.FAM_CH_TEL = Traveller.FAM_CH_TEL;
                             travelTravellerslist.Add(traveller);
@@ -1166,8 +1166,8 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         {
             try
             {
-                var titlesListResult = await BusinessLogic.SharedInstance().GetMitatorTitles();
-                AllMitatorTitles = new ObservableCollection<MitatorTitles>(titlesListResult);
+                var titlesListResult = await BusinessLogic.SharedInstance().GetArcaniaTitles();
+                AllArcaniaTitles = new ObservableCollection<ArcaniaTitles>(titlesListResult);
 
                 return 0;
             }
@@ -1200,7 +1200,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                 {
                     Traveller = apiResponseBase.Result;
 
-                    SelectedMitatorTitle = AllMitatorTitles.Where(s => s.TIT_N_ID == Traveller.TIT_N_ID).FirstOrDefault();
+                    SelectedArcaniaTitle = AllArcaniaTitles.Where(s => s.TIT_N_ID == Traveller.TIT_N_ID).FirstOrDefault();
                     return 0;
                 }
                 else
@@ -1218,7 +1218,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
 
         private bool ValidateTIT_N_ID()
         {
-            return SelectedMitatorTitle != null && SelectedMitatorTitle.TIT_N_ID != 0;
+            return SelectedArcaniaTitle != null && SelectedArcaniaTitle.TIT_N_ID != 0;
         }
 
         private bool ValidateTransportMode()
@@ -1371,15 +1371,15 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
 
         private async Task<double> GetCountriesAsync()
         {
-            var mitatorCountriesList = await _apiService.MitatorGetCountries();
+            var mitatorCountriesList = await _apiService.ArcaniaGetCountries();
             if (mitatorCountriesList == null)
             {
                 await Utils.Utils.HandleAPI_RESPONSE_BASE_NULL();
             }
             else
             {
-                var orderedMitatorCoutriesList = mitatorCountriesList.OrderBy(c => c.TCOU_CH_NAME).ToList();
-                AllMitatorCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>(orderedMitatorCoutriesList);
+                var orderedArcaniaCoutriesList = mitatorCountriesList.OrderBy(c => c.TCOU_CH_NAME).ToList();
+                AllArcaniaCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>(orderedArcaniaCoutriesList);
             }
 
             return 0;
@@ -1394,11 +1394,11 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                     var departureAirportsList = await BusinessLogic.SharedInstance().GetListAirportsByCOU_CH_ISO2Async(SelectedDepartureCountry.COU_CH_ISO2);
                     if (departureAirportsList.Count != 0)
                     {
-                        AllDepartureMitatorAirports = new ObservableCollection<MitatorAirports>(departureAirportsList);
+                        AllDepartureArcaniaAirports = new ObservableCollection<ArcaniaAirports>(departureAirportsList);
                     }
                     else
                     {
-                        AllDepartureMitatorAirports.Clear();
+                        AllDepartureArcaniaAirports.Clear();
                     }
                 }
                 SelectedDepartureAirport = null;
@@ -1420,11 +1420,11 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                     var destinationAirportsList = await BusinessLogic.SharedInstance().GetListAirportsByCOU_CH_ISO2Async(SelectedDestinationCountry.COU_CH_ISO2);
                     if (destinationAirportsList.Count != 0)
                     {
-                        AllDestinationMitatorAirports = new ObservableCollection<MitatorAirports>(destinationAirportsList);
+                        AllDestinationArcaniaAirports = new ObservableCollection<ArcaniaAirports>(destinationAirportsList);
                     }
                     else
                     {
-                        AllDestinationMitatorAirports.Clear();
+                        AllDestinationArcaniaAirports.Clear();
                     }
                 }
                 SelectedDestinationAirport = null;

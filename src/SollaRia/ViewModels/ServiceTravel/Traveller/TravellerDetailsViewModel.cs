@@ -97,18 +97,18 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
             set { SetProperty(ref this._isTIT_N_IDInvalid, value); }
         }
 
-        public ObservableCollection<MitatorTitles> AllMitatorTitles
+        public ObservableCollection<ArcaniaTitles> AllArcaniaTitles
         {
             get
-            { return this._allMitatorTitles; }
-            set { SetProperty(ref this._allMitatorTitles, value); }
+            { return this._allArcaniaTitles; }
+            set { SetProperty(ref this._allArcaniaTitles, value); }
         }
 
-        public MitatorTitles SelectedMitatorTitle
+        public ArcaniaTitles SelectedArcaniaTitle
         {
             get
-            { return this._selectedMitatorTitle; }
-            set { SetProperty(ref this._selectedMitatorTitle, value); }
+            { return this._selectedArcaniaTitle; }
+            set { SetProperty(ref this._selectedArcaniaTitle, value); }
         }
 
         private bool _isFAM_CH_NOMInvalid;
@@ -168,9 +168,9 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
             set { SetProperty(ref this._emailErrTxt, value); }
         }
 
-        private ObservableCollection<MitatorTitles> _allMitatorTitles = new ObservableCollection<MitatorTitles>();
+        private ObservableCollection<ArcaniaTitles> _allArcaniaTitles = new ObservableCollection<ArcaniaTitles>();
 
-        private MitatorTitles _selectedMitatorTitle = new MitatorTitles();
+        private ArcaniaTitles _selectedArcaniaTitle = new ArcaniaTitles();
 
         private DateTime _dob = DateTime.Now;
 
@@ -265,9 +265,9 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
         {
             try
             {
-                List<MitatorTitles> titles = await BusinessLogic.SharedInstance().GetMitatorTitles();
+                List<ArcaniaTitles> titles = await BusinessLogic.SharedInstance().GetArcaniaTitles();
 
-                this.AllMitatorTitles = new ObservableCollection<MitatorTitles>(titles);
+                this.AllArcaniaTitles = new ObservableCollection<ArcaniaTitles>(titles);
 
                 return 0;
             }
@@ -296,7 +296,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
                 if (this.Traveller.TIT_N_ID != 0)
                 {
-                    this.SelectedMitatorTitle = this.AllMitatorTitles.Where(t => t.TIT_N_ID == this.Traveller.TIT_N_ID).FirstOrDefault();
+                    this.SelectedArcaniaTitle = this.AllArcaniaTitles.Where(t => t.TIT_N_ID == this.Traveller.TIT_N_ID).FirstOrDefault();
                 }
                 this.DOB = this.Traveller.FAM_DT_NAISSANCE.Value.DateTime;
                 this.Passport = this.Traveller.FAM_DT_EXPIRATION_PASSPORT.Value.DateTime;
@@ -461,7 +461,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
         private bool ValidateTIT_N_ID()
         {
-            if (SelectedMitatorTitle == null || SelectedMitatorTitle.TIT_N_ID == 0)
+            if (SelectedArcaniaTitle == null || SelectedArcaniaTitle.TIT_N_ID == 0)
             {
                 return false;
             }
@@ -599,9 +599,9 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
         public void OnTitleSelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
-            if (this.SelectedMitatorTitle != null)
+            if (this.SelectedArcaniaTitle != null)
             {
-                this.Traveller.TIT_N_ID = this.SelectedMitatorTitle.TIT_N_ID;
+                this.Traveller.TIT_N_ID = this.SelectedArcaniaTitle.TIT_N_ID;
             }
             this.IsTIT_N_IDInvalid = !ValidateTIT_N_ID();
         }

@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
-using SollaRia.Helpers.TranslateExtension;
+using SollaRia.Utils.i18n;
 using SollaRia.Models.Zenvivan.ServiceAccommodation.Properties;
 using SollaRia.Services;
-using SollaRia.Services.Navigation;
 using SollaRia.Services.RequestProvider;
-using SollaRia.ViewModels.Base;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
 using SollaRia.Views.NavBars;
 using Rg.Plugins.Popup.Services;

@@ -1,7 +1,4 @@
-using SollaRia.Model.ServiceAccommodation.Properties;
-using SollaRia.Model.ServiceAccommodation.Properties.EventArgs;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
-using SollaRia.Views.Templates.ServiceAccommodation.Properties.Templates;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,8 +7,11 @@ namespace SollaRia.Views.ServiceAccommodation.Properties
 {
     public partial class AccommodationListPage : ContentPage, AccommodationListViewModel.IHasSfListView
     {
-        private sealed partial class dv
+        private sealed partial class AccommodationTemplate
         {
+            internal AccommodationListPage root;
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var itemGrid = new Grid

@@ -20,6 +20,7 @@ namespace SollaRia.Views.ServiceExpense.Claim
         public ExpenseDetailsPage(long? Exr_n_id, CategoryExpense selectedExpenseCategory, ExpenseClaim expClaim, Expense selectedExpense = null, bool isEdit = false)
         {
             InitializeComponent();
+            photosList.ItemTemplate = CreateImageItemTemplate();
             topNavBar.Init(this, true, i18n.AppResource.EXPENSE_DETAILS_EXPENSE_DETAILS, false);
             viewModel = new ExpenseDetailsViewModel(Navigation, Acr.UserDialogs.UserDialogs.Instance, PopupNavigation.Instance, new ApiService(new RequestProvider()), selectedExpenseCategory, expClaim, selectedExpense?.EXP_N_ID);
             BindingContext = viewModel;

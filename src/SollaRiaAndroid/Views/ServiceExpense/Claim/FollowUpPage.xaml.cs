@@ -35,7 +35,7 @@ namespace SollaRia.Views.ServiceExpense.Claim
 
         protected override async void OnAppearing()
         {
-            AppCenterUtils.TrackTriggerEvent(this, objParametersAll: null);
+            AppCenterUtils.TrackTriggerEvent(this, properties: null);
             base.OnAppearing();
             await viewModel.LoadData();
         }

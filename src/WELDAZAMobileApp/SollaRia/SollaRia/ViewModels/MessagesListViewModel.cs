@@ -2,7 +2,6 @@ using SollaRia.Helpers;
 using SollaRia.i18n;
 using SollaRia.Models;
 using SollaRia.Models.Zenvivan.Dashboard;
-using SollaRia.Schemas;
 using SollaRia.Services;
 using SollaRia.Utils;
 using SollaRia.Views;

@@ -1,8 +1,6 @@
 using SollaRia.Helpers;
 using SollaRia.i18n;
 using SollaRia.Models;
-using SollaRia.Models.Zenvivan.DemenagementAhTeam.Inventory;
-using SollaRia.Schemas;
 using SollaRia.Services;
 using SollaRia.Utils;
 using SollaRia.Views;

@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using SollaRia.Effects;
-using SollaRia.Resx;
 using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Windows.Input;

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using SollaRia.Models;
-using SollaRia.Resx;
 using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Collections.ObjectModel;

@@ -1,18 +1,15 @@
 using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using SollaRia.Models.Zenvivan.Service;
 using SollaRia.Models.Zenvivan.ServiceMove;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
 using SollaRia.Utils;
-using SollaRia.Views.Notes;
 using SollaRia.i18n;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SollaRia.ViewModels.ServiceIntvContactViewModel;
 
 namespace SollaRia.Views.ServiceMove {
 
@@ -110,7 +107,7 @@ namespace SollaRia.Views.ServiceMove {
             try {
                 viewModel.OnTypeVehicleSelectionChanged(sender, e);
             } catch (Exception ex) {
-                ex.HandleError();
+                Utils.Utils.HandleError(ex);
             }
         }
 
@@ -118,7 +115,7 @@ namespace SollaRia.Views.ServiceMove {
             try {
                 viewModel.OnEnergySelectionChanged(sender, e);
             } catch (Exception ex) {
-                ex.HandleError();
+                Utils.Utils.HandleError(ex);
             }
         }
 
@@ -126,7 +123,7 @@ namespace SollaRia.Views.ServiceMove {
             try {
                 viewModel.OnItemSelectionChanged(sender, e);
             } catch (Exception ex) {
-                ex.HandleError();
+                Utils.Utils.HandleError(ex);
             }
         }
 
@@ -154,7 +151,7 @@ namespace SollaRia.Views.ServiceMove {
         }
 
         public async Task OnConfirmDeleteVehicle() {
-            AppCenterUtils.TrackTriggerEvent(this, eventId: 213);
+            AppCenterUtils.TrackTriggerEvent(this, lineNumber: 213);
             await viewModel.DeleteMoveItem();
         }
 

@@ -20,7 +20,6 @@ using SollaRia.Services;
 using SollaRia.Utils;
 using static SollaRia.Utils.AppPostAndGetApiRequestUtils;
 using SollaRia.i18n;
-using SollaRia.Controls.PagerView;
 using Syncfusion.XForms.PopupLayout;
 using System.Windows.Input;
 using System.Net.NetworkInformation;
@@ -134,18 +133,18 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
             }
         }
 
-        private ObservableCollection<MitatorCurrencies> _allMitatorCurrencies = new ObservableCollection<MitatorCurrencies>();
-        public ObservableCollection<MitatorCurrencies> AllMitatorCurrencies
+        private ObservableCollection<ArcaniaCurrencies> _allArcaniaCurrencies = new ObservableCollection<ArcaniaCurrencies>();
+        public ObservableCollection<ArcaniaCurrencies> AllArcaniaCurrencies
         {
-            get => _allMitatorCurrencies;
+            get => _allArcaniaCurrencies;
             set
             {
-                SetProperty(ref _allMitatorCurrencies, value);
+                SetProperty(ref _allArcaniaCurrencies, value);
             }
         }
 
-        private MitatorCurrencies selectedCurrency = new MitatorCurrencies();
-        public MitatorCurrencies SelectedCurrency
+        private ArcaniaCurrencies selectedCurrency = new ArcaniaCurrencies();
+        public ArcaniaCurrencies SelectedCurrency
         {
             get => selectedCurrency;
             set
@@ -558,11 +557,11 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
         {
             try
             {
-                List<MitatorCurrencies> currencies = await BusinessLogic.SharedInstance().GetMitatorCurrencies();
-                AllMitatorCurrencies = new ObservableCollection<MitatorCurrencies>(currencies);
+                List<ArcaniaCurrencies> currencies = await BusinessLogic.SharedInstance().GetArcaniaCurrencies();
+                AllArcaniaCurrencies = new ObservableCollection<ArcaniaCurrencies>(currencies);
                 if (!IsExpenseAvailable)
                 {
-                    SelectedCurrency = AllMitatorCurrencies
+                    SelectedCurrency = AllArcaniaCurrencies
                         .Where(x => x.CUR_CH_ISO3 == Settings.DestinationCurrency)
                         .FirstOrDefault();
                 }
@@ -650,7 +649,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
             }
 
             Montant = ExpenseDataFromClaims.EXP_N_MONTANT;
-            SelectedCurrency = AllMitatorCurrencies.Where(v => v.CUR_CH_ISO3 == ExpenseDataFromClaims.EXP_CH_MONAIE).FirstOrDefault();
+            SelectedCurrency = AllArcaniaCurrencies.Where(v => v.CUR_CH_ISO3 == ExpenseDataFromClaims.EXP_CH_MONAIE).FirstOrDefault();
             Commentaires = ExpenseDataFromClaims.EXP_CH_COMMENTAIRES;
 
             if (!string.IsNullOrEmpty(ExpenseDataFromClaims.EXD_CH_URL1))

@@ -1,8 +1,6 @@
 using Acr.UserDialogs;
-using SollaRia.Constants;
 using SollaRia.Helpers;
 using SollaRia.i18n;
-using SollaRia.Managers;
 using SollaRia.Models;
 using SollaRia.Models.Zenvivan.Dashboard;
 using SollaRia.Models.Common;

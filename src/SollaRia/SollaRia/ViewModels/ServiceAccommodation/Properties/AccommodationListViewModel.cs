@@ -10,19 +10,15 @@ using SollaRia.Helpers;
 using SollaRia.Models;
 using SollaRia.Models.Zenvivan;
 using SollaRia.Models.Zenvivan.ServiceAccommodation.Properties;
-using SollaRia.Resources.Fonts;
 using SollaRia.Services;
 using SollaRia.Utils;
 using SollaRia.ViewModels.ServiceAccommodation.Properties;
 using SollaRia.Views;
-using SollaRia.Views.Cells;
 using SollaRia.Views.NavBars;
 using SollaRia.Views.Popups;
-using SollaRia.Views.ServiceAccommodation.AccommodationList;
 using SollaRia.Views.ServiceAccommodation.Properties;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Extensions;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 
 namespace SollaRia.ViewModels.ServiceAccommodation.Properties

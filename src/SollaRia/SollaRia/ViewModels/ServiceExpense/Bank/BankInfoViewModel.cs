@@ -14,7 +14,6 @@ using SollaRia.Utils;
 using Xamarin.Forms;
 using SollaRia.Services;
 using SollaRia.Models;
-using SollaRia.Views.ServiceAccommodation.AccommodationList;
 using SollaRia.Models.Zenvivan.ServiceAccommodation.Properties; 
 using SollaRia.Models.ServiceExpense.Bank;
 using SollaRia.Views.ServiceExpense;

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using SollaRia.Models.Zenvivan.ServiceTravel;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
-using SollaRia.Utils.User;
 using SollaRia.ViewModels.ServiceTravel.NewTripViews;
 using System;
 using System.Threading.Tasks;

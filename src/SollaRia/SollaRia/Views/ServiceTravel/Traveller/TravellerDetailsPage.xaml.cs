@@ -13,10 +13,7 @@ namespace SollaRia.Views.ServiceTravel
 {
     public partial class TravellerDetailsPage : ContentPage
     {
-        public TravellerDetailsPage()
-        {
-            InitializeComponent();
-        }
+        private TopNavBar topNavBar;
 
         private void InitializeComponent()
         {
@@ -262,83 +259,6 @@ namespace SollaRia.Views.ServiceTravel
             datePicker.SetBinding(DatePicker.DateProperty, datePath, mode);
             datePicker.Unfocused += unfocused;
             return datePicker;
-        }
-
-        private void OnRelationSfRadioGroupCheckedChanged(object sender, Syncfusion.XForms.Buttons.CheckedChangedEventArgs e)
-        {
-            if(e.Value is SfRadioButton itemSelected)
-            {
-                string itemText = itemSelected.Text;
-                if(BindingContext is TravellerDetailsViewModel viewModel)
-                {
-                    viewModel.OnTravellerRelationChanged(itemText);
-                }
-            }
-        }
-
-        private void OnTitleSelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.UpdateTravellerTitle();
-            }
-        }
-        private void OnTitleUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.UpdateTravellerTitle();
-            }
-        }
-
-        private void OnFAM_CH_NOMUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_CH_NOMUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_CH_PRENOMUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_CH_PRENOMUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_DT_NAISSANCEUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_DT_NAISSANCEUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_CH_TELUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_CH_TELUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_CH_EMAILUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_CH_EMAILUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_CH_PASSPORTUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_CH_PASSPORTUnfocusedCommand.Execute(null);
-            }
-        }
-        private void OnFAM_DT_EXPIRATION_PASSPORTUnfocused(object sender, FocusEventArgs e)
-        {
-            if (BindingContext is TravellerDetailsViewModel viewModel)
-            {
-                viewModel.FAM_DT_EXPIRATION_PASSPORTUnfocusedCommand.Execute(null);
-            }
         }
     }
 }

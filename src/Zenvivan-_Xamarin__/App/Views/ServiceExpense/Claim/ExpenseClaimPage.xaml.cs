@@ -2,7 +2,6 @@ using System;
 using Syncfusion.XForms.ComboBox;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
-using SollaRia.ViewModelBases;
 using SollaRia.Views.NavBars;
 using SollaRia.Utils;
 using Rg.Plugins.Popup.Services;
@@ -11,18 +10,20 @@ using Xamarin.Forms.Xaml;
 using SollaRia.ViewModels.ServiceExpense.Claim;
 using Acr.UserDialogs;
 using System.Threading.Tasks;
-using SollaRia.ViewModels.NavBars;
 
 namespace SollaRia.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseClaimPage : ContentPage
     {
+        public enum RequestOf { Delete, ValidateAndSubmit, BackPage }
+
         ExpenseClaimViewModel viewModel;
 
         public ExpenseClaimPage(long EXR_N_ID)
         {
             InitializeComponent();
+            expensesList.ItemTemplate = new DataTemplate(CreateExpenseClaimItemView);
 
             var requestProvider = new RequestProvider();
             var apiService = new ApiService(requestProvider);

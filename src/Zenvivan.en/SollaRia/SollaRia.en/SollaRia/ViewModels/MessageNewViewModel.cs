@@ -9,7 +9,6 @@ using SollaRia.i18n;
 using SollaRia.Models;
 using SollaRia.Models.Zenvivan.Communication;
 using SollaRia.Models.Zenvivan.Dashboard;
-using SollaRia.Models.Zenvivan.Support;
 using SollaRia.Models.Local;
 using SollaRia.Services;
 using SollaRia.Utils;
@@ -19,7 +18,6 @@ using Rg.Plugins.Popup.Contracts;
 using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
 using static SollaRia.Utils.AppPostAndGetApiRequestUtils;
-using SollaRia.Models.Zenvivan.Account;
 
 namespace SollaRia.ViewModels
 {

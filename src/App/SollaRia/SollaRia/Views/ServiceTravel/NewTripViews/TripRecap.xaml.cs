@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.NewTripViews
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TripRecap : ContentView
     {
         private static readonly Color DarkTextColor = Color.FromHex("#1A1A1A");
@@ -138,6 +137,7 @@ namespace SollaRia.Views.NewTripViews
             };
             travellersList.SetBinding(VisualElement.HeightRequestProperty, new Binding("ListHeightD"));
             travellersList.SetBinding(SfListView.ItemsSourceProperty, new Binding("Travel.travelTravellers", BindingMode.TwoWay));
+            travellersList.ItemTemplate = CreatePassengerTemplate();
             Place(contentGrid, travellersList, 7, 1);
 
             Place(contentGrid, CreateSeparator(), 9, 1);

@@ -1,6 +1,5 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using SollaRia.Controls;
 using SollaRia.CustomRenderers;
 using SollaRia.Models;
 using SollaRia.Utils.i18n;
@@ -16,14 +15,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.ServiceExpense.Claim
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseDetailsPage : ContentPage
     {
-        public ExpenseDetailsPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateImageItemTemplate()
         {
             return new DataTemplate(() =>

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using SollaRia.Const;
 using SollaRia.i18n;
 using SollaRia.Models;
 using SollaRia.Models.Common;
@@ -20,7 +19,6 @@ using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Syncfusion.ListView.XForms;
 using SollaRia.Helpers;
-using SollaRia.Utils.Attribute;
 using static SollaRia.Models.Common.Document;
 
 namespace SollaRia.ViewModels.ServiceAccommodation.Properties
@@ -470,7 +468,7 @@ namespace SollaRia.ViewModels.ServiceAccommodation.Properties
         private async Task OnTapService(Service selectedService)
         {
             CanInitiateOnTapService(false);
-            AppCenterUtils.TrackTriggerEvent(this, attrValues: new Dictionary<string, string>() { { "selectedService?.DPR_N_ID", selectedService?.DPR_N_ID.ToString() }, { "selectedService?.TPAB_CH_LIBELLE", selectedService?.TPAB_CH_LIBELLE.ToString() } });
+            AppCenterUtils.TrackTriggerEvent(this, properties: new Dictionary<string, string>() { { "selectedService?.DPR_N_ID", selectedService?.DPR_N_ID.ToString() }, { "selectedService?.TPAB_CH_LIBELLE", selectedService?.TPAB_CH_LIBELLE.ToString() } });
             SelectedDprNId = selectedService.DPR_N_ID;
             await changeCurrentService(selectedService);
             CanInitiateOnTapService(true);
@@ -479,7 +477,7 @@ namespace SollaRia.ViewModels.ServiceAccommodation.Properties
         public async Task changeCurrentService(Service selectedService)
         {
             string currentTabTitle = SFUtils.GetCurrentTabTitle(SfTabViewAccommodation);
-            AppCenterUtils.TrackTriggerEvent(this, attrValues: new Dictionary<string, string>() { { "currentTabTitle", currentTabTitle } });
+            AppCenterUtils.TrackTriggerEvent(this, properties: new Dictionary<string, string>() { { "currentTabTitle", currentTabTitle } });
             if (AppResource.ACCOMMODATION_LIST_SCHEDULED.Equals(currentTabTitle))
             {
                 await GetListAccommodations();

@@ -1,0 +1,7 @@
+namespace SollaRia.Models
+{
+    public class ApiResponseBaseResult<T>
+    {
+        public T res { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SollaRia.Models
+{
+    public class ArcaniaCurrencies
+    {
+        public string CUR_CH_ISO3 { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SollaRia.Models.Local
+{
+    public class ConfirmationPopupOptions
+    {
+        public bool IsOnTabReselected { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SollaRia.Models.Local
+{
+    public class KeyValue
+    {
+        public string Key { get; set; }
+        public string Value { get; set; }
+    }
+}

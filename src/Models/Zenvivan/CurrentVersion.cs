@@ -1,0 +1,7 @@
+namespace SollaRia.Models.Zenvivan
+{
+    public class CurrentVersion
+    {
+        public string res { get; set; }
+    }
+}

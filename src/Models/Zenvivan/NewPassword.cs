@@ -1,0 +1,7 @@
+namespace SollaRia.Models.Zenvivan
+{
+    public class NewPassword
+    {
+        public string LoginEmail { get; set; }
+    }
+}

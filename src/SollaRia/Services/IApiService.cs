@@ -1,0 +1,86 @@
+using SollaRia.Models;
+using SollaRia.Models.FenbeLix;
+using SollaRia.Models.Zenvivan;
+using SollaRia.Models.Zenvivan.Common;
+using SollaRia.Models.Zenvivan.Common.NAF;
+using SollaRia.Models.Zenvivan.Dashboard;
+using SollaRia.Models.Zenvivan.ServiceExpense.Claim;
+using SollaRia.Models.ServiceExpense.Claim;
+using SollaRia.Models.Zenvivan.ServiceMove;
+using SollaRia.Models.Zenvivan.ServiceTravel;
+using SollaRia.Models.Zenvivan.ServiceTravel.Traveller;
+using SollaRia.Models.ServiceExpense.Bank;
+using SollaRia.Models.Zenvivan.ServiceAccommodation.Properties;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using SollaRia.Models.Zenvivan.ServiceSchool;
+
+namespace SollaRia.Services
+{
+    public interface IApiService
+    {
+        Task<List<PA_LIST_OF_COUNTRIES_TRAD>> ArcaniaGetCountries();
+        Task<List<ArcaniaVehiculeEnergy>> ArcaniaGetEnergies();
+        Task<List<ArcaniaTypeVehicule>> ArcaniaGetListTypeVehicules();
+        Task<ApiResponseBase<Models.Zenvivan.NewPassword>> ForgetPwd(Models.Zenvivan.NewPassword user);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> ResetPwd(object newPwdObj);
+        Task<ApiResponseBase<Models.Zenvivan.Login>> Authentication(Models.Zenvivan.Login credentials);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateProfile(Models.Zenvivan.Login login);
+        Task<ApiResponseBase<List<TravelReason>>> GetTravelReasons();
+        Task<ApiResponseBase<List<Travel>>> GetListTravels();
+        Task<ApiResponseBase<List<TravelTraveller>>> GetListTravellers();
+        Task<ApiResponseBase<TravelTraveller>> InfoTraveller();
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateTravellers(TravelTraveller travelTraveller);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateTravel(Travel travel);
+        Task<ApiResponseBase<ExpenseBank>> UpdateBank(ExpenseBank expenseBank);
+        Task<ApiResponseBase<List<ExpenseClaimLight>>> GetListClaims();
+        Task<ApiResponseBase<ExpenseClaim>> UpdateClaim(ExpenseClaim expenseClaim);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> DeleteClaim(ExpenseClaim expenseClaim);
+        Task<ApiResponseBase<ExpenseClaim>> InfoClaim(long Idexr);
+        Task<ApiResponseBase<List<Models.Zenvivan.Dashboard.File>>> GetListFiles();
+        Task<ApiResponseBase<List<Accommodation>>> GetListAccommodationPreselected(long selectedDprNId);
+        Task<ApiResponseBase<List<Accommodation>>> GetListProperties(long selectedDprNId);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateAccommodation(object accommodation);
+        Task<ApiResponseBase<List<CategoryExpense>>> GetCategoryExpense();
+        Task<ApiResponseBase<ExpenseClaim>> UpdateExpense(Expense expenseData);
+        Task<ApiResponseBase<object>> DeleteExpense(Expense expense);
+        Task<ApiResponseBase<List<NafCDC>>> GetListNafCDC();
+        Task<ApiResponseBase<List<NafBloc>>> GetListNafBloc(long idcdc);
+        Task<ApiResponseBase<URLNAF>> GenerateURLQuestionNAF(long idcdc);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateNaf(NafResponse nafResponse);
+        Task<ApiResponseBase<List<Step>>> GetListSteps(long selectedDprNId);
+        Task<ApiResponseBase<List<Agreement>>> GetListAgreements();
+        Task<ApiResponseBase<List<Media>>> GetCommonListMediaByIdFile();
+        Task<ApiResponseBase<ListQualityBlocsAndStatus>> GetListQualityBlocsAndStatus(long idcdc);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> UpdateQQ(QualityResponse QQResponse);
+        Task<ApiResponseBase<List<Visit>>> GetListSchedule(long selectedDprNId);
+        Task<ApiResponseBase<List<Models.Zenvivan.Communication.Communication>>> GetListCommunications(long selectedDprNId);
+        Task<ApiResponseBase<ApiResponseBaseResult<object>>> AddCommunication(Models.Zenvivan.Communication.Communication communication);
+        Task<ApiResponseBase<ValorizedInventory>> GetGetVIByOPeration(long operationId);
+        Task<ApiResponseBase<List<OperationStep>>> GetListOperationSteps(long operationId);
+        Task<ApiResponseBase<List<Room>>> GetListRooms();
+        Task<ApiResponseBase<List<ItemCategory>>> GetListItemCategory();
+        Task<ApiResponseBase<List<ItemFile>>> GetListItemFile(long idroom);
+        Task<ApiResponseBase<List<Item>>> GetListItem(long idCategory);
+        Task<ApiResponseBase<List<ItemFile>>> DeleteItemFile(long idItem);
+        Task<ApiResponseBase<List<RoomFile>>> GetListRoomFile(long idRoom);
+        Task<ApiResponseBase<ItemFile>> GetItemFileDetails(long idViItem);
+        Task<ApiResponseBase<List<RoomFile>>> AddOrUpdateRoomFile(RoomFile roomFile);
+        Task<ApiResponseBase<object>> DeleteRoomFile(RoomFile roomFile);
+        Task<ApiResponseBase<List<ItemFile>>> GetListItemFileVehicules();
+        Task<ApiResponseBase<List<QQCDC>>> GetListQQ();
+        Task<ApiResponseBase<List<ValorisationMethod>>> GetListValorisationMethods();
+        Task<ApiResponseBase<ApiResponseBaseResult<bool>>> GetTestBank();
+        Task<ApiResponseBase<ApiResponseBaseResult<string>>> UpdateValorisedInventory(object data);
+        Task<ApiResponseBase<List<ItemFile>>> AddOrUpdateItemFileR(object data);
+        Task<ApiResponseBase<ApiResponseBaseResult<string>>> SubmitValorisedInventory(object data);
+        Task<ApiResponseBase<List<FileRoomItems>>> GetListSummary();
+        Task<ApiResponseBase<List<ItemFile>>> GetListVIPreciousItems();
+        Task<ApiResponseBase<List<School>>> GetListSchools(long SelectedDprNId);
+        Task<ApiResponseBase<List<TrackingGetFilesPerClientItem>>> FenbeLixGetFilesPerClient();
+        Task<List<QQModel>> FenbeLixQQGetDetails(string surveyNo = null);
+        Task<ApiResponseBaseArcania<string>> FenbeLixQQAdd(object data);
+        Task<ApiResponseBase<Expense>> InfoExpense(long expenseID, object data);
+        Task<ApiResponseBase<List<Media>>> GetListMedia(long idProperty, object data);
+    }
+}

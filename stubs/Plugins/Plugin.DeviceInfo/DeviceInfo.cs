@@ -1,0 +1,30 @@
+// Stand-in for Plugin.DeviceInfo (Xam.Plugin.DeviceInfo): the device's identity; GenerateAppId makes a new unique id for this install.
+using System;
+using Plugin.DeviceInfo.Abstractions;
+
+namespace Plugin.DeviceInfo.Abstractions
+{
+    public interface IDeviceInfo
+    {
+        string GenerateAppId(bool usingPhoneId = false, string prefix = null, string suffix = null);
+    }
+}
+
+namespace Plugin.DeviceInfo
+{
+    public static class CrossDeviceInfo
+    {
+        public static IDeviceInfo Current { get; } = new DeviceInfoImplementation();
+    }
+
+    class DeviceInfoImplementation : IDeviceInfo
+    {
+        public string GenerateAppId(bool usingPhoneId = false, string prefix = null, string suffix = null)
+        {
+            var id = prefix + Guid.NewGuid().ToString("N");
+            if (usingPhoneId)
+                id += Environment.MachineName;
+            return id + suffix;
+        }
+    }
+}

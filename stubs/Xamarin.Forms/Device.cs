@@ -1,0 +1,22 @@
+// Stand-in for Xamarin.Forms: Device (the platform is Android; main-thread dispatch through Forms.Init's context).
+using System;
+using System.Threading;
+
+namespace Xamarin.Forms
+{
+    public static class Device
+    {
+        public const string iOS = "iOS";
+        public const string Android = "Android";
+
+        public static string RuntimePlatform => Android;
+
+        // Posts to the main thread's loop; runs inline when there is no loop, or when already on it with no loop captured.
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            var main = Forms.MainThread;
+            if (main == null) action();
+            else main.Post(_ => action(), null);
+        }
+    }
+}
