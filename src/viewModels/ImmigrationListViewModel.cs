@@ -294,7 +294,7 @@ namespace SollaRia.ViewModels
                 AllImmigrations = new ObservableCollection<Step>(resultList);
                 SetDateVisible();
             }
-            return listCount;
+            return 0;
         }
 
         async Task<double> GetListMediaAsync()

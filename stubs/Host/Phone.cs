@@ -43,6 +43,9 @@ namespace SollaRia.Host
                 DependencyService.Register<ILocale, Locale>();
                 DependencyService.Register<IOpenAppStore, AppStore>();
                 DependencyService.Register<IPostNotificationPermissionService, NotificationPermission>();
+                // A new process starts in the phone's language, and the app's language state is built anew from the saved setting.
+                new Locale().SetLocale();
+                new SollaRia.Utils.i18n.LanguageManager();
                 phone.App = new App();
                 phone.App.SendStart();
             });
@@ -71,7 +74,13 @@ namespace SollaRia.Host
             else info?.SetValue(owner, null);
         }
 
-        public void WaitIdle() => Loop.WaitIdle(() => UserDialogs.Pending.Count > 0 || PopupNavigation.Instance.PopupStack.Count > 0);
+        public void WaitIdle()
+        {
+            bool waitsForUser() => UserDialogs.Pending.Count > 0 || PopupNavigation.Instance.PopupStack.Count > 0;
+            // A loading indicator left on screen means the app is still at work, on a timer the loop does not see: a person waits for it.
+            var end = DateTime.UtcNow.AddSeconds(5);
+            while (Loop.WaitIdle(waitsForUser) && UserDialogs.IsLoading && !waitsForUser() && DateTime.UtcNow < end) System.Threading.Thread.Sleep(20);
+        }
 
         /// <summary>Runs one typed command and answers with the screen, or with what went wrong.</summary>
         public string Do(string line)
@@ -85,7 +94,12 @@ namespace SollaRia.Host
                     case "show": break;
                     case "tap": Run(() => Tap(Rest(words, 1))); break;
                     case "type": Run(() => Type(Arg(words, 1), words.Length > 2 ? words[2] : "")); break;
-                    case "pick": Run(() => Pick(Arg(words, 1), int.Parse(Arg(words, 2)))); break;
+                    case "pick":
+                        // The index is the last word; the name before it may hold spaces (a caption).
+                        var rest = Rest(words, 1);
+                        var cut = rest.LastIndexOf(' ');
+                        Run(() => Pick(cut > 0 ? rest.Substring(0, cut) : Arg(words, 2), int.Parse(rest.Substring(cut + 1))));
+                        break;
                     case "back": Run(Back); break;
                     case "network": Run(() => Connectivity.SetNetworkAccess(Arg(words, 1) == "off" ? NetworkAccess.None : NetworkAccess.Internet)); break;
                     case "photo": CrossMedia.NextPhotoPath = FilePicker.NextFile = Rest(words, 1); return "next photo: " + Rest(words, 1);
@@ -212,6 +226,8 @@ namespace SollaRia.Host
                 case Label label: return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : Empty(label.Text);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";
                 case DatePicker date: return date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                case WebView web: return Empty((web.Source as UrlWebViewSource)?.Url);
+                case Syncfusion.SfRating.XForms.SfRating stars: return stars.Value + " stars" + (stars.IsEnabled ? "" : " (read-only)");
             }
             var parts = new List<string>();
             foreach (var name in new[] { "Text", "Hint", "SelectedItemText", "Title" })
@@ -231,18 +247,36 @@ namespace SollaRia.Host
 
         // ---- the finger ----
 
-        /// <summary>The visible element with that x:Name, else the first one whose text is (or holds) that text, else of that type.</summary>
-        public Element Find(string nameOrText)
+        /// <summary>The visible element with that x:Name, else the first one whose text is (or holds) that text, else of that type, else an icon of that file name.</summary>
+        public Element Find(string nameOrText, Func<Element, bool> usable = null)
         {
             var top = TopLayer ?? throw new InvalidOperationException("nothing on screen");
             var names = Names(top);
-            var all = new[] { top }.Concat(Visible(top)).ToList();
-            return all.FirstOrDefault(e => names.TryGetValue(e, out var n) && n == nameOrText)
-                ?? all.FirstOrDefault(e => string.Equals(Describe(e)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
-                ?? all.FirstOrDefault(e => Describe(e)?.IndexOf(nameOrText, StringComparison.OrdinalIgnoreCase) >= 0)
-                ?? all.FirstOrDefault(e => e.GetType().Name == nameOrText)
+            var all = new[] { top }.Concat(Visible(top)).Where(e => usable == null || usable(e)).ToList();
+            Element Match(string key, int nth)
+            {
+                foreach (var way in new Func<Element, bool>[] { e => names.TryGetValue(e, out var n) && n == key,
+                    e => string.Equals(Describe(e)?.Trim(), key, StringComparison.OrdinalIgnoreCase),
+                    e => Describe(e)?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0, e => e.GetType().Name == key,
+                    e => string.Equals(Icon(e), key, StringComparison.OrdinalIgnoreCase) })
+                    if (all.Where(way).ToList() is var found && found.Count >= nth) return found[nth - 1];
+                return null;
+            }
+            // "NAME#N": the N-th element that answers to NAME (the second radio button of a form...).
+            var hash = nameOrText.LastIndexOf('#');
+            return Match(nameOrText, 1)
+                ?? (hash > 0 && int.TryParse(nameOrText.Substring(hash + 1), out var nth) && nth > 0 ? Match(nameOrText.Substring(0, hash), nth) : null)
                 ?? throw new InvalidOperationException("nothing called " + nameOrText + " on screen");
         }
+
+        // An icon is known by its picture: the file name of an image's source (e.g. "logout", "web").
+        static string Icon(Element e) => e.GetType().GetProperty("Source")?.GetValue(e) switch
+        {
+            FileImageSource file when !string.IsNullOrEmpty(file.File) => System.IO.Path.GetFileNameWithoutExtension(file.File),
+            // resource://SollaRia.Resources.Info.svg is the picture "Info"
+            FFImageLoading.Forms.EmbeddedResourceImageSource res when res.Uri != null => System.IO.Path.GetFileNameWithoutExtension(res.Uri.OriginalString).Split('.').Last(),
+            _ => null,
+        };
 
         T Find<T>(string nameOrText) where T : class => Find(nameOrText) as T ?? throw new InvalidOperationException(nameOrText + " is no " + typeof(T).Name);
 
@@ -306,7 +340,8 @@ namespace SollaRia.Host
 
         void Type(string name, string text)
         {
-            var element = Find(name);
+            // One types into a field, never into a caption that happens to hold the same words.
+            var element = Find(name, e => !(e is Label));
             var input = element is InputView ? element : Visible(element).FirstOrDefault(e => e is InputView) ?? element;
             if (input is DatePicker date) { date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture); return; }
             var visual = input as VisualElement;
@@ -319,6 +354,8 @@ namespace SollaRia.Host
         void Pick(string name, int index)
         {
             var element = Find(name);
+            // A field named by its caption (a text input layout's hint): the finger picks in the drop-down it holds.
+            if (element.GetType().GetProperty("InputView")?.GetValue(element) is Element input) element = input;
             if (Call(element, "SendSelection", index) || Call(element, "SendPosition", index) || Call(element, "SendValue", (double)index)) return;
             var items = Visible(element).Where(e => e.Parent == element).ToList();
             if (items.Count == 0) items = FirstItems(element);

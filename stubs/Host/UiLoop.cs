@@ -107,7 +107,13 @@ namespace SollaRia.Host
                 if (listener.Name != "HttpHandlerDiagnosticListener") return;
                 listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
                 {
-                    if (e.Key == "System.Net.Http.HttpRequestOut.Start") Changed?.Invoke(1);
+                    if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                    {
+                        // Airplane mode: no request leaves the phone, it fails as an unreachable network does.
+                        if (Xamarin.Essentials.Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
+                            throw new System.Net.Http.HttpRequestException("Network is unreachable");
+                        Changed?.Invoke(1);
+                    }
                     else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Changed?.Invoke(-1);
                 }), (name, a, b) => name.StartsWith("System.Net.Http.HttpRequestOut"));
             }));

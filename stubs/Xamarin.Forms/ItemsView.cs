@@ -148,7 +148,19 @@ namespace Xamarin.Forms
         public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
 
-        void Realize() => itemViews.Reset(ItemsSource, ItemTemplate);
+        bool realizing;
+
+        // As the native list does, the item views are made at the next layout pass, after the code that gave the items has run.
+        void Realize()
+        {
+            if (realizing) return;
+            realizing = true;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                realizing = false;
+                itemViews.Reset(ItemsSource, ItemTemplate);
+            });
+        }
     }
 
     public class StructuredItemsView : ItemsView

@@ -59,7 +59,8 @@ public static class MoveRoutes
 
         g.Get(P + "ListSummary", s, r =>
         {
-            var vin = Vin(r, r.L("IdVI"));
+            // No inventory chosen yet (IdVI=0 on a first visit of the valued-inventory tab): nothing to sum up.
+            if (s.Get("inventories", "VIN_N_ID", r.L("IdVI")) is not { } vin) return Api.Ok(new JsonArray());
             var items = Items(s, vin.N("VIN_N_ID"));
             var groups = new JsonArray();
             JsonObject Group(long id, string title, string svg, IEnumerable<JsonObject> list) => J.Obj(("VIRI_N_ID", id), ("Title", title), ("TPI_CH_IMAGESVG", svg),

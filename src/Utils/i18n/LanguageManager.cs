@@ -39,7 +39,7 @@ namespace SollaRia.Utils.i18n
             return Settings.Language;
         }
 
-        public static void ReloadAppLangauge(bool returnToHomeScreen = false)
+        public static void ReloadAppLangauge(bool returnToHomeScreen)
         {
             cachedLanguage = Settings.Language ?? GetDeviceLanguage();
 

@@ -130,10 +130,18 @@ namespace Syncfusion.XForms.ComboBox
         void OnDataSourceChanged(IEnumerable oldSource, IEnumerable newSource)
         {
             ItemViews.Rewatch(oldSource, newSource, OnDataSourceCollectionChanged);
-            SyncIndex();
+            Resync();
         }
 
-        void OnDataSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => SyncIndex();
+        void OnDataSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Resync();
+
+        // An item set before the list held it becomes the selection once the list holds it.
+        void Resync()
+        {
+            var before = SelectedIndex;
+            SyncIndex();
+            if (before < 0 && SelectedIndex >= 0) Selected(SelectedItem);
+        }
 
         void SyncIndex()
         {
@@ -168,7 +176,10 @@ namespace Syncfusion.XForms.ComboBox
         void OnSelectedItemChanged(object item)
         {
             if (syncing) return;
+            var before = SelectedIndex;
             SyncIndex();
+            // An item that is not in the list selects nothing: going from nothing to nothing is no change of the selection.
+            if (before < 0 && SelectedIndex < 0) { ShowText(item); return; }
             Selected(item);
         }
 

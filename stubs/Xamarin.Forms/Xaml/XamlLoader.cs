@@ -279,7 +279,7 @@ namespace Xamarin.Forms.Xaml
             return m;
         }
 
-        internal static BindableProperty FindBindable(Type type, string name)
+        static BindableProperty FindBindable(Type type, string name)
         {
             for (var t = type; t != null; t = t.BaseType)
                 if (t.GetField(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly) is FieldInfo field
@@ -288,7 +288,7 @@ namespace Xamarin.Forms.Xaml
             return null;
         }
 
-        internal static PropertyInfo FindProperty(Type type, string name)
+        static PropertyInfo FindProperty(Type type, string name)
         {
             for (var t = type; t != null; t = t.BaseType)
             {

@@ -195,7 +195,7 @@ namespace SollaRia.ViewModels
             {
                 if (Settings.LoginToken != 0)
                 {
-                    LanguageManager.ReloadAppLangauge();
+                    LanguageManager.ReloadAppLangauge(false);
                 }
                 else
                 {

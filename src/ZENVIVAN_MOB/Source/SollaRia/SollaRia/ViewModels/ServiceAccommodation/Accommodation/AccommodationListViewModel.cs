@@ -543,7 +543,8 @@ namespace SollaRia.ViewModels.ServiceAccommodation.Properties
         private async Task<double> GetListPropertiesAsync()
         {
             ApiResponseBase<List<Accommodation>> data = await _GetListProperties();
-            return await OnRequestListPropertiesSuccess(data);
+            await OnRequestListPropertiesSuccess(data);
+            return 0;
         }
         private void SetDateVisible()
         {
