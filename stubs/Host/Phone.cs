@@ -228,6 +228,7 @@ namespace SollaRia.Host
                 case DatePicker date: return date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case WebView web: return Empty((web.Source as UrlWebViewSource)?.Url);
                 case Syncfusion.SfRating.XForms.SfRating stars: return stars.Value + " stars" + (stars.IsEnabled ? "" : " (read-only)");
+                case Syncfusion.SfPdfViewer.XForms.SfPdfViewer pdf: return Pdf(pdf.InputFileStream as System.IO.MemoryStream);
             }
             var parts = new List<string>();
             foreach (var name in new[] { "Text", "Hint", "SelectedItemText", "Title" })
@@ -235,6 +236,16 @@ namespace SollaRia.Host
             if (element.GetType().GetProperty("IsChecked")?.GetValue(element) is bool isChecked) parts.Insert(0, isChecked ? "[x]" : "[ ]");
             if (element.GetType().GetProperty("HasError")?.GetValue(element) is true && Describe(element, "ErrorText") is string error) parts.Add("! " + error);
             return parts.Count == 0 ? null : string.Join(" ", parts);
+        }
+
+        // What a PDF viewer shows: the pages and the strings their text operators draw.
+        static string Pdf(System.IO.MemoryStream document)
+        {
+            if (document == null) return null;
+            var text = Encoding.Latin1.GetString(document.ToArray());
+            if (!text.StartsWith("%PDF")) return "(not a PDF)";
+            var lines = System.Text.RegularExpressions.Regex.Matches(text, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Select(m => System.Text.RegularExpressions.Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"));
+            return "PDF, " + System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count + " page(s): " + string.Join(" ", lines);
         }
 
         static string Describe(object target, string property)
@@ -343,7 +354,8 @@ namespace SollaRia.Host
             // One types into a field, never into a caption that happens to hold the same words.
             var element = Find(name, e => !(e is Label));
             var input = element is InputView ? element : Visible(element).FirstOrDefault(e => e is InputView) ?? element;
-            if (input is DatePicker date) { date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture); return; }
+            // A date is picked in the dialog the picker opens: focused while it is open, unfocused once it is closed.
+            if (input is DatePicker date) { date.SendFocused(); date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture); date.SendUnfocused(); return; }
             var visual = input as VisualElement;
             visual?.SendFocused();
             var property = input.GetType().GetProperty("Text") ?? throw new InvalidOperationException(name + " takes no text");
@@ -395,7 +407,8 @@ namespace SollaRia.Host
     /// <summary>The phone's language setting (ILocale of the head project).</summary>
     public sealed class Locale : ILocale
     {
-        static readonly CultureInfo system = CultureInfo.CurrentUICulture;
+        // A phone always has a language; a machine without one (no LANG) stands for an English phone.
+        static readonly CultureInfo system = CultureInfo.CurrentUICulture.Name.Length > 0 ? CultureInfo.CurrentUICulture : new CultureInfo("en-GB");
 
         public string GetCurrent() => CultureInfo.CurrentUICulture.Name;
 

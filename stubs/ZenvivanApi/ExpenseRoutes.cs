@@ -174,7 +174,9 @@ public static class ExpenseRoutes
         var o = r.OutObj(c);
         o["EXR_DT_ENVOI"] = J.Date(c["EXR_DT_ENVOI"]) is { } d ? d.ToString("yyyy-MM-dd'T'HH:mm:ss") : null;
         o["status"] = Status(r.S, c);
-        o["Expenses"] = new JsonArray(r.S.Rows("expenses", "EXR_N_ID", c.N("EXR_N_ID")).OrderBy(e => J.Date(e["EXP_DT_DATE"])).Select(e => (JsonNode)ExpenseOut(r, e)).ToArray());
+        // The claim's expenses come without their claim's id: the app reads a set EXR_N_ID as "a new expense for this claim".
+        o["Expenses"] = new JsonArray(r.S.Rows("expenses", "EXR_N_ID", c.N("EXR_N_ID")).OrderBy(e => J.Date(e["EXP_DT_DATE"]))
+            .Select(e => { var x = ExpenseOut(r, e); x.Remove("EXR_N_ID"); return (JsonNode)x; }).ToArray());
         return o;
     }
 }

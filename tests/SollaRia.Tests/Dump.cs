@@ -1,3 +1,2 @@
-namespace SollaRia.Tests { static class Dump {
- static string Tree(Xamarin.Forms.Element r, string ind) { var s = ""; foreach (var c in r.LogicalChildren) { s += ind + c.GetType().Name + (c is Xamarin.Forms.VisualElement v ? (v.IsVisible ? "" : " (hidden)") : "") + (c is Xamarin.Forms.Label l ? " '" + l.Text + "'" : "") + "\n" + Tree(c, ind + " "); } return s; }
- public static string Run(SollaRia.Host.Phone p) => Tree(p.CurrentPage, ""); } }
+namespace SollaRia.Tests { static class Dump { public static string Run(SollaRia.Host.Phone p) => ""; 
+ public static string Store(AppRun run) { var s = ""; foreach (var e in run.Api.Store.Rows("expenses")) s += e.ToJsonString() + "\n"; foreach (var e in run.Api.Store.Rows("claims")) s += e.ToJsonString() + "\n"; foreach (var e in run.Api.Store.Rows("banks")) s += e.ToJsonString() + "\n"; return s; } } }

@@ -9,6 +9,7 @@ namespace SollaRia.Tests
         [Fact]
         public void Scratch()
         {
+            if (Environment.GetEnvironmentVariable("EXP_SCRATCH") == null) return;
             var log = "/tmp/exp/first.log";
             File.WriteAllText(log, "");
             File.WriteAllText("/tmp/exp/screens.log", "");
@@ -20,6 +21,7 @@ namespace SollaRia.Tests
             for (int i = 1; i < lines.Length; i++)
                 File.AppendAllText("/tmp/exp/screens.log", "> " + lines[i] + "\n" + run.Phone.Do(lines[i]) + "\n");
             run.Phone.Loop.Invoke(() => File.AppendAllText("/tmp/exp/screens.log", Dump.Run(run.Phone) + "\n"));
+            File.AppendAllText("/tmp/exp/screens.log", Dump.Store(run));
         }
     }
 }

@@ -31,7 +31,7 @@ namespace SollaRia.Models.Zenvivan.Communication
         {
             get
             {
-                var ci = new CultureInfo(Settings.Language, true);
+                var ci = new CultureInfo(Settings.Language ?? CultureInfo.CurrentUICulture.Name, true);
                 return CCO_DT_DATE?.ToString("dd MMMM yyyy", ci);
             }
         }

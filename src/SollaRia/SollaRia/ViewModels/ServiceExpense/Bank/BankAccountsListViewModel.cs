@@ -146,7 +146,6 @@ namespace SollaRia.ViewModels.ServiceExpense.Bank
                 if (result?.Count > 0)
                 {
                     AllBankAccounts = new ObservableCollection<ExpenseBank>(result);
-                    System.IO.File.AppendAllText("/tmp/exp/thr.log", System.Threading.Thread.CurrentThread.Name + " " + System.Environment.StackTrace + "\n");
                     SetDefaultAcct();
                 }
                 else

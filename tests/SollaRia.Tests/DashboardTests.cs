@@ -1,0 +1,255 @@
+using System.IO;
+using System.Linq;
+using SollaRia.Helpers;
+using SollaRia.Models;
+using SollaRia.ViewModels;
+using SollaRia.Views;
+using Xamarin.Forms;
+using Xunit;
+using ZenvivanApi;
+
+namespace SollaRia.Tests
+{
+    public class DashboardTests
+    {
+        // Taps a dashboard tile, notes the page that opened, and goes back to the dashboard.
+        static string OpenService(AppRun run, string tile)
+        {
+            run.Do("tap " + tile);
+            var page = run.Phone.CurrentPage.GetType().Name;
+            while (run.Phone.Dialog != null || run.Phone.TopPopup != null) run.Do("back");
+            Assert.StartsWith("== DashboardPage", run.Do("back"));
+            return page;
+        }
+
+        [Fact]
+        public void J14_DashboardShowsTheCurrentFileItsServicesAndTheNewMessages()
+        {
+            using var run = new AppRun();
+            var screen = run.LogIn();
+            Assert.StartsWith("== DashboardPage", screen);
+            Assert.Contains("Label: 05/10/2026", screen);
+            Assert.Contains("Label: United Kingdom", screen);
+            Assert.Contains("Label: London", screen);
+            Assert.Contains("Label: Immigration\n  Label: 66.7%", screen.Replace("\r", ""));
+            Assert.Contains("Label: Expenses", screen);
+            Assert.DoesNotContain("Singapore", screen);
+            Assert.Contains("Messages (2)", screen);
+            Assert.Equal("GBP", Settings.DestinationCurrency);
+        }
+
+        [Fact]
+        public void J15_SwitchingFileShowsItsServicesAndLaterCallsUseIt()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap down");
+            Assert.Contains("Label: 01/12/2026", screen);
+            screen = run.Do("tap Singapore");
+            Assert.Contains("Label: Work permit", screen);
+            Assert.DoesNotContain("Label: Move", screen);
+            Assert.DoesNotContain("05/10/2026", screen);
+            Assert.Equal(2002, Settings.FamsNId);
+            Assert.Equal("SGD", Settings.DestinationCurrency);
+
+            screen = run.Do("tap Schedule");
+            Assert.Contains("Employment Pass application", screen);
+            Assert.DoesNotContain("Pre-move survey", screen);
+        }
+
+        [Fact]
+        public void J16_EachServiceTileOpensItsPage()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            Assert.Equal("MovesListPage", OpenService(run, "Move"));
+            Assert.Equal("NAFInfoPage", OpenService(run, "Accommodation"));
+            Assert.Equal("TravelPage", OpenService(run, "Travel"));
+            Assert.Equal("NAFInfoPage", OpenService(run, "School search"));
+            Assert.Equal("ImmigrationListPage", OpenService(run, "Immigration"));
+            Assert.Equal("DepartureInfoPage", OpenService(run, "Departure"));
+            Assert.Equal("ExpensesPage", OpenService(run, "Expenses"));
+            Assert.Equal(12, Settings.PabNId);
+
+            // A file whose services have no need assessment: straight to the service pages.
+            run.Do("tap down", "tap Singapore");
+            Assert.Equal("AccommodationListPage", OpenService(run, "Accommodation"));
+            Assert.Equal("ImmigrationListPage", OpenService(run, "Work permit"));
+        }
+
+        [Fact]
+        public void ExpensesWithoutABankAccountOpenTheBankInfo()
+        {
+            using var run = new AppRun();
+            run.LogIn(AppRun.Bruno, AppRun.BrunoPwd);
+            Assert.Equal("BankInfoPage", OpenService(run, "Expenses"));
+            Assert.Equal("ImmigrationListPage", OpenService(run, "Visa"));
+        }
+
+        [Fact]
+        public void J17_TheHiddenToDosOpenTheirPageWhenTheCommandRuns()
+        {
+            using var run = new AppRun();
+            var screen = run.LogIn();
+            Assert.DoesNotContain("See all", screen);
+            run.Phone.Loop.Invoke(() => ((DashboardViewModel)run.Phone.CurrentPage.BindingContext).OnTapToDosSeeAllCommand.Execute(null));
+            run.Phone.WaitIdle();
+            Assert.IsType<ToDosPage>(run.Phone.CurrentPage);
+        }
+
+        [Fact]
+        public void J18_AnswerTheQualityQuestionnaire()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap Quality survey");
+            Assert.StartsWith("== QQInfoPage", screen);
+            Assert.Contains("SfComboBox: Quality survey – Move", screen);
+
+            // The answered one is read-only.
+            screen = run.Do("pick SfComboBox 1", "tap SfButton");
+            Assert.StartsWith("== QualityQuestionnairePage", screen);
+            Assert.Contains("Editor: [Very helpful consultant.]", screen);
+            Assert.DoesNotContain("Save", screen);
+
+            run.Do("back", "pick SfComboBox 0", "tap SfButton");
+            screen = run.Do("tap Save", "tap Yes");
+            Assert.Contains("bodyMsg: Please enter a value for: Were the movers on time?", screen);
+            run.Do("tap CLOSE", "tap OK", "tap SfRadioButton#2", "tap Save", "tap Yes");
+            Assert.Contains("Please enter a value for: Care taken with your belongings", run.Screen);
+            var cdc = run.Api.Store.Get("qqCdc", "Idcdc", 8101);
+            Assert.False(cdc.B("IsClosed"));
+
+            run.Do("tap CLOSE", "tap OK", "tap SfRadioButton#4", "type CustomEntry Call the day before", "type Editor Thanks to the team");
+            screen = run.Do("tap Save", "tap Yes");
+            Assert.Contains("bodyMsg: Thank you, your answers have been saved.", screen);
+            var answers = cdc["qualityBlocs"][0]["LISTEQUESTION"].AsArray().Select(q => q["MIQD_N_VALEUR"].ToString()).ToArray();
+            Assert.Equal(new[] { "2", "2", "Call the day before" }, answers);
+            Assert.Equal("Thanks to the team", cdc.S("MIQ_CH_COMMENTAIRES"));
+            Assert.True(cdc.B("IsClosed"));
+
+            screen = run.Do("tap CLOSE");
+            Assert.DoesNotContain("Save", screen);
+            Assert.Contains("CustomEntry: [Call the day before]", screen);
+        }
+
+        [Fact]
+        public void OneQualityQuestionnaireOpensDirectly()
+        {
+            using var run = new AppRun();
+            run.LogIn(AppRun.Bruno, AppRun.BrunoPwd);
+            var screen = run.Do("tap Quality survey");
+            Assert.StartsWith("== QualityQuestionnairePage", screen);
+            Assert.Contains("Was the NIE appointment well prepared?", screen);
+            Assert.Contains("saved", run.Do("tap SfRadioButton", "tap Save", "tap Yes"));
+            Assert.Equal("1", run.Api.Store.Get("qqCdc", "Idcdc", 8103)["qualityBlocs"][0]["LISTEQUESTION"][0]["MIQD_N_VALEUR"].ToString());
+        }
+
+        [Fact]
+        public void J19_ScheduleOfAllServicesAndOfOne()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap Schedule");
+            Assert.StartsWith("== SchedulePage", screen);
+            Assert.Contains("Label: Pre-move survey", screen);
+            Assert.Contains("Label: 7 Kelmscott Road", screen);
+            Assert.Contains("Label: Lycée Français Charles de Gaulle", screen);
+
+            screen = run.Do("tap Accommodation");
+            Assert.Contains("Label: House-hunting day", screen);
+            Assert.Contains("Label: 7 Kelmscott Road", screen);
+            Assert.DoesNotContain("Pre-move survey", screen);
+            Assert.DoesNotContain("No data found", screen);
+
+            screen = run.Do("tap Travel");
+            Assert.Contains("Label: No data found", screen);
+            Assert.DoesNotContain("House-hunting day", screen);
+        }
+
+        [Fact]
+        public void J20_J23_DocumentsListFilterHelpOpenAndUpload()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap Documents");
+            Assert.StartsWith("== DocsPage", screen);
+            Assert.Contains("Label: School reports", screen);
+
+            screen = run.Do("tap Immigration");
+            Assert.Contains("Label: Passport photo", screen);
+            Assert.DoesNotContain("School reports", screen);
+
+            screen = run.Do("tap Info#2");
+            Assert.Contains("title: Tip", screen);
+            Assert.Contains("bodyMsg: Signed by both parties.", screen);
+            screen = run.Do("tap CLOSE", "tap Error_doc");
+            Assert.Contains("title: Document error", screen);
+            Assert.Contains("bodyMsg: The signature page is missing, please upload the full contract.", screen);
+
+            screen = run.Do("tap CLOSE", "tap Eye");
+            Assert.StartsWith("== SfPdfViewerPage", screen);
+            Assert.Contains("SfPdfViewer pdfViewerControl: PDF, 1 page(s): passport-copy", screen);
+
+            var photo = Path.Combine(Path.GetTempPath(), "dash-passport-photo.png");
+            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4 });
+            try
+            {
+                screen = run.Do("back", "tap Upload");
+                Assert.StartsWith("== popup SelectFileWithPdfPopup", screen);
+                screen = run.Do("photo " + photo, "tap Take a photo");
+                Assert.Contains("bodyMsg: Your document has been uploaded.", screen);
+            }
+            finally { File.Delete(photo); }
+            var line = run.Api.Store.Get("checklist", "LTD_N_ID", 5003);
+            var stored = line.S("DOC_CH_FICHIER");
+            Assert.Equal("pending", line.S("DCK_CH_STATUT"));
+            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4 }, run.Api.Store.Blobs[stored.Substring("files/".Length)].Data);
+
+            // The reloaded list shows it; a picture opens in the browser.
+            screen = run.Do("tap CLOSE", "tap Eye#3");
+            Assert.Contains("opened Browser: http://127.0.0.1:", screen);
+            Assert.Contains(stored, screen);
+        }
+
+        [Fact]
+        public void J24_J25_MessagesListFilterAndSend()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap Messages");
+            Assert.StartsWith("== MessagesListPage", screen);
+            Assert.Contains("Label: Thank you, that works for us.", screen);
+            Assert.Contains("Label: The packing team will arrive at 8:00 on 12 January.", screen);
+
+            screen = run.Do("tap Immigration");
+            Assert.Contains("Label: Your employment contract was refused: the signature page is missing.", screen);
+            Assert.DoesNotContain("packing team", screen);
+
+            var count = run.Api.Store.Rows("communications").Count;
+            screen = run.Do("tap New message", "type Editor Could we move the appointment?", "tap send");
+            Assert.StartsWith("== MessageNewPage", screen);
+            Assert.Contains("SfTextInputLayout: Service ! Required", screen);
+            Assert.Equal(count, run.Api.Store.Rows("communications").Count);
+
+            screen = run.Do("pick SfComboBox 4", "tap send");
+            Assert.StartsWith("== MessagesListPage", screen);
+            Assert.Contains("Label: Could we move the appointment?", screen);
+            var sent = run.Api.Store.Rows("communications").Last();
+            Assert.Equal(4005, sent.N("IdService"));
+            Assert.Equal("Could we move the appointment?", sent.S("CCO_CH_TEXT"));
+        }
+
+        [Fact]
+        public void J26_TheMockMessageThreadShowsWhenPushed()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            run.Do("tap Messages");
+            run.Phone.Loop.Invoke(() => run.Phone.CurrentPage.Navigation.PushAsync(new MessageDetailsPage(new FlyoutPageItem { Status = "Thread" })));
+            run.Phone.WaitIdle();
+            Assert.IsType<MessageDetailsPage>(run.Phone.CurrentPage);
+            Assert.Contains("2eme auteur", run.Screen);
+        }
+    }
+}
