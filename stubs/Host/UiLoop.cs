@@ -64,7 +64,7 @@ namespace SollaRia.Host
         /// </summary>
         public bool WaitIdle(Func<bool> waitsForUser, int timeoutMs = 15000)
         {
-            var quiet = Stopwatch.Frequency / 20; // 50 ms without any activity
+            var quiet = Stopwatch.Frequency / 8; // 125 ms without any activity
             var end = Stopwatch.GetTimestamp() + Stopwatch.Frequency * timeoutMs / 1000;
             while (Stopwatch.GetTimestamp() < end)
             {

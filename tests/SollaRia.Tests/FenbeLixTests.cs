@@ -119,9 +119,11 @@ namespace SollaRia.Tests
         [Fact]
         public void J64_SamplePageIsBuiltButNothingOpensIt()
         {
-            var app = typeof(App).Assembly;
-            Assert.NotNull(app.GetType("SollaRia.Views.SampleViewPage"));
-            Assert.NotNull(app.GetType("SollaRia.ViewModels.SampleViewModel"));
+            using var run = new AppRun();
+            Assert.DoesNotContain("Sample", run.LogIn());
+            run.Phone.Loop.Invoke(() => run.Phone.CurrentPage.Navigation.PushAsync(new SollaRia.Views.SampleViewPage()));
+            run.Phone.WaitIdle();
+            Assert.Contains("Sample view page UI here", run.Screen);
         }
 
         static string[] MenuEntries(string screen) =>
