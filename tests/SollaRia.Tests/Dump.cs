@@ -1,2 +1,0 @@
-namespace SollaRia.Tests { static class Dump { public static string Run(SollaRia.Host.Phone p) => ""; 
- public static string Store(AppRun run) { var s = ""; foreach (var e in run.Api.Store.Rows("expenses")) s += e.ToJsonString() + "\n"; foreach (var e in run.Api.Store.Rows("claims")) s += e.ToJsonString() + "\n"; foreach (var e in run.Api.Store.Rows("banks")) s += e.ToJsonString() + "\n"; return s; } } }
