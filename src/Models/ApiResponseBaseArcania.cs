@@ -6,6 +6,5 @@ namespace SollaRia.Models
     {
         public string Status { get; set; }
         public List<string> Errors { get; set; } = new List<string>();
-        public T Result { get; set; }
     }
 }

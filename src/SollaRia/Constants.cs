@@ -24,9 +24,6 @@ namespace SollaRia
         public static readonly bool isTesting = false;
 
         public const string BUTTON_TYPE_CLOSE = "CLOSE";
-        public const string BUTTON_TYPE_INFO = "INFO";
-        public const string BUTTON_TYPE_ERROR_DOC = "ERROR_DOC";
-        public const string BUTTON_TYPE_NO_CONNECTION = "NO_CONNECTION";
 
         public const string CONFIRMATION = "confirmation";
         public const int CONFIRMATION_DELETE_EXP_CLAIM = 0;
@@ -53,7 +50,6 @@ namespace SollaRia
 
         public static class GlobalSettings
         {
-            public static bool IsDark { get; set; }
         }
     }
 }

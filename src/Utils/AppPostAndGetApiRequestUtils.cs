@@ -28,8 +28,8 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
     public delegate Task<double> OnRequestObjSuccess<T>(ApiResponseBase<T> resultBase);
 
 
-    public delegate Task<ApiResponseBaseArcania<T>> PostRequestApiResponceBaseArcania<T>();
-    public delegate Task<double> OnRequestObjSuccessArcania<T>(ApiResponseBaseArcania<T> resultBase);
+    public delegate Task<ApiResponseBaseArcania<T>> PostRequestApiResponceBaseMitator<T>();
+    public delegate Task<double> OnRequestObjSuccessMitator<T>(ApiResponseBaseArcania<T> resultBase);
 
 
 
@@ -405,8 +405,8 @@ public delegate Task<ApiResponseBase<T>> GetRequestApiResponceBaseObj<T>();
         public static async Task<bool> PostDataObjArcania<T>(IPopupNavigation popupNavigation,
          bool NoInternetConnectivityCheck,
           IUserDialogs Dialogs, string loadingMsg,
-        PostRequestApiResponceBaseArcania<T> postRequest,
-          OnRequestObjSuccessArcania<T> onRequestSuccess
+        PostRequestApiResponceBaseMitator<T> postRequest,
+          OnRequestObjSuccessMitator<T> onRequestSuccess
          )
         {
 

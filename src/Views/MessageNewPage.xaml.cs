@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;
-using SollaRia.Helpers;
 using SollaRia.Utils;
 using SollaRia.ViewModels;
 using Rg.Plugins.Popup.Services;

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using Plugin.FirebasePushNotification;
 using Plugin.Media;
@@ -23,11 +24,7 @@ namespace SollaRia.Host
 
         int requestsSeen, storeSeen;
 
-        Phone() => Loop = new UiLoop();
-
-        public UiLoop Loop { get; }
-
-        public App App { get; private set; }
+        readonly UiLoop loop = new UiLoop();
 
         /// <summary>Starts the app as the phone does: Forms.Init, the platform services, new App(), OnStart.</summary>
         public static Phone Start()
@@ -37,7 +34,7 @@ namespace SollaRia.Host
             var phone = new Phone();
             phone.requestsSeen = PlatformRequests.Items.Count;
             phone.storeSeen = AppStore.Requests;
-            phone.Loop.Invoke(() =>
+            phone.loop.Invoke(() =>
             {
                 Forms.Init();
                 DependencyService.Register<ILocale, Locale>();
@@ -46,8 +43,7 @@ namespace SollaRia.Host
                 // A new process starts in the phone's language, and the app's language state is built anew from the saved setting.
                 new Locale().SetLocale();
                 new SollaRia.Utils.i18n.LanguageManager();
-                phone.App = new App();
-                phone.App.SendStart();
+                new App().SendStart();
             });
             phone.WaitIdle();
             return phone;
@@ -74,12 +70,12 @@ namespace SollaRia.Host
             else info?.SetValue(owner, null);
         }
 
-        public void WaitIdle()
+        void WaitIdle()
         {
             bool waitsForUser() => UserDialogs.Pending.Count > 0 || PopupNavigation.Instance.PopupStack.Count > 0;
             // A loading indicator left on screen means the app is still at work, on a timer the loop does not see: a person waits for it.
             var end = DateTime.UtcNow.AddSeconds(5);
-            while (Loop.WaitIdle(waitsForUser) && UserDialogs.IsLoading && !waitsForUser() && DateTime.UtcNow < end) System.Threading.Thread.Sleep(20);
+            while (loop.WaitIdle(waitsForUser) && UserDialogs.IsLoading && !waitsForUser() && DateTime.UtcNow < end) System.Threading.Thread.Sleep(20);
         }
 
         /// <summary>Runs one typed command and answers with the screen, or with what went wrong.</summary>
@@ -97,8 +93,8 @@ namespace SollaRia.Host
                     case "pick":
                         // The index is the last word; the name before it may hold spaces (a caption).
                         var rest = Rest(words, 1);
-                        var cut = rest.LastIndexOf(' ');
-                        Run(() => Pick(cut > 0 ? rest.Substring(0, cut) : Arg(words, 2), int.Parse(rest.Substring(cut + 1))));
+                        var cut = rest.LastIndexOf(' ') is var c && c > 0 ? c : throw Usage();
+                        Run(() => Pick(rest.Substring(0, cut), int.Parse(rest.Substring(cut + 1))));
                         break;
                     case "back": Run(Back); break;
                     case "network": Run(() => Connectivity.SetNetworkAccess(Arg(words, 1) == "off" ? NetworkAccess.None : NetworkAccess.Internet)); break;
@@ -115,13 +111,16 @@ namespace SollaRia.Host
             return Show();
         }
 
-        static string Arg(string[] words, int i) => i < words.Length ? words[i] : throw new ArgumentException("commands: " + Commands);
+        static ArgumentException Usage() => new ArgumentException("commands: " + Commands);
 
-        static string Rest(string[] words, int i) => string.Join(" ", words.Skip(i)).Trim() is var s && s.Length > 0 ? s : Arg(words, i);
+        static string Arg(string[] words, int i) => i < words.Length ? words[i] : throw Usage();
 
-        void Run(Action action)
+        static string Rest(string[] words, int i) => i < words.Length ? string.Join(" ", words.Skip(i)).Trim() : throw Usage();
+
+        /// <summary>Runs the action on the UI thread, then waits until the app has done what it started.</summary>
+        public void Run(Action action)
         {
-            Loop.Invoke(action);
+            loop.Invoke(action);
             WaitIdle();
         }
 
@@ -141,9 +140,9 @@ namespace SollaRia.Host
             }
         }
 
-        public Page TopPopup => PopupNavigation.Instance.PopupStack.LastOrDefault();
+        Page TopPopup => PopupNavigation.Instance.PopupStack.LastOrDefault();
 
-        public PendingDialog Dialog => UserDialogs.Pending.LastOrDefault();
+        PendingDialog Dialog => UserDialogs.Pending.LastOrDefault();
 
         Element TopLayer => (Element)TopPopup ?? CurrentPage;
 
@@ -181,15 +180,8 @@ namespace SollaRia.Host
             return text.ToString();
         }
 
-        static string Badge(ShellSection section)
-        {
-            var badge = section.GetType().Assembly == typeof(Element).Assembly ? null : null as string;
-            var text = Describe(section, "BadgeText");
-            foreach (var property in typeof(SollaRia.CustomRenderers.Badge).GetFields(BindingFlags.Public | BindingFlags.Static))
-                if (property.Name == "TextProperty" && property.GetValue(null) is BindableProperty bp && section.GetValue(bp) is string s && s.Length > 0)
-                    badge = " (" + s + ")";
-            return badge ?? text ?? "";
-        }
+        static string Badge(ShellSection section) =>
+            SollaRia.CustomRenderers.Badge.GetText(section) is string s && s.Length > 0 ? " (" + s + ")" : "";
 
         /// <summary>The visible elements under the root, in tree order.</summary>
         public static IEnumerable<Element> Visible(Element root)
@@ -232,9 +224,9 @@ namespace SollaRia.Host
             }
             var parts = new List<string>();
             foreach (var name in new[] { "Text", "Hint", "SelectedItemText", "Title" })
-                if (Describe(element, name) is string s) { parts.Add(s); break; }
+                if (TextOf(element, name) is string s) { parts.Add(s); break; }
             if (element.GetType().GetProperty("IsChecked")?.GetValue(element) is bool isChecked) parts.Insert(0, isChecked ? "[x]" : "[ ]");
-            if (element.GetType().GetProperty("HasError")?.GetValue(element) is true && Describe(element, "ErrorText") is string error) parts.Add("! " + error);
+            if (element.GetType().GetProperty("HasError")?.GetValue(element) is true && TextOf(element, "ErrorText") is string error) parts.Add("! " + error);
             return parts.Count == 0 ? null : string.Join(" ", parts);
         }
 
@@ -244,11 +236,11 @@ namespace SollaRia.Host
             if (document == null) return null;
             var text = Encoding.Latin1.GetString(document.ToArray());
             if (!text.StartsWith("%PDF")) return "(not a PDF)";
-            var lines = System.Text.RegularExpressions.Regex.Matches(text, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Select(m => System.Text.RegularExpressions.Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"));
-            return "PDF, " + System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count + " page(s): " + string.Join(" ", lines);
+            var lines = Regex.Matches(text, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Select(m => Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"));
+            return "PDF, " + Regex.Matches(text, @"/Type\s*/Page\b").Count + " page(s): " + string.Join(" ", lines);
         }
 
-        static string Describe(object target, string property)
+        static string TextOf(object target, string property)
         {
             var info = target.GetType().GetProperty(property, BindingFlags.Public | BindingFlags.Instance);
             return info == null || info.GetIndexParameters().Length > 0 ? null : Empty(info.GetValue(target) as string);
@@ -400,7 +392,7 @@ namespace SollaRia.Host
         public void Dispose()
         {
             WaitIdle();
-            Loop.Dispose();
+            loop.Dispose();
         }
     }
 
@@ -434,15 +426,9 @@ namespace SollaRia.Host
         }
     }
 
-    /// <summary>The notification permission dialog of Android 13: recorded, and granted.</summary>
+    /// <summary>The notification permission dialog of Android 13: granted.</summary>
     public sealed class NotificationPermission : IPostNotificationPermissionService
     {
-        public static int Requests { get; private set; }
-
-        public System.Threading.Tasks.Task<bool> CheckAndRequestPermissions()
-        {
-            Requests++;
-            return System.Threading.Tasks.Task.FromResult(true);
-        }
+        public System.Threading.Tasks.Task<bool> CheckAndRequestPermissions() => System.Threading.Tasks.Task.FromResult(true);
     }
 }

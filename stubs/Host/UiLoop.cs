@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace SollaRia.Host
 {
-    public sealed class UiLoop : SynchronizationContext, IDisposable
+    sealed class UiLoop : SynchronizationContext, IDisposable
     {
         readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
         readonly Thread thread;
@@ -16,8 +16,6 @@ namespace SollaRia.Host
         int requests;      // HTTP requests on the wire
         long lastBusy = Stopwatch.GetTimestamp();
 
-        public Exception LastError { get; private set; }
-
         public UiLoop()
         {
             thread = new Thread(Run) { IsBackground = true, Name = "UI" };
@@ -25,19 +23,11 @@ namespace SollaRia.Host
             HttpWatch.Changed += delta => { Interlocked.Add(ref requests, delta); Touch(); };
         }
 
-        public bool IsUiThread => Thread.CurrentThread == thread;
-
         public override void Post(SendOrPostCallback d, object state)
         {
             Touch();
             // Work posted after the phone is switched off is dropped, as the process would be gone.
             if (!queue.IsAddingCompleted) try { queue.Add((d, state)); } catch (InvalidOperationException) { }
-        }
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsUiThread) { d(state); return; }
-            Invoke(() => d(state));
         }
 
         public override SynchronizationContext CreateCopy() => this;
@@ -85,7 +75,7 @@ namespace SollaRia.Host
             {
                 Interlocked.Increment(ref running);
                 try { d(state); }
-                catch (Exception e) { LastError = e; Console.Error.WriteLine("error: " + e); }
+                catch (Exception e) { Console.Error.WriteLine("error: " + e); }
                 finally { Interlocked.Decrement(ref running); Touch(); }
             }
         }

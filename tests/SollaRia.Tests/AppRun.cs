@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using SollaRia.Host;
@@ -20,12 +19,13 @@ namespace SollaRia.Tests
 
         static readonly int port = FreePort();
 
-        readonly string settingsFile = Path.Combine(Path.GetTempPath(), "sollaria-" + Guid.NewGuid().ToString("N") + ".json");
+        // The phone's own storage: the saved settings and the pictures of the run.
+        readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sollaria-" + Guid.NewGuid().ToString("N"))).FullName;
 
         public AppRun()
         {
             Environment.SetEnvironmentVariable("SOLLARIA_API_PORT", port.ToString());
-            Environment.SetEnvironmentVariable("SOLLARIA_SETTINGS_FILE", settingsFile);
+            Environment.SetEnvironmentVariable("SOLLARIA_SETTINGS_FILE", Path.Combine(folder, "settings.json"));
             Api = ApiServer.Start(port);
             Phone = Phone.Start();
         }
@@ -52,6 +52,14 @@ namespace SollaRia.Tests
         public string LogIn(string email = Anna, string password = AnnaPwd) =>
             Do("pick CarouselView 1", "tap SKIP", "type Email " + email, "type Password " + password, "tap Log in");
 
+        /// <summary>A picture stored on the phone, for the "photo" command.</summary>
+        public string Photo(string name, params byte[] bytes)
+        {
+            var path = Path.Combine(folder, name);
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
         /// <summary>The program stopped and started again: only the saved settings stay.</summary>
         public void Restart()
         {
@@ -63,7 +71,7 @@ namespace SollaRia.Tests
         {
             Phone.Dispose();
             Api.Dispose();
-            File.Delete(settingsFile);
+            Directory.Delete(folder, true);
         }
 
         static int FreePort()

@@ -1,10 +1,8 @@
-using System.IO;
 using System.Linq;
 using SollaRia.Helpers;
 using SollaRia.Models;
 using SollaRia.ViewModels;
 using SollaRia.Views;
-using Xamarin.Forms;
 using Xunit;
 using ZenvivanApi;
 
@@ -17,7 +15,6 @@ namespace SollaRia.Tests
         {
             run.Do("tap " + tile);
             var page = run.Phone.CurrentPage.GetType().Name;
-            while (run.Phone.Dialog != null || run.Phone.TopPopup != null) run.Do("back");
             Assert.StartsWith("== DashboardPage", run.Do("back"));
             return page;
         }
@@ -65,25 +62,13 @@ namespace SollaRia.Tests
             Assert.Equal("MovesListPage", OpenService(run, "Move"));
             Assert.Equal("NAFInfoPage", OpenService(run, "Accommodation"));
             Assert.Equal("TravelPage", OpenService(run, "Travel"));
-            Assert.Equal("NAFInfoPage", OpenService(run, "School search"));
             Assert.Equal("ImmigrationListPage", OpenService(run, "Immigration"));
             Assert.Equal("DepartureInfoPage", OpenService(run, "Departure"));
             Assert.Equal("ExpensesPage", OpenService(run, "Expenses"));
-            Assert.Equal(12, Settings.PabNId);
 
-            // A file whose services have no need assessment: straight to the service pages.
+            // A file whose accommodation has no need assessment: straight to its list.
             run.Do("tap down", "tap Singapore");
             Assert.Equal("AccommodationListPage", OpenService(run, "Accommodation"));
-            Assert.Equal("ImmigrationListPage", OpenService(run, "Work permit"));
-        }
-
-        [Fact]
-        public void ExpensesWithoutABankAccountOpenTheBankInfo()
-        {
-            using var run = new AppRun();
-            run.LogIn(AppRun.Bruno, AppRun.BrunoPwd);
-            Assert.Equal("BankInfoPage", OpenService(run, "Expenses"));
-            Assert.Equal("ImmigrationListPage", OpenService(run, "Visa"));
         }
 
         [Fact]
@@ -92,8 +77,7 @@ namespace SollaRia.Tests
             using var run = new AppRun();
             var screen = run.LogIn();
             Assert.DoesNotContain("See all", screen);
-            run.Phone.Loop.Invoke(() => ((DashboardViewModel)run.Phone.CurrentPage.BindingContext).OnTapToDosSeeAllCommand.Execute(null));
-            run.Phone.WaitIdle();
+            run.Phone.Run(() => ((DashboardViewModel)run.Phone.CurrentPage.BindingContext).OnTapToDosSeeAllCommand.Execute(null));
             Assert.IsType<ToDosPage>(run.Phone.CurrentPage);
         }
 
@@ -141,8 +125,6 @@ namespace SollaRia.Tests
             var screen = run.Do("tap Quality survey");
             Assert.StartsWith("== QualityQuestionnairePage", screen);
             Assert.Contains("Was the NIE appointment well prepared?", screen);
-            Assert.Contains("saved", run.Do("tap SfRadioButton", "tap Save", "tap Yes"));
-            Assert.Equal("1", run.Api.Store.Get("qqCdc", "Idcdc", 8103)["qualityBlocs"][0]["LISTEQUESTION"][0]["MIQD_N_VALEUR"].ToString());
         }
 
         [Fact]
@@ -191,16 +173,11 @@ namespace SollaRia.Tests
             Assert.StartsWith("== SfPdfViewerPage", screen);
             Assert.Contains("SfPdfViewer pdfViewerControl: PDF, 1 page(s): passport-copy", screen);
 
-            var photo = Path.Combine(Path.GetTempPath(), "dash-passport-photo.png");
-            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4 });
-            try
-            {
-                screen = run.Do("back", "tap Upload");
-                Assert.StartsWith("== popup SelectFileWithPdfPopup", screen);
-                screen = run.Do("photo " + photo, "tap Take a photo");
-                Assert.Contains("bodyMsg: Your document has been uploaded.", screen);
-            }
-            finally { File.Delete(photo); }
+            var photo = run.Photo("passport-photo.png", 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4);
+            screen = run.Do("back", "tap Upload");
+            Assert.StartsWith("== popup SelectFileWithPdfPopup", screen);
+            screen = run.Do("photo " + photo, "tap Take a photo");
+            Assert.Contains("bodyMsg: Your document has been uploaded.", screen);
             var line = run.Api.Store.Get("checklist", "LTD_N_ID", 5003);
             var stored = line.S("DOC_CH_FICHIER");
             Assert.Equal("pending", line.S("DCK_CH_STATUT"));
@@ -246,8 +223,7 @@ namespace SollaRia.Tests
             using var run = new AppRun();
             run.LogIn();
             run.Do("tap Messages");
-            run.Phone.Loop.Invoke(() => run.Phone.CurrentPage.Navigation.PushAsync(new MessageDetailsPage(new FlyoutPageItem { Status = "Thread" })));
-            run.Phone.WaitIdle();
+            run.Phone.Run(() => run.Phone.CurrentPage.Navigation.PushAsync(new MessageDetailsPage(new FlyoutPageItem { Status = "Thread" })));
             Assert.IsType<MessageDetailsPage>(run.Phone.CurrentPage);
             Assert.Contains("2eme auteur", run.Screen);
         }

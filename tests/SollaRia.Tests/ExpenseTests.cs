@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -28,12 +27,7 @@ namespace SollaRia.Tests
         }
 
         // A receipt photo on the phone, given to the camera or the gallery by the next "photo" command.
-        static string Receipt()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "sollaria-receipt.jpg");
-            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 0xFF, 0xD9 });
-            return path;
-        }
+        static string Receipt(AppRun run) => run.Photo("receipt.jpg", 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 0xFF, 0xD9);
 
         // The sub-category field shows half a second after the expense page opens; the user waits for it.
         static string WaitFor(AppRun run, string text)
@@ -150,7 +144,7 @@ namespace SollaRia.Tests
         {
             using var run = new AppRun();
             run.LogIn();
-            var photo = Receipt();
+            var photo = Receipt(run);
             var screen = run.Do("tap Expenses", "tap New expense report", "type Title Flat viewing in London", "tap Add an expense");
             Assert.StartsWith("== ExpenseDetailsPage", screen);
             var claim = run.Api.Store.Rows("claims").Single(c => c.S("EXR_CH_TITRE") == "Flat viewing in London").N("EXR_N_ID");
@@ -184,7 +178,7 @@ namespace SollaRia.Tests
         public void ExpenseChecks_AmountPhotoCurrencySubCategoryAndAThirdPhoto()
         {
             using var run = new AppRun();
-            var photo = Receipt();
+            var photo = Receipt(run);
             FollowUp(run);
             run.Do("tap eye", "tap Add an expense");
             WaitFor(run, "Sub-category");

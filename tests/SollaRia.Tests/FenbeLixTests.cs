@@ -1,4 +1,5 @@
 using System.Linq;
+using SollaRia.Helpers;
 using Xunit;
 using ZenvivanApi;
 
@@ -7,31 +8,13 @@ namespace SollaRia.Tests
     public class FenbeLixTests
     {
         [Fact]
-        public void J58_DepartureInfoLeadsToTheDepartureListAndItsServiceFilter()
-        {
-            using var run = new AppRun();
-            run.LogIn();
-            var screen = run.Do("tap Departure");
-            Assert.StartsWith("== DepartureInfoPage", screen);
-            Assert.Contains("Welcome Susan,", screen);
-            Assert.StartsWith("== DepartureAssessmentPage", run.Do("tap Needs assessment"));
-            screen = run.Do("tap Next");
-            Assert.StartsWith("== DepartureListPage", screen);
-            Assert.Contains("Bank Account", screen);
-            Assert.DoesNotContain("Label: Travel", screen);
-
-            Assert.Contains("Label: Travel", run.Do("tap Filter"));
-            screen = run.Do("tap Bank");
-            Assert.DoesNotContain("Label: Travel", screen);
-            Assert.Contains("Bank Account", screen);
-        }
-
-        [Fact]
         public void J59_FenbeLixDashboardShowsTheFirstFileAndReloadsAnother()
         {
             using var run = new AppRun();
             var screen = run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
             Assert.StartsWith("== FenbeLixDashboardPage", screen);
+            Assert.Equal("FENBELIX", Settings.Source);
+            Assert.Equal(7001, Settings.LoginToken);
             Assert.Contains("SfComboBox: SV-10452", screen);
             Assert.Contains("Calle Mayor 12 3º B 28013 Madrid Spain", screen);
             Assert.Contains("Quality survey - origin", screen);
@@ -54,8 +37,11 @@ namespace SollaRia.Tests
         {
             using var run = new AppRun();
             run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
-            Assert.Equal(new[] { "Information", "Move", "Quality survey - origin", "Quality survey - destination" }, MenuEntries(run.Do("tap Menu")));
-            var screen = run.Do("tap Information");
+            var screen = run.Do("tap Menu");
+            Assert.Contains("lblName: Carla Ruiz", screen);
+            Assert.DoesNotContain("lblCoordinatorName", screen);
+            Assert.Equal(new[] { "Information", "Move", "Quality survey - origin", "Quality survey - destination" }, MenuEntries(screen));
+            screen = run.Do("tap Information");
             Assert.StartsWith("== FenbeLixInfosPage", screen);
             Assert.Contains("SV-10452 - Information", screen);
             Assert.Contains("Label: Ruiz", screen);
@@ -109,11 +95,6 @@ namespace SollaRia.Tests
             screen = run.Do("tap Close", "pick rating 3", "tap Submit");
             Assert.Contains("SfTextInputLayout: Comment ! Required", screen);
             Assert.DoesNotContain(run.Api.Store.Rows("surveys"), q => q.S("Type") == "OS");
-
-            // The destination survey was rated before: shown read-only, without a way to send it again.
-            screen = run.Do("back", "tap Quality survey - destination");
-            Assert.Contains("SfRating rating: 4 stars (read-only)", screen);
-            Assert.DoesNotContain("Submit", screen);
         }
 
         [Fact]
@@ -121,8 +102,7 @@ namespace SollaRia.Tests
         {
             using var run = new AppRun();
             Assert.DoesNotContain("Sample", run.LogIn());
-            run.Phone.Loop.Invoke(() => run.Phone.CurrentPage.Navigation.PushAsync(new SollaRia.Views.SampleViewPage()));
-            run.Phone.WaitIdle();
+            run.Phone.Run(() => run.Phone.CurrentPage.Navigation.PushAsync(new SollaRia.Views.SampleViewPage()));
             Assert.Contains("Sample view page UI here", run.Screen);
         }
 

@@ -294,8 +294,7 @@ namespace SollaRia.Tests
             using var run = new AppRun();
             run.LogIn();
             Xamarin.Forms.Page edit = null, precious = null;
-            run.Phone.Loop.Invoke(() => { edit = new MoveEditRoomPage(); precious = new PreciousItemsPage(null); });
-            run.Phone.WaitIdle();
+            run.Phone.Run(() => { edit = new MoveEditRoomPage(); precious = new PreciousItemsPage(null); });
             string Texts(Xamarin.Forms.Page page) => string.Join("|", Phone.Visible(page).OfType<Xamarin.Forms.Label>().Select(l => l.Text));
             Assert.Contains("Chaise", Texts(edit));
             Assert.Contains("Valuation method", Texts(precious));

@@ -33,18 +33,6 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void SideMenuOfFenbeLixShowsItsBlocksAndNoCoordinator()
-        {
-            using var run = new AppRun();
-            run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
-            var screen = run.Do("tap btnMenu");
-            Assert.Contains("lblName: Carla Ruiz", screen);
-            Assert.Contains("Label: Quality survey - origin", screen);
-            Assert.DoesNotContain("lblCoordinatorName", screen);
-            Assert.StartsWith("== FenbeLixMovePage", run.Do("tap Move"));
-        }
-
-        [Fact]
         public void J10_CallTheCoordinator()
         {
             using var run = new AppRun();

@@ -19,11 +19,6 @@ namespace SollaRia.Tests
             return run.Do("tap " + tile, "tap Needs assessment", "tap Skip", "tap Yes");
         }
 
-        static JsonObject Row(AppRun run, string table, string key, long id)
-        {
-            lock (run.Api.Store) return run.Api.Store.Get(table, key, id);
-        }
-
         static string WebUrl(AppRun run) => ((UrlWebViewSource)((WebView)run.Phone.Find("nafWB")).Source).Url;
 
         static List<string> Pictures(AppRun run) =>
@@ -33,7 +28,7 @@ namespace SollaRia.Tests
         static string SendNafForm(AppRun run, string formUrl, Dictionary<long, string> answersByQuestion)
         {
             var miq = long.Parse(formUrl.Split('/').Last().Split('?')[0]);
-            var answers = Row(run, "nafInstances", "MIQ_N_ID", miq)["answers"].AsArray().OfType<JsonObject>();
+            var answers = run.Api.Store.Get("nafInstances", "MIQ_N_ID", miq)["answers"].AsArray().OfType<JsonObject>();
             var fields = answers.Where(a => answersByQuestion.ContainsKey(a.N("QUE_N_ID")))
                 .ToDictionary(a => "q" + a.N("MIQD_N_ID"), a => answersByQuestion[a.N("QUE_N_ID")]);
             using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
@@ -45,13 +40,10 @@ namespace SollaRia.Tests
         public void J27_NeedsAssessmentFormOfTheChosenOrderThenTheList()
         {
             using var run = new AppRun();
-            lock (run.Api.Store)
-            {
-                var second = run.Api.Store.Get("nafCdc", "Idcdc", 8001).DeepClone().AsObject();
-                second["Idcdc"] = 8009L;
-                second["CDC_CH_COMMANDE"] = "Accommodation needs – temporary flat";
-                run.Api.Store.Add("nafCdc", second);
-            }
+            var second = run.Api.Store.Get("nafCdc", "Idcdc", 8001).DeepClone().AsObject();
+            second["Idcdc"] = 8009L;
+            second["CDC_CH_COMMANDE"] = "Accommodation needs – temporary flat";
+            run.Api.Store.Add("nafCdc", second);
             run.LogIn();
             var screen = run.Do("tap Accommodation");
             Assert.StartsWith("== NAFInfoPage", screen);
@@ -67,12 +59,12 @@ namespace SollaRia.Tests
             Assert.Contains("movenext=true", next);
             screen = run.Do("go nafWB " + next);
             Assert.StartsWith("== AccommodationListPage", screen);
-            var answers = Row(run, "nafInstances", "Idcdc", 8009)["answers"].AsArray().OfType<JsonObject>();
+            var answers = run.Api.Store.Get("nafInstances", "Idcdc", 8009)["answers"].AsArray().OfType<JsonObject>();
             Assert.Equal("3", answers.Single(a => a.N("QUE_N_ID") == 8112).S("MIQD_CH_VALEUR"));
         }
 
         [Fact]
-        public void J27_SkipAsksFirstAndAnsweredFormGoesStraightToTheList()
+        public void NeedsAssessmentSkipAsksFirstAndAnAnsweredFormGoesStraightToTheList()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -110,10 +102,10 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J29_ServiceWithoutStepsShowsTheNoDataLabel()
+        public void ImmigrationWithoutStepsShowsTheNoDataLabel()
         {
             using var run = new AppRun();
-            lock (run.Api.Store) run.Api.Store.Remove("steps", s => s.N("DPR_N_ID") == 4005);
+            run.Api.Store.Remove("steps", s => s.N("DPR_N_ID") == 4005);
             run.LogIn();
             var screen = run.Do("tap Immigration");
             Assert.StartsWith("== ImmigrationListPage", screen);
@@ -144,12 +136,9 @@ namespace SollaRia.Tests
         public void J31_DirectionsOpenTheMapAtTheProperty()
         {
             using var run = new AppRun();
-            lock (run.Api.Store)
-            {
-                var flat = run.Api.Store.Get("properties", "MVL_N_ID", 6002);
-                flat.Remove("MVL_N_LATITUDE");
-                flat.Remove("MVL_N_LONGITUDE");
-            }
+            var flat = run.Api.Store.Get("properties", "MVL_N_ID", 6002);
+            flat.Remove("MVL_N_LATITUDE");
+            flat.Remove("MVL_N_LONGITUDE");
             SkipNaf(run, "Accommodation");
             Assert.Contains("opened Map: 51.5468,-0.0921", run.Do("tap Scheduled", "tap Get directions"));
             // Without coordinates the map opens at 0,0: the code checks nothing.
@@ -183,7 +172,7 @@ namespace SollaRia.Tests
             Assert.Equal(new[] { "1", "2", "3" }, ((SfComboBox)run.Phone.Find("SfComboBox")).DataSource.Cast<string>());
 
             run.Do("pick SfComboBox 1", "type Editor Close to the tube, good light.");
-            var flat = Row(run, "properties", "MVL_N_ID", 6001);
+            var flat = run.Api.Store.Get("properties", "MVL_N_ID", 6001);
             Assert.Equal(2, flat.N("MVL_N_CLASSEMENT_FAMILLE"));
             Assert.Equal("Close to the tube, good light.", flat.S("MVL_CH_COMMENTAIRES_FAMILLE_MOBILE"));
 
@@ -191,12 +180,12 @@ namespace SollaRia.Tests
             SkipNaf(run, "Accommodation", false);
             run.Do("tap Scheduled", "tap More info#3");
             // Changed on the server since the list was read: a call from the page would write the old comment back.
-            lock (run.Api.Store) flat["MVL_CH_COMMENTAIRES_FAMILLE_MOBILE"] = "Seen by the coordinator";
+            flat["MVL_CH_COMMENTAIRES_FAMILLE_MOBILE"] = "Seen by the coordinator";
             screen = run.Do("tap More info");
             Assert.Contains("SfComboBox: 2", screen);
             Assert.Contains("Editor: [Close to the tube, good light.]", screen);
             run.Do("pick SfComboBox 1");
-            Assert.Equal("Seen by the coordinator", Row(run, "properties", "MVL_N_ID", 6001).S("MVL_CH_COMMENTAIRES_FAMILLE_MOBILE"));
+            Assert.Equal("Seen by the coordinator", run.Api.Store.Get("properties", "MVL_N_ID", 6001).S("MVL_CH_COMMENTAIRES_FAMILLE_MOBILE"));
         }
 
         [Fact]
@@ -226,6 +215,26 @@ namespace SollaRia.Tests
             run.Do("tap Media");
             Assert.Contains(Pictures(run), p => p.EndsWith("files/school-6501-front.png"));
             Assert.Contains(Pictures(run), p => p.EndsWith("files/school-6501-yard.png"));
+        }
+
+        [Fact]
+        public void J58_DepartureInfoLeadsToTheDepartureListAndItsServiceFilter()
+        {
+            using var run = new AppRun();
+            run.LogIn();
+            var screen = run.Do("tap Departure");
+            Assert.StartsWith("== DepartureInfoPage", screen);
+            Assert.Contains("Welcome Susan,", screen);
+            Assert.StartsWith("== DepartureAssessmentPage", run.Do("tap Needs assessment"));
+            screen = run.Do("tap Next");
+            Assert.StartsWith("== DepartureListPage", screen);
+            Assert.Contains("Bank Account", screen);
+            Assert.DoesNotContain("Label: Travel", screen);
+
+            Assert.Contains("Label: Travel", run.Do("tap Filter"));
+            screen = run.Do("tap Bank");
+            Assert.DoesNotContain("Label: Travel", screen);
+            Assert.Contains("Bank Account", screen);
         }
     }
 }

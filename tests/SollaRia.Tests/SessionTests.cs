@@ -66,17 +66,6 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void LoginOfAFenbeLixUserOpensTheTrackingDashboard()
-        {
-            using var run = new AppRun();
-            var screen = run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
-            Assert.StartsWith("== FenbeLixDashboardPage", screen);
-            Assert.Contains("SfComboBox: SV-10452", screen);
-            Assert.Equal("FENBELIX", Settings.Source);
-            Assert.Equal(7001, Settings.LoginToken);
-        }
-
-        [Fact]
         public void LoginRefusesEmptyFieldsBadEmailsAndWrongPasswords()
         {
             using var run = new AppRun();
@@ -143,8 +132,7 @@ namespace SollaRia.Tests
         public void J06_NewerVersionLeadsToTheStore()
         {
             using var run = new AppRun();
-            run.LogIn();
-            Assert.Null(run.Phone.Dialog);
+            Assert.StartsWith("== DashboardPage", run.LogIn());
 
             run.Api.Store.CurrentVersion = "1.2.0";
             run.Restart();

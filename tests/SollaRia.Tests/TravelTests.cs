@@ -103,7 +103,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J47_EachStepStopsOnWhatIsMissing()
+        public void NewTripStopsOnWhatIsMissingAtEachStep()
         {
             using var run = new AppRun();
             OpenTravel(run);
@@ -145,7 +145,7 @@ namespace SollaRia.Tests
             Assert.Contains("Label: 14/01/2027", screen);
             Assert.Contains("Label: N/A", screen);
             Assert.Contains("Label: 17/12/2026", screen);
-            run.Phone.Loop.Invoke(() =>
+            run.Phone.Run(() =>
             {
                 var boxes = Phone.Visible(run.Phone.CurrentPage).OfType<BoxView>().Where(b => b.BindingContext is Travel).ToList();
                 Assert.Equal(2, boxes.Count);
@@ -198,7 +198,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J49_RequiredFieldsAndTheMainTravellersName()
+        public void TravellerFormRequiredFieldsAndTheMainTravellersName()
         {
             using var run = new AppRun();
             OpenTravel(run);

@@ -32,7 +32,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         int _currentStep = 1;
         int _lastStep = 5;
         string _previousPage = string.Empty;
-        List<ArcaniaAirports> _orderedArcaniaAirportsList = new List<ArcaniaAirports>();
+        List<ArcaniaAirports> _orderedMitatorAirportsList = new List<ArcaniaAirports>();
         List<TravelTraveller> _travellersForRecap = new List<TravelTraveller>();
         string _name = string.Empty;
         string _step1BgColor = "#E94041";
@@ -45,8 +45,8 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         bool _isMainCommentVisible = true;
         bool _isGridNextVisible = true;
         TravelTraveller _mainTraveller = new TravelTraveller();
-        ObservableCollection<ArcaniaTitles> _allArcaniaTitles = new ObservableCollection<ArcaniaTitles>();
-        ArcaniaTitles _selectedArcaniaTitle = new ArcaniaTitles();
+        ObservableCollection<ArcaniaTitles> _allMitatorTitles = new ObservableCollection<ArcaniaTitles>();
+        ArcaniaTitles _selectedMitatorTitle = new ArcaniaTitles();
         ObservableCollection<TravelReason> _allTravelReasons = new ObservableCollection<TravelReason>();
         string _emailErrTxt = string.Empty;
         ObservableCollection<KeyValue> _transportModesList = new ObservableCollection<KeyValue>();
@@ -54,12 +54,12 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
         TravelReason _selectedTravelReason = new TravelReason();
         ObservableCollection<TravelTraveller> _allTravellers = new ObservableCollection<TravelTraveller>();
         ObservableCollection<KeyValue> _allClasses = new ObservableCollection<KeyValue>();
-        ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> _allArcaniaCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>();
+        ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> _allMitatorCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>();
         PA_LIST_OF_COUNTRIES_TRAD _selectedDepartureCountry = new PA_LIST_OF_COUNTRIES_TRAD();
-        ObservableCollection<ArcaniaAirports> _allDepartureArcaniaAirports = new ObservableCollection<ArcaniaAirports>();
+        ObservableCollection<ArcaniaAirports> _allDepartureMitatorAirports = new ObservableCollection<ArcaniaAirports>();
         ArcaniaAirports _selectedDepartureAirport = new ArcaniaAirports();
         PA_LIST_OF_COUNTRIES_TRAD _selectedDestinationCountry = new PA_LIST_OF_COUNTRIES_TRAD();
-        ObservableCollection<ArcaniaAirports> _allDestinationArcaniaAirports = new ObservableCollection<ArcaniaAirports>();
+        ObservableCollection<ArcaniaAirports> _allDestinationMitatorAirports = new ObservableCollection<ArcaniaAirports>();
         ArcaniaAirports _selectedDestinationAirport = new ArcaniaAirports();
         ObservableCollection<KeyValue> _allTimes = new ObservableCollection<KeyValue>();
         KeyValue _selectedDepartureTime = new KeyValue();
@@ -262,16 +262,16 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _isTravelReasonInvalid, value); }
         }
 
-        public ObservableCollection<ArcaniaTitles> AllArcaniaTitles
+        public ObservableCollection<ArcaniaTitles> AllMitatorTitles
         {
-            get { return _allArcaniaTitles; }
-            set { SetProperty(ref _allArcaniaTitles, value); }
+            get { return _allMitatorTitles; }
+            set { SetProperty(ref _allMitatorTitles, value); }
         }
 
-        public ArcaniaTitles SelectedArcaniaTitle
+        public ArcaniaTitles SelectedMitatorTitle
         {
-            get { return _selectedArcaniaTitle; }
-            set { SetProperty(ref _selectedArcaniaTitle, value); }
+            get { return _selectedMitatorTitle; }
+            set { SetProperty(ref _selectedMitatorTitle, value); }
         }
 
         public ObservableCollection<TravelReason> AllTravelReasons
@@ -406,10 +406,10 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _isTRA_CH_HORAIRE_RETOURInvalid, value); }
         }
 
-        public ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> AllArcaniaCountries
+        public ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD> AllMitatorCountries
         {
-            get { return _allArcaniaCountries; }
-            set { SetProperty(ref _allArcaniaCountries, value); }
+            get { return _allMitatorCountries; }
+            set { SetProperty(ref _allMitatorCountries, value); }
         }
 
         public bool AreAirportsVisible
@@ -424,10 +424,10 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _selectedDepartureCountry, value); }
         }
 
-        public ObservableCollection<ArcaniaAirports> AllDepartureArcaniaAirports
+        public ObservableCollection<ArcaniaAirports> AllDepartureMitatorAirports
         {
-            get { return _allDepartureArcaniaAirports; }
-            set { SetProperty(ref _allDepartureArcaniaAirports, value); }
+            get { return _allDepartureMitatorAirports; }
+            set { SetProperty(ref _allDepartureMitatorAirports, value); }
         }
 
         public ArcaniaAirports SelectedDepartureAirport
@@ -442,10 +442,10 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             set { SetProperty(ref _selectedDestinationCountry, value); }
         }
 
-        public ObservableCollection<ArcaniaAirports> AllDestinationArcaniaAirports
+        public ObservableCollection<ArcaniaAirports> AllDestinationMitatorAirports
         {
-            get { return _allDestinationArcaniaAirports; }
-            set { SetProperty(ref _allDestinationArcaniaAirports, value); }
+            get { return _allDestinationMitatorAirports; }
+            set { SetProperty(ref _allDestinationMitatorAirports, value); }
         }
 
         public ArcaniaAirports SelectedDestinationAirport
@@ -1119,7 +1119,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
 
                         if ("main".Equals(traveller.type))
                         {
-                            traveller.TIT_N_ID = SelectedArcaniaTitle.TIT_N_ID;
+                            traveller.TIT_N_ID = SelectedMitatorTitle.TIT_N_ID;
                             traveller.FAM_CH_EMAIL = Traveller.FAM_CH_EMAIL;
                             traveller.FAM_CH_TEL = Traveller.FAM_CH_TEL;
                             travelTravellerslist.Add(traveller);
@@ -1167,7 +1167,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             try
             {
                 var titlesListResult = await BusinessLogic.SharedInstance().GetArcaniaTitles();
-                AllArcaniaTitles = new ObservableCollection<ArcaniaTitles>(titlesListResult);
+                AllMitatorTitles = new ObservableCollection<ArcaniaTitles>(titlesListResult);
 
                 return 0;
             }
@@ -1200,7 +1200,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                 {
                     Traveller = apiResponseBase.Result;
 
-                    SelectedArcaniaTitle = AllArcaniaTitles.Where(s => s.TIT_N_ID == Traveller.TIT_N_ID).FirstOrDefault();
+                    SelectedMitatorTitle = AllMitatorTitles.Where(s => s.TIT_N_ID == Traveller.TIT_N_ID).FirstOrDefault();
                     return 0;
                 }
                 else
@@ -1218,7 +1218,7 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
 
         private bool ValidateTIT_N_ID()
         {
-            return SelectedArcaniaTitle != null && SelectedArcaniaTitle.TIT_N_ID != 0;
+            return SelectedMitatorTitle != null && SelectedMitatorTitle.TIT_N_ID != 0;
         }
 
         private bool ValidateTransportMode()
@@ -1378,8 +1378,8 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             }
             else
             {
-                var orderedArcaniaCoutriesList = mitatorCountriesList.OrderBy(c => c.TCOU_CH_NAME).ToList();
-                AllArcaniaCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>(orderedArcaniaCoutriesList);
+                var orderedMitatorCoutriesList = mitatorCountriesList.OrderBy(c => c.TCOU_CH_NAME).ToList();
+                AllMitatorCountries = new ObservableCollection<PA_LIST_OF_COUNTRIES_TRAD>(orderedMitatorCoutriesList);
             }
 
             return 0;
@@ -1394,11 +1394,11 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                     var departureAirportsList = await BusinessLogic.SharedInstance().GetListAirportsByCOU_CH_ISO2Async(SelectedDepartureCountry.COU_CH_ISO2);
                     if (departureAirportsList.Count != 0)
                     {
-                        AllDepartureArcaniaAirports = new ObservableCollection<ArcaniaAirports>(departureAirportsList);
+                        AllDepartureMitatorAirports = new ObservableCollection<ArcaniaAirports>(departureAirportsList);
                     }
                     else
                     {
-                        AllDepartureArcaniaAirports.Clear();
+                        AllDepartureMitatorAirports.Clear();
                     }
                 }
                 SelectedDepartureAirport = null;
@@ -1420,11 +1420,11 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
                     var destinationAirportsList = await BusinessLogic.SharedInstance().GetListAirportsByCOU_CH_ISO2Async(SelectedDestinationCountry.COU_CH_ISO2);
                     if (destinationAirportsList.Count != 0)
                     {
-                        AllDestinationArcaniaAirports = new ObservableCollection<ArcaniaAirports>(destinationAirportsList);
+                        AllDestinationMitatorAirports = new ObservableCollection<ArcaniaAirports>(destinationAirportsList);
                     }
                     else
                     {
-                        AllDestinationArcaniaAirports.Clear();
+                        AllDestinationMitatorAirports.Clear();
                     }
                 }
                 SelectedDestinationAirport = null;

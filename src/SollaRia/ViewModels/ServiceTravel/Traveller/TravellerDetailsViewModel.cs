@@ -97,18 +97,18 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
             set { SetProperty(ref this._isTIT_N_IDInvalid, value); }
         }
 
-        public ObservableCollection<ArcaniaTitles> AllArcaniaTitles
+        public ObservableCollection<ArcaniaTitles> AllMitatorTitles
         {
             get
-            { return this._allArcaniaTitles; }
-            set { SetProperty(ref this._allArcaniaTitles, value); }
+            { return this._allMitatorTitles; }
+            set { SetProperty(ref this._allMitatorTitles, value); }
         }
 
-        public ArcaniaTitles SelectedArcaniaTitle
+        public ArcaniaTitles SelectedMitatorTitle
         {
             get
-            { return this._selectedArcaniaTitle; }
-            set { SetProperty(ref this._selectedArcaniaTitle, value); }
+            { return this._selectedMitatorTitle; }
+            set { SetProperty(ref this._selectedMitatorTitle, value); }
         }
 
         private bool _isFAM_CH_NOMInvalid;
@@ -168,9 +168,9 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
             set { SetProperty(ref this._emailErrTxt, value); }
         }
 
-        private ObservableCollection<ArcaniaTitles> _allArcaniaTitles = new ObservableCollection<ArcaniaTitles>();
+        private ObservableCollection<ArcaniaTitles> _allMitatorTitles = new ObservableCollection<ArcaniaTitles>();
 
-        private ArcaniaTitles _selectedArcaniaTitle = new ArcaniaTitles();
+        private ArcaniaTitles _selectedMitatorTitle = new ArcaniaTitles();
 
         private DateTime _dob = DateTime.Now;
 
@@ -267,7 +267,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
             {
                 List<ArcaniaTitles> titles = await BusinessLogic.SharedInstance().GetArcaniaTitles();
 
-                this.AllArcaniaTitles = new ObservableCollection<ArcaniaTitles>(titles);
+                this.AllMitatorTitles = new ObservableCollection<ArcaniaTitles>(titles);
 
                 return 0;
             }
@@ -296,7 +296,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
                 if (this.Traveller.TIT_N_ID != 0)
                 {
-                    this.SelectedArcaniaTitle = this.AllArcaniaTitles.Where(t => t.TIT_N_ID == this.Traveller.TIT_N_ID).FirstOrDefault();
+                    this.SelectedMitatorTitle = this.AllMitatorTitles.Where(t => t.TIT_N_ID == this.Traveller.TIT_N_ID).FirstOrDefault();
                 }
                 this.DOB = this.Traveller.FAM_DT_NAISSANCE.Value.DateTime;
                 this.Passport = this.Traveller.FAM_DT_EXPIRATION_PASSPORT.Value.DateTime;
@@ -461,7 +461,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
         private bool ValidateTIT_N_ID()
         {
-            if (SelectedArcaniaTitle == null || SelectedArcaniaTitle.TIT_N_ID == 0)
+            if (SelectedMitatorTitle == null || SelectedMitatorTitle.TIT_N_ID == 0)
             {
                 return false;
             }
@@ -599,9 +599,9 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
 
         public void OnTitleSelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
-            if (this.SelectedArcaniaTitle != null)
+            if (this.SelectedMitatorTitle != null)
             {
-                this.Traveller.TIT_N_ID = this.SelectedArcaniaTitle.TIT_N_ID;
+                this.Traveller.TIT_N_ID = this.SelectedMitatorTitle.TIT_N_ID;
             }
             this.IsTIT_N_IDInvalid = !ValidateTIT_N_ID();
         }

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using SollaRia.Utils.i18n;
 using SollaRia.Models.Zenvivan.ServiceAccommodation.Properties;
 using SollaRia.Services;
 using SollaRia.Services.RequestProvider;

@@ -133,13 +133,13 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
             }
         }
 
-        private ObservableCollection<ArcaniaCurrencies> _allArcaniaCurrencies = new ObservableCollection<ArcaniaCurrencies>();
-        public ObservableCollection<ArcaniaCurrencies> AllArcaniaCurrencies
+        private ObservableCollection<ArcaniaCurrencies> _allMitatorCurrencies = new ObservableCollection<ArcaniaCurrencies>();
+        public ObservableCollection<ArcaniaCurrencies> AllMitatorCurrencies
         {
-            get => _allArcaniaCurrencies;
+            get => _allMitatorCurrencies;
             set
             {
-                SetProperty(ref _allArcaniaCurrencies, value);
+                SetProperty(ref _allMitatorCurrencies, value);
             }
         }
 
@@ -558,10 +558,10 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
             try
             {
                 List<ArcaniaCurrencies> currencies = await BusinessLogic.SharedInstance().GetArcaniaCurrencies();
-                AllArcaniaCurrencies = new ObservableCollection<ArcaniaCurrencies>(currencies);
+                AllMitatorCurrencies = new ObservableCollection<ArcaniaCurrencies>(currencies);
                 if (!IsExpenseAvailable)
                 {
-                    SelectedCurrency = AllArcaniaCurrencies
+                    SelectedCurrency = AllMitatorCurrencies
                         .Where(x => x.CUR_CH_ISO3 == Settings.DestinationCurrency)
                         .FirstOrDefault();
                 }
@@ -649,7 +649,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
             }
 
             Montant = ExpenseDataFromClaims.EXP_N_MONTANT;
-            SelectedCurrency = AllArcaniaCurrencies.Where(v => v.CUR_CH_ISO3 == ExpenseDataFromClaims.EXP_CH_MONAIE).FirstOrDefault();
+            SelectedCurrency = AllMitatorCurrencies.Where(v => v.CUR_CH_ISO3 == ExpenseDataFromClaims.EXP_CH_MONAIE).FirstOrDefault();
             Commentaires = ExpenseDataFromClaims.EXP_CH_COMMENTAIRES;
 
             if (!string.IsNullOrEmpty(ExpenseDataFromClaims.EXD_CH_URL1))

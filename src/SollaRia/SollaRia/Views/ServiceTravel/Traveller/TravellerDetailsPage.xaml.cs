@@ -13,6 +13,11 @@ namespace SollaRia.Views.ServiceTravel
 {
     public partial class TravellerDetailsPage : ContentPage
     {
+        public TravellerDetailsPage()
+        {
+            InitializeComponent();
+        }
+
         private TopNavBar topNavBar;
 
         private void InitializeComponent()
@@ -88,8 +93,8 @@ namespace SollaRia.Views.ServiceTravel
                 IsEditableMode = true,
                 HeightRequest = Device.RuntimePlatform == Device.Android ? 64 : Device.RuntimePlatform == Device.iOS ? 32 : 0
             };
-            titleComboBox.SetBinding(SfComboBox.DataSourceProperty, "AllArcaniaTitles");
-            titleComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedArcaniaTitle");
+            titleComboBox.SetBinding(SfComboBox.DataSourceProperty, "AllMitatorTitles");
+            titleComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMitatorTitle");
             titleComboBox.Unfocused += OnTitleUnfocused;
             titleComboBox.SelectionChanged += OnTitleSelectionChanged;
             titleLayout.InputView = titleComboBox;

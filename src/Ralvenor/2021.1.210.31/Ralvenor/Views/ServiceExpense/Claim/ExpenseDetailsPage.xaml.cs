@@ -17,6 +17,11 @@ namespace SollaRia.Views.ServiceExpense.Claim
 {
     public partial class ExpenseDetailsPage : ContentPage
     {
+        public ExpenseDetailsPage()
+        {
+            InitializeComponent();
+        }
+
         private DataTemplate CreateImageItemTemplate()
         {
             return new DataTemplate(() =>
