@@ -16,7 +16,7 @@ namespace Xamarin.Forms.Build
     {
         const string FormsNs = "http://xamarin.com/schemas/2014/forms";
         const string XNs = "http://schemas.microsoft.com/winfx/2009/xaml";
-        static readonly string[] Templates = { "DataTemplate", "ControlTemplate", "Style" };
+        static readonly string[] Templates = { "DataTemplate", "Style" };
 
         public void Initialize(IncrementalGeneratorInitializationContext context)
         {
@@ -29,7 +29,6 @@ namespace Xamarin.Forms.Build
 
         static void Generate(SourceProductionContext spc, ImmutableArray<(string Path, string Text)> files, Compilation compilation)
         {
-            var hints = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var file in files.OrderBy(f => f.Path, StringComparer.Ordinal))
             {
                 if (file.Text == null) continue;
@@ -72,9 +71,7 @@ namespace Xamarin.Forms.Build
                 sb.AppendLine("    }");
                 if (ns != null) sb.AppendLine("}");
 
-                var hint = cls + ".xaml.g.cs";
-                for (var i = 2; !hints.Add(hint); i++) hint = cls + "." + i + ".xaml.g.cs";
-                spc.AddSource(hint, SourceText.From(sb.ToString(), Encoding.UTF8));
+                spc.AddSource(cls + ".xaml.g.cs", SourceText.From(sb.ToString(), Encoding.UTF8));
             }
         }
 
@@ -96,8 +93,6 @@ namespace Xamarin.Forms.Build
             if (ns == FormsNs) clr = "Xamarin.Forms";
             else if (ns.StartsWith("clr-namespace:", StringComparison.Ordinal))
                 clr = ns.Substring("clr-namespace:".Length).Split(';')[0].Trim();
-            else if (ns.StartsWith("using:", StringComparison.Ordinal))
-                clr = ns.Substring("using:".Length).Trim();
             else return "object";
             var full = clr + "." + e.Name.LocalName;
             var sym = compilation.GetTypeByMetadataName(full) ?? compilation.Assembly.GetTypeByMetadataName(full);

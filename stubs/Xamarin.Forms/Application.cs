@@ -24,7 +24,6 @@ namespace Xamarin.Forms
             {
                 if (value == null) throw new ArgumentNullException(nameof(value));
                 if (mainPage == value) return;
-                OnPropertyChanging();
                 var old = mainPage;
                 if (old != null)
                 {
@@ -50,7 +49,5 @@ namespace Xamarin.Forms
         protected virtual void OnResume() { }
 
         public void SendStart() => OnStart();
-        public void SendSleep() => OnSleep();
-        public void SendResume() => OnResume();
     }
 }

@@ -9,65 +9,48 @@ using System.Runtime.CompilerServices;
 
 namespace Xamarin.Forms
 {
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay, OneWay }
 
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
         public string PropertyName { get; }
         public Type ReturnType { get; }
-        public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        public bool IsReadOnly { get; } // no property here is created read-only
-        internal bool IsAttached { get; }
         internal BindingPropertyChangedDelegate PropertyChanged;
-        internal BindingPropertyChangingDelegate PropertyChanging;
-        internal ValidateValueDelegate ValidateValue;
         internal CoerceValueDelegate CoerceValue;
         internal CreateDefaultValueDelegate DefaultValueCreator;
 
-        BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode,
-            ValidateValueDelegate validateValue, BindingPropertyChangedDelegate propertyChanged, BindingPropertyChangingDelegate propertyChanging,
-            CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator, bool attached)
+        BindableProperty(string propertyName, Type returnType, object defaultValue, BindingMode defaultBindingMode,
+            BindingPropertyChangedDelegate propertyChanged, CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator)
         {
             if (propertyName == null) throw new ArgumentNullException(nameof(propertyName));
             if (returnType == null) throw new ArgumentNullException(nameof(returnType));
-            if (declaringType == null) throw new ArgumentNullException(nameof(declaringType));
             if (defaultValue == null && returnType.IsValueType && Nullable.GetUnderlyingType(returnType) == null)
                 defaultValue = Activator.CreateInstance(returnType);
             PropertyName = propertyName;
             ReturnType = returnType;
-            DeclaringType = declaringType;
             DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode;
-            ValidateValue = validateValue;
             PropertyChanged = propertyChanged;
-            PropertyChanging = propertyChanging;
             CoerceValue = coerceValue;
             DefaultValueCreator = defaultValueCreator;
-            IsAttached = attached;
             object converted = defaultValue;
             DefaultValue = defaultValue != null && TryConvert(ref converted) ? converted : defaultValue;
         }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null,
             CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged,
-                propertyChanging, coerceValue, defaultValueCreator, false);
+            => new BindableProperty(propertyName, returnType, defaultValue, defaultBindingMode, propertyChanged, coerceValue, defaultValueCreator);
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged,
-                propertyChanging, coerceValue, defaultValueCreator, true);
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null,
+            CreateDefaultValueDelegate defaultValueCreator = null)
+            => new BindableProperty(propertyName, returnType, defaultValue, defaultBindingMode, propertyChanged, null, defaultValueCreator);
 
         internal object GetDefaultValue(BindableObject bindable) => DefaultValueCreator != null ? DefaultValueCreator(bindable) : DefaultValue;
 
@@ -108,8 +91,6 @@ namespace Xamarin.Forms
         static MethodInfo FindImplicit(Type on, Type from, Type to)
             => on.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == to
                 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(from));
-
-        public override string ToString() => DeclaringType.Name + "." + PropertyName;
     }
 
     public abstract class BindableObject : INotifyPropertyChanged
@@ -129,7 +110,6 @@ namespace Xamarin.Forms
         object inheritedContext;
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
         public event EventHandler BindingContextChanged;
 
         public object BindingContext
@@ -167,8 +147,6 @@ namespace Xamarin.Forms
         {
             // As in Xamarin.Forms, a value that does not convert is dropped (the real one logs a warning).
             if (!property.TryConvertSafe(ref value)) return;
-            if (property.ValidateValue != null && !property.ValidateValue(this, value))
-                throw new ArgumentException($"Value is an invalid value for {property.PropertyName}", nameof(value));
             if (property.CoerceValue != null) value = property.CoerceValue(this, value);
             var slot = GetSlot(property, true);
             var old = slot.Value;
@@ -178,30 +156,10 @@ namespace Xamarin.Forms
                 slot.Value = value;
                 return;
             }
-            property.PropertyChanging?.Invoke(this, old, value);
-            OnPropertyChanging(property.PropertyName);
             slot.Value = value;
             if (!fromBinding) slot.Binding?.TargetChanged();
             property.PropertyChanged?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            var slot = GetSlot(property, false);
-            if (slot == null || !slot.IsSet) return;
-            var old = slot.Value;
-            var value = property.GetDefaultValue(this);
-            property.PropertyChanging?.Invoke(this, old, value);
-            OnPropertyChanging(property.PropertyName);
-            slot.Value = value;
-            slot.IsSet = false;
-            if (slot.Binding == null) slots.Remove(property);
-            if (!Equals(old, value))
-            {
-                property.PropertyChanged?.Invoke(this, old, value);
-                OnPropertyChanged(property.PropertyName);
-            }
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -222,8 +180,6 @@ namespace Xamarin.Forms
             slot.Binding.Unapply();
             slot.Binding = null;
         }
-
-        internal BindingBase GetBinding(BindableProperty property) => GetSlot(property, false)?.Binding?.Binding;
 
         // A binding on BindingContext itself reads from the context this object inherits (its parent's).
         object BindingSourceFor(BindableProperty property) => property == BindingContextProperty ? inheritedContext : BindingContext;
@@ -253,9 +209,6 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
 
     public static class BindableObjectExtensions

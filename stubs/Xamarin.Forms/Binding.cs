@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms: Binding/BindingBase and the live expression that ties a source path to a target property.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -63,8 +62,7 @@ namespace Xamarin.Forms
             applied = true;
             source = HasOwnSource ? ((Binding)Binding).Source : context;
             Listen();
-            if (Mode == BindingMode.OneWayToSource) TargetChanged();
-            else PushToTarget();
+            PushToTarget();
         }
 
         public void Unapply()
@@ -78,7 +76,6 @@ namespace Xamarin.Forms
         {
             foreach (var (npc, handler) in listeners) npc.PropertyChanged -= handler;
             listeners.Clear();
-            if (Mode == BindingMode.OneTime) return;
             var current = source;
             foreach (var part in parts)
             {
@@ -88,7 +85,7 @@ namespace Xamarin.Forms
                     var name = part.Name;
                     PropertyChangedEventHandler handler = (s, e) =>
                     {
-                        if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name || (part.IsIndexer && e.PropertyName.StartsWith(name, StringComparison.Ordinal)))
+                        if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name)
                             SourceChanged();
                     };
                     npc.PropertyChanged += handler;
@@ -102,7 +99,7 @@ namespace Xamarin.Forms
         {
             if (!applied) return;
             Listen();
-            if (writingBack || Mode == BindingMode.OneWayToSource) return;
+            if (writingBack) return;
             PushToTarget();
         }
 
@@ -122,10 +119,10 @@ namespace Xamarin.Forms
             target.SetValueCore(property, value, true);
         }
 
-        // The target changed on its own (user input or code): TwoWay and OneWayToSource write it back.
+        // The target changed on its own (user input or code): TwoWay writes it back.
         public void TargetChanged()
         {
-            if (!applied || (Mode != BindingMode.TwoWay && Mode != BindingMode.OneWayToSource) || parts.Count == 0) return;
+            if (!applied || Mode != BindingMode.TwoWay || parts.Count == 0) return;
             var holder = source;
             for (var i = 0; i < parts.Count - 1; i++)
                 if (holder == null || !parts[i].TryGet(holder, out holder)) return;
@@ -133,15 +130,13 @@ namespace Xamarin.Forms
             writingBack = true;
             try { parts[parts.Count - 1].TrySet(holder, target.GetValue(property)); }
             finally { writingBack = false; }
-            if (Mode == BindingMode.TwoWay) Listen();
+            Listen();
         }
     }
 
     internal sealed class PathPart
     {
         public string Name;
-        public string Index;
-        public bool IsIndexer => Index != null;
 
         public static List<PathPart> Parse(string path)
         {
@@ -150,17 +145,7 @@ namespace Xamarin.Forms
             foreach (var raw in path.Trim().Split('.'))
             {
                 var piece = raw.Trim();
-                if (piece.Length == 0) continue;
-                var bracket = piece.IndexOf('[');
-                if (bracket < 0) { list.Add(new PathPart { Name = piece }); continue; }
-                if (bracket > 0) list.Add(new PathPart { Name = piece.Substring(0, bracket) });
-                var rest = piece.Substring(bracket);
-                while (rest.StartsWith("["))
-                {
-                    var close = rest.IndexOf(']');
-                    list.Add(new PathPart { Name = "Item", Index = rest.Substring(1, close - 1).Trim() });
-                    rest = rest.Substring(close + 1);
-                }
+                if (piece.Length > 0) list.Add(new PathPart { Name = piece });
             }
             return list;
         }
@@ -170,27 +155,18 @@ namespace Xamarin.Forms
             for (var t = type; t != null; t = t.BaseType)
             {
                 var p = t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => IsIndexer ? x.GetIndexParameters().Length == 1 : x.Name == Name && x.GetIndexParameters().Length == 0);
+                    .FirstOrDefault(x => x.Name == Name && x.GetIndexParameters().Length == 0);
                 if (p != null) return p;
             }
-            if (!type.IsInterface) return null;
-            return type.GetInterfaces().Select(Find).FirstOrDefault(p => p != null);
-        }
-
-        object[] IndexArgs(PropertyInfo p)
-        {
-            var type = p.GetIndexParameters()[0].ParameterType;
-            return new[] { type == typeof(string) || type == typeof(object) ? Index : Convert.ChangeType(Index, type, CultureInfo.InvariantCulture) };
+            return null;
         }
 
         public bool TryGet(object holder, out object value)
         {
             value = null;
-            if (IsIndexer && holder is Array array) { value = array.GetValue(int.Parse(Index, CultureInfo.InvariantCulture)); return true; }
             var p = Find(holder.GetType());
             if (p == null || !p.CanRead) return false;
-            try { value = IsIndexer ? p.GetValue(holder, IndexArgs(p)) : p.GetValue(holder); }
-            catch (TargetInvocationException) when (IsIndexer) { return false; }
+            value = p.GetValue(holder);
             return true;
         }
 
@@ -199,8 +175,7 @@ namespace Xamarin.Forms
             var p = Find(holder.GetType());
             if (p == null || !p.CanWrite || p.SetMethod == null || !p.SetMethod.IsPublic) return;
             if (!ConvertTo(p.PropertyType, ref value)) return;
-            if (IsIndexer) p.SetValue(holder, value, IndexArgs(p));
-            else p.SetValue(holder, value);
+            p.SetValue(holder, value);
         }
 
         static bool ConvertTo(Type type, ref object value)

@@ -9,20 +9,13 @@ namespace Xamarin.Forms
         readonly Action<object> execute;
         readonly Func<object, bool> canExecute;
 
-        public Command(Action<object> execute)
-        {
-            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-        }
+        public Command(Action<object> execute) => this.execute = execute;
 
-        public Command(Action execute) : this(execute == null ? null : new Action<object>(o => execute())) { }
+        public Command(Action execute) : this(o => execute()) { }
 
-        public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute)
-        {
-            this.canExecute = canExecute ?? throw new ArgumentNullException(nameof(canExecute));
-        }
+        public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute) => this.canExecute = canExecute;
 
-        public Command(Action execute, Func<bool> canExecute)
-            : this(execute == null ? null : new Action<object>(o => execute()), canExecute == null ? null : new Func<object, bool>(o => canExecute())) { }
+        public Command(Action execute, Func<bool> canExecute) : this(o => execute(), o => canExecute()) { }
 
         public event EventHandler CanExecuteChanged;
 
@@ -35,17 +28,10 @@ namespace Xamarin.Forms
 
     public sealed class Command<T> : Command
     {
-        public Command(Action<T> execute) : base(o => { if (IsValidParameter(o)) execute((T)o); })
-        {
-            if (execute == null) throw new ArgumentNullException(nameof(execute));
-        }
+        public Command(Action<T> execute) : base(o => { if (IsValidParameter(o)) execute((T)o); }) { }
 
         public Command(Action<T> execute, Func<T, bool> canExecute)
-            : base(o => { if (IsValidParameter(o)) execute((T)o); }, o => IsValidParameter(o) && canExecute((T)o))
-        {
-            if (execute == null) throw new ArgumentNullException(nameof(execute));
-            if (canExecute == null) throw new ArgumentNullException(nameof(canExecute));
-        }
+            : base(o => { if (IsValidParameter(o)) execute((T)o); }, o => IsValidParameter(o) && canExecute((T)o)) { }
 
         static bool IsValidParameter(object o)
         {

@@ -7,21 +7,13 @@ namespace Xamarin.Forms
     {
         public DataTemplate() { }
 
-        public DataTemplate(Type type)
-        {
-            if (type == null) throw new ArgumentNullException(nameof(type));
-            LoadTemplate = () => Activator.CreateInstance(type);
-        }
+        public DataTemplate(Type type) => LoadTemplate = () => Activator.CreateInstance(type);
 
-        public DataTemplate(Func<object> loadTemplate) => LoadTemplate = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate));
+        public DataTemplate(Func<object> loadTemplate) => LoadTemplate = loadTemplate;
 
         public Func<object> LoadTemplate { get; set; }
 
-        public object CreateContent()
-        {
-            if (LoadTemplate == null) throw new InvalidOperationException("LoadTemplate should not be null");
-            return LoadTemplate();
-        }
+        public object CreateContent() => LoadTemplate();
     }
 
     public abstract class Cell : Element { }
@@ -37,7 +29,6 @@ namespace Xamarin.Forms
             set
             {
                 if (view == value) return;
-                OnPropertyChanging();
                 RemoveLogicalChild(view);
                 view = value;
                 AddLogicalChild(value);

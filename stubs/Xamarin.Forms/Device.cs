@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms: Device (the platform is Android; main-thread dispatch through Forms.Init's context).
 using System;
-using System.Threading;
 
 namespace Xamarin.Forms
 {
@@ -11,7 +10,7 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform => Android;
 
-        // Posts to the main thread's loop; runs inline when there is no loop, or when already on it with no loop captured.
+        // Posts to the main thread's loop; runs inline when Forms.Init captured none.
         public static void BeginInvokeOnMainThread(Action action)
         {
             var main = Forms.MainThread;

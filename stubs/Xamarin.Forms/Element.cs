@@ -16,7 +16,7 @@ namespace Xamarin.Forms
         public string StyleId
         {
             get => styleId;
-            set { if (styleId == value) return; OnPropertyChanging(); styleId = value; OnPropertyChanged(); }
+            set { if (styleId == value) return; styleId = value; OnPropertyChanged(); }
         }
 
         public Element Parent
@@ -25,10 +25,8 @@ namespace Xamarin.Forms
             set
             {
                 if (parent == value) return;
-                OnPropertyChanging();
                 parent = value;
                 SetInheritedBindingContext(this, value?.BindingContext);
-                OnParentSet();
                 OnPropertyChanged();
             }
         }
@@ -38,7 +36,6 @@ namespace Xamarin.Forms
             if (child == null || logicalChildren.Contains(child)) return;
             logicalChildren.Add(child);
             child.Parent = this;
-            OnChildAdded(child);
         }
 
         protected void InsertLogicalChild(int index, Element child)
@@ -46,26 +43,13 @@ namespace Xamarin.Forms
             if (child == null || logicalChildren.Contains(child)) return;
             logicalChildren.Insert(index, child);
             child.Parent = this;
-            OnChildAdded(child);
         }
 
         protected void RemoveLogicalChild(Element child)
         {
             if (child == null || !logicalChildren.Remove(child)) return;
             if (child.parent == this) child.Parent = null;
-            OnChildRemoved(child);
         }
-
-        protected void ClearLogicalChildren()
-        {
-            for (var i = logicalChildren.Count - 1; i >= 0; i--) RemoveLogicalChild(logicalChildren[i]);
-        }
-
-        protected virtual void OnChildAdded(Element child) { }
-
-        protected virtual void OnChildRemoved(Element child) { }
-
-        protected virtual void OnParentSet() { }
 
         protected override void OnBindingContextChanged()
         {
@@ -75,7 +59,7 @@ namespace Xamarin.Forms
             base.OnBindingContextChanged();
         }
 
-        // Bindable objects that are not logical children but take this element's BindingContext (gesture recognizers, behaviors...).
+        // Bindable objects that are not logical children but take this element's BindingContext (gesture recognizers, formatted text).
         internal virtual IEnumerable<BindableObject> OtherBoundChildren() => Array.Empty<BindableObject>();
 
         internal INameScope FindNameScope()
@@ -108,7 +92,6 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
@@ -125,8 +108,6 @@ namespace Xamarin.Forms.Internals
             if (names.ContainsKey(name)) throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope", nameof(name));
             names[name] = scopedElement;
         }
-
-        public void UnregisterName(string name) => names.Remove(name);
 
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
 

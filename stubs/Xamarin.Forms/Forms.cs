@@ -5,15 +5,12 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         // The thread that calls Init is the main (UI) thread: its SynchronizationContext runs Device.BeginInvokeOnMainThread.
         internal static SynchronizationContext MainThread { get; private set; }
 
         public static void Init()
         {
             MainThread = SynchronizationContext.Current;
-            IsInitialized = true;
         }
     }
 }

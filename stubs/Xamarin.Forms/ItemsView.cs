@@ -24,8 +24,7 @@ namespace Xamarin.Forms
 
     public class LinearItemsLayout : ItemsLayout
     {
-        public static readonly BindableProperty ItemSpacingProperty = BindableProperty.Create(nameof(ItemSpacing), typeof(double), typeof(LinearItemsLayout), 0d,
-            validateValue: (b, v) => (double)v >= 0);
+        public static readonly BindableProperty ItemSpacingProperty = BindableProperty.Create(nameof(ItemSpacing), typeof(double), typeof(LinearItemsLayout), 0d);
 
         public LinearItemsLayout([Parameter("Orientation")] ItemsLayoutOrientation orientation) : base(orientation) { }
 
@@ -34,12 +33,9 @@ namespace Xamarin.Forms
 
     public class GridItemsLayout : ItemsLayout
     {
-        public static readonly BindableProperty SpanProperty = BindableProperty.Create(nameof(Span), typeof(int), typeof(GridItemsLayout), 1,
-            validateValue: (b, v) => (int)v >= 1);
-        public static readonly BindableProperty VerticalItemSpacingProperty = BindableProperty.Create(nameof(VerticalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d,
-            validateValue: (b, v) => (double)v >= 0);
-        public static readonly BindableProperty HorizontalItemSpacingProperty = BindableProperty.Create(nameof(HorizontalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d,
-            validateValue: (b, v) => (double)v >= 0);
+        public static readonly BindableProperty SpanProperty = BindableProperty.Create(nameof(Span), typeof(int), typeof(GridItemsLayout), 1);
+        public static readonly BindableProperty VerticalItemSpacingProperty = BindableProperty.Create(nameof(VerticalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d);
+        public static readonly BindableProperty HorizontalItemSpacingProperty = BindableProperty.Create(nameof(HorizontalItemSpacing), typeof(double), typeof(GridItemsLayout), 0d);
 
         public GridItemsLayout([Parameter("Orientation")] ItemsLayoutOrientation orientation) : base(orientation) { }
 
@@ -200,14 +196,12 @@ namespace Xamarin.Forms
         static readonly BindableProperty ItemViewsProperty = BindableProperty.CreateAttached("ItemViews", typeof(object), typeof(Layout<View>), null);
 
         public static IEnumerable GetItemsSource(BindableObject b) => (IEnumerable)b.GetValue(ItemsSourceProperty);
-        public static void SetItemsSource(BindableObject b, IEnumerable value) => b.SetValue(ItemsSourceProperty, value);
         public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
-        public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
 
         // The layout's Children become the item views.
         static void Realize(BindableObject bindable)
         {
-            if (!(bindable is Layout<View> layout)) throw new InvalidOperationException("BindableLayout works on a Layout<View>");
+            var layout = (Layout<View>)bindable;
             var views = (ItemViews)layout.GetValue(ItemViewsProperty);
             if (views == null)
             {

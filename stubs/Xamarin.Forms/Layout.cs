@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.Forms: layouts and single-content views (children kept as logical children; no layout maths).
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -17,11 +16,9 @@ namespace Xamarin.Forms
         public bool IsClippedToBounds { get => (bool)GetValue(IsClippedToBoundsProperty); set => SetValue(IsClippedToBoundsProperty, value); }
 
         // Keeps the logical children in step with a children collection.
-        internal void SyncChildren<T>(IList<T> items, NotifyCollectionChangedEventArgs e) where T : Element
+        internal void SyncChildren<T>(NotifyCollectionChangedEventArgs e) where T : Element
         {
-            if (e.Action != NotifyCollectionChangedAction.Reset)
-                foreach (var old in e.OldItems?.Cast<T>() ?? Enumerable.Empty<T>()) RemoveLogicalChild(old);
-            foreach (var gone in LogicalChildren.OfType<T>().Where(c => !items.Contains(c)).ToList()) RemoveLogicalChild(gone);
+            foreach (var old in e.OldItems?.Cast<T>() ?? Enumerable.Empty<T>()) RemoveLogicalChild(old);
             var index = e.NewStartingIndex;
             foreach (var added in e.NewItems?.Cast<T>() ?? Enumerable.Empty<T>())
             {
@@ -41,7 +38,7 @@ namespace Xamarin.Forms
         internal Layout(ObservableCollection<T> children)
         {
             this.children = children;
-            children.CollectionChanged += (s, e) => SyncChildren(children, e);
+            children.CollectionChanged += (s, e) => SyncChildren<T>(e);
         }
 
         public IList<T> Children => children;
@@ -81,10 +78,10 @@ namespace Xamarin.Forms
 
     public class Grid : Layout<View>
     {
-        public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0, validateValue: (b, v) => (int)v >= 0);
-        public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0, validateValue: (b, v) => (int)v >= 0);
-        public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
-        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1, validateValue: (b, v) => (int)v >= 1);
+        public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
+        public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0);
+        public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);
+        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1);
         public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 6d);
         public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 6d);
         public static readonly BindableProperty RowDefinitionsProperty = BindableProperty.Create(nameof(RowDefinitions), typeof(RowDefinitionCollection), typeof(Grid), null,
@@ -111,10 +108,6 @@ namespace Xamarin.Forms
             set => SetValue(ColumnDefinitionsProperty, value);
         }
 
-        public static int GetRow(BindableObject bindable) => (int)bindable.GetValue(RowProperty);
-        public static int GetColumn(BindableObject bindable) => (int)bindable.GetValue(ColumnProperty);
-        public static int GetRowSpan(BindableObject bindable) => (int)bindable.GetValue(RowSpanProperty);
-        public static int GetColumnSpan(BindableObject bindable) => (int)bindable.GetValue(ColumnSpanProperty);
         public static void SetRow(BindableObject bindable, int value) => bindable.SetValue(RowProperty, value);
         public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue(ColumnProperty, value);
         public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue(RowSpanProperty, value);
@@ -128,20 +121,10 @@ namespace Xamarin.Forms
 
         sealed class GridList : ObservableCollection<View>, IGridList<View>
         {
-            public void Add(View view, int left, int top)
-            {
-                if (left < 0) throw new ArgumentOutOfRangeException(nameof(left));
-                if (top < 0) throw new ArgumentOutOfRangeException(nameof(top));
-                Add(view, left, left + 1, top, top + 1);
-            }
+            public void Add(View view, int left, int top) => Add(view, left, left + 1, top, top + 1);
 
             public void Add(View view, int left, int right, int top, int bottom)
             {
-                if (left < 0) throw new ArgumentOutOfRangeException(nameof(left));
-                if (top < 0) throw new ArgumentOutOfRangeException(nameof(top));
-                if (left >= right) throw new ArgumentOutOfRangeException(nameof(right));
-                if (top >= bottom) throw new ArgumentOutOfRangeException(nameof(bottom));
-                if (view == null) throw new ArgumentNullException(nameof(view));
                 SetRow(view, top);
                 SetRowSpan(view, bottom - top);
                 SetColumn(view, left);
@@ -192,15 +175,9 @@ namespace Xamarin.Forms
         public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-        public double ScrollX { get; private set; }
-        public double ScrollY { get; private set; }
 
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            ScrollX = x;
-            ScrollY = y;
-            return Task.CompletedTask;
-        }
+        // Nothing is drawn, so there is no scroll position to move.
+        public Task ScrollToAsync(double x, double y, bool animated) => Task.CompletedTask;
 
         void Swap(View oldChild, View newChild)
         {

@@ -4,21 +4,17 @@ using System.Linq;
 
 namespace Xamarin.Forms
 {
-    [ContentProperty("Platforms")]
     public class OnPlatform<T>
     {
         public IList<On> Platforms { get; } = new List<On>();
 
-        public T Default { get; set; }
-
         public static implicit operator T(OnPlatform<T> onPlatform)
         {
             var on = onPlatform.Platforms.FirstOrDefault(p => p.Platform != null && p.Platform.Contains(Device.RuntimePlatform));
-            return on == null ? onPlatform.Default : (T)on.Value;
+            return on == null ? default : (T)on.Value;
         }
     }
 
-    [ContentProperty("Value")]
     public class On
     {
         public IList<string> Platform { get; set; }

@@ -6,19 +6,11 @@ using System.Reflection;
 
 namespace Xamarin.Forms
 {
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
     public static class DependencyService
     {
         static readonly object gate = new object();
-        static readonly List<Type> types = new List<Type>();
         static readonly Dictionary<Type, Type> implementations = new Dictionary<Type, Type>();
         static readonly Dictionary<Type, object> instances = new Dictionary<Type, object>();
-
-        public static void Register<T>() where T : class
-        {
-            lock (gate) if (!types.Contains(typeof(T))) types.Add(typeof(T));
-        }
 
         public static void Register<T, TImpl>() where T : class where TImpl : class, T
         {
@@ -29,25 +21,14 @@ namespace Xamarin.Forms
             }
         }
 
-        public static void RegisterSingleton<T>(T instance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (gate)
             {
-                implementations[typeof(T)] = instance.GetType();
-                instances[typeof(T)] = instance;
-            }
-        }
-
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
-        {
-            lock (gate)
-            {
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance && instances.TryGetValue(typeof(T), out var existing)) return (T)existing;
-                if (!implementations.TryGetValue(typeof(T), out var impl))
-                    impl = types.FirstOrDefault(t => typeof(T).IsAssignableFrom(t));
-                if (impl == null) return null;
+                if (instances.TryGetValue(typeof(T), out var existing)) return (T)existing;
+                if (!implementations.TryGetValue(typeof(T), out var impl)) return null;
                 var created = (T)Activator.CreateInstance(impl);
-                if (fetchTarget == DependencyFetchTarget.GlobalInstance) instances[typeof(T)] = created;
+                instances[typeof(T)] = created;
                 return created;
             }
         }
@@ -58,16 +39,14 @@ namespace Xamarin.Forms
         sealed class Subscription
         {
             public WeakReference Subscriber;
-            public object Source;
             public WeakReference Target;
             public MethodInfo Method;
             public Delegate Strong;
 
             public bool Alive => Subscriber.IsAlive && (Strong != null || Target == null || Target.IsAlive);
 
-            public void Invoke(object sender, object[] args)
+            public void Invoke(object[] args)
             {
-                if (Source != null && !ReferenceEquals(Source, sender)) return;
                 if (Strong != null) Strong.DynamicInvoke(args);
                 else Method.Invoke(Target?.Target, args);
             }
@@ -78,32 +57,26 @@ namespace Xamarin.Forms
         public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
         {
             if (sender == null) throw new ArgumentNullException(nameof(sender));
-            Raise(message, typeof(TSender), typeof(TArgs), sender, new object[] { sender, args });
+            Raise(message, typeof(TSender), typeof(TArgs), new object[] { sender, args });
         }
 
         public static void Send<TSender>(TSender sender, string message) where TSender : class
         {
             if (sender == null) throw new ArgumentNullException(nameof(sender));
-            Raise(message, typeof(TSender), null, sender, new object[] { sender });
+            Raise(message, typeof(TSender), null, new object[] { sender });
         }
 
-        public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), typeof(TArgs), callback, source);
+        public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback) where TSender : class
+            => Add(subscriber, message, typeof(TSender), typeof(TArgs), callback);
 
-        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), null, callback, source);
+        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback) where TSender : class
+            => Add(subscriber, message, typeof(TSender), null, callback);
 
-        public static void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class
-            => Remove(subscriber, message, typeof(TSender), typeof(TArgs));
-
-        public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
-            => Remove(subscriber, message, typeof(TSender), null);
-
-        static void Add(object subscriber, string message, Type sender, Type args, Delegate callback, object source)
+        static void Add(object subscriber, string message, Type sender, Type args, Delegate callback)
         {
             if (subscriber == null) throw new ArgumentNullException(nameof(subscriber));
             if (callback == null) throw new ArgumentNullException(nameof(callback));
-            var s = new Subscription { Subscriber = new WeakReference(subscriber), Source = source, Method = callback.GetMethodInfo() };
+            var s = new Subscription { Subscriber = new WeakReference(subscriber), Method = callback.GetMethodInfo() };
             if (callback.Target == null || ReferenceEquals(callback.Target, subscriber)) s.Target = callback.Target == null ? null : new WeakReference(callback.Target);
             else s.Strong = callback;
             lock (subscriptions)
@@ -114,14 +87,7 @@ namespace Xamarin.Forms
             }
         }
 
-        static void Remove(object subscriber, string message, Type sender, Type args)
-        {
-            lock (subscriptions)
-                if (subscriptions.TryGetValue((message, sender, args), out var list))
-                    list.RemoveAll(s => !s.Subscriber.IsAlive || ReferenceEquals(s.Subscriber.Target, subscriber));
-        }
-
-        static void Raise(string message, Type sender, Type args, object senderObject, object[] callArgs)
+        static void Raise(string message, Type sender, Type args, object[] callArgs)
         {
             if (message == null) throw new ArgumentNullException(nameof(message));
             List<Subscription> copy;
@@ -132,7 +98,7 @@ namespace Xamarin.Forms
                 copy = list.ToList();
             }
             foreach (var s in copy)
-                if (s.Alive) s.Invoke(senderObject, callArgs);
+                if (s.Alive) s.Invoke(callArgs);
         }
     }
 }

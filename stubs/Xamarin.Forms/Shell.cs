@@ -2,46 +2,38 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    public enum ShellNavigationSource { Unknown, Push, Pop, PopToRoot, Insert, Remove, ShellItemChanged, ShellSectionChanged, ShellContentChanged }
+    public enum ShellNavigationSource { Push, Pop, PopToRoot, ShellItemChanged, ShellSectionChanged, ShellContentChanged }
 
     public class ShellNavigationState
     {
-        public ShellNavigationState() { }
         public ShellNavigationState(string location) => Location = new Uri(location, UriKind.RelativeOrAbsolute);
-        public ShellNavigationState(Uri location) => Location = location;
 
         public Uri Location { get; }
 
         public static implicit operator ShellNavigationState(string value) => new ShellNavigationState(value);
-        public static implicit operator ShellNavigationState(Uri value) => new ShellNavigationState(value);
-        public override string ToString() => Location?.ToString();
     }
 
     public class ShellNavigatingEventArgs : EventArgs
     {
-        public ShellNavigatingEventArgs(ShellNavigationState current, ShellNavigationState target, ShellNavigationSource source, bool canCancel)
+        public ShellNavigatingEventArgs(ShellNavigationState current, ShellNavigationState target, ShellNavigationSource source)
         {
             Current = current;
             Target = target;
             Source = source;
-            CanCancel = canCancel;
         }
 
         public ShellNavigationState Current { get; }
         public ShellNavigationState Target { get; }
         public ShellNavigationSource Source { get; }
-        public bool CanCancel { get; }
-        public bool Cancelled { get; private set; }
+        internal bool Cancelled { get; private set; }
 
         public bool Cancel()
         {
-            if (!CanCancel) return false;
             Cancelled = true;
             return true;
         }
@@ -54,24 +46,11 @@ namespace Xamarin.Forms
 
         public static void RegisterRoute(string route, Type type)
         {
-            if (string.IsNullOrWhiteSpace(route)) throw new ArgumentNullException(nameof(route), "Route cannot be an empty string");
-            if (type == null) throw new ArgumentNullException(nameof(type));
-            if (route.StartsWith("/")) throw new ArgumentException("Route cannot start with '/'", nameof(route));
             lock (routes)
             {
                 if (routes.TryGetValue(route, out var existing) && existing != type) throw new ArgumentException($"Duplicated Route: \"{route}\"");
                 routes[route] = type;
             }
-        }
-
-        public static void UnRegisterRoute(string route)
-        {
-            lock (routes) routes.Remove(route);
-        }
-
-        internal static Type Find(string route)
-        {
-            lock (routes) return routes.TryGetValue(route, out var type) ? type : null;
         }
 
         internal static string NewDefault(object element) => "D_FAULT_" + element.GetType().Name + System.Threading.Interlocked.Increment(ref defaults);
@@ -110,9 +89,6 @@ namespace Xamarin.Forms
         {
             items.CollectionChanged += (s, e) =>
             {
-                if (e.Action != NotifyCollectionChangedAction.Reset)
-                    foreach (var old in e.OldItems?.Cast<T>() ?? Enumerable.Empty<T>()) RemoveLogicalChild(old);
-                foreach (var gone in LogicalChildren.OfType<T>().Where(c => !items.Contains(c)).ToList()) RemoveLogicalChild(gone);
                 foreach (var added in e.NewItems?.Cast<T>() ?? Enumerable.Empty<T>()) AddLogicalChild(added);
                 firstAdded();
             };
@@ -121,16 +97,12 @@ namespace Xamarin.Forms
 
     public class ShellGroupItem : BaseShellItem { }
 
-    [ContentProperty(nameof(Content))]
     public class ShellContent : BaseShellItem
     {
-        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(object), typeof(ShellContent), null,
-            propertyChanged: (b, o, n) => ((ShellContent)b).Swap(o as Element, n as Element));
         public static readonly BindableProperty ContentTemplateProperty = BindableProperty.Create(nameof(ContentTemplate), typeof(DataTemplate), typeof(ShellContent), null);
 
         Page created;
 
-        public object Content { get => GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public DataTemplate ContentTemplate { get => (DataTemplate)GetValue(ContentTemplateProperty); set => SetValue(ContentTemplateProperty, value); }
 
         // The page this content shows; a template makes it the first time it is needed.
@@ -138,7 +110,6 @@ namespace Xamarin.Forms
         {
             get
             {
-                if (Content is Page page) return page;
                 if (created == null && ContentTemplate != null)
                 {
                     created = ContentTemplate.CreateContent() as Page
@@ -147,12 +118,6 @@ namespace Xamarin.Forms
                 }
                 return created;
             }
-        }
-
-        void Swap(Element oldChild, Element newChild)
-        {
-            RemoveLogicalChild(oldChild);
-            AddLogicalChild(newChild);
         }
     }
 
@@ -214,8 +179,6 @@ namespace Xamarin.Forms
             stack.Remove(page);
             RemoveLogicalChild(page);
         }
-
-        internal IEnumerable<string> PushedRoutes => stack.Skip(1).Select(p => p.ShellRoute);
 
         public static implicit operator ShellSection(ShellContent shellContent)
         {
@@ -303,20 +266,9 @@ namespace Xamarin.Forms
         }
 
         internal void SetCurrent(ShellSection section) => currentItem = section;
-
-        public static implicit operator ShellItem(ShellSection shellSection)
-        {
-            var item = new ShellItem { Route = "IMPL_" + shellSection.Route };
-            item.Items.Add(shellSection);
-            return item;
-        }
-
-        public static implicit operator ShellItem(ShellContent shellContent) => (ShellSection)shellContent;
     }
 
     public class TabBar : ShellItem { }
-
-    public class FlyoutItem : ShellItem { }
 
     [ContentProperty(nameof(Items))]
     public class Shell : Page
@@ -340,9 +292,6 @@ namespace Xamarin.Forms
             Items = new ShellElementCollection<ShellItem>();
             Items.CollectionChanged += (s, e) =>
             {
-                if (e.Action != NotifyCollectionChangedAction.Reset)
-                    foreach (var old in e.OldItems?.Cast<ShellItem>() ?? Enumerable.Empty<ShellItem>()) RemoveLogicalChild(old);
-                foreach (var gone in LogicalChildren.OfType<ShellItem>().Where(c => !Items.Contains(c)).ToList()) RemoveLogicalChild(gone);
                 foreach (var added in e.NewItems?.Cast<ShellItem>() ?? Enumerable.Empty<ShellItem>()) AddLogicalChild(added);
                 if (currentItem == null || !Items.Contains(currentItem)) currentItem = Items.FirstOrDefault(i => i.IsVisible);
             };
@@ -367,14 +316,11 @@ namespace Xamarin.Forms
         // The page on screen inside the shell: the top of the current section's stack.
         public Page CurrentPage => CurrentSection?.DisplayedPage;
 
-        public ShellNavigationState CurrentState => StateOf(currentItem, CurrentSection, CurrentSection?.CurrentItem, CurrentSection?.PushedRoutes);
+        public ShellNavigationState CurrentState => StateOf(currentItem, CurrentSection, CurrentSection?.CurrentItem);
 
         internal override Page ShownChild => CurrentPage;
 
-        public static bool GetNavBarIsVisible(BindableObject obj) => (bool)obj.GetValue(NavBarIsVisibleProperty);
         public static void SetNavBarIsVisible(BindableObject obj, bool value) => obj.SetValue(NavBarIsVisibleProperty, value);
-        public static bool GetTabBarIsVisible(BindableObject obj) => (bool)obj.GetValue(TabBarIsVisibleProperty);
-        public static void SetTabBarIsVisible(BindableObject obj, bool value) => obj.SetValue(TabBarIsVisibleProperty, value);
 
         protected virtual void OnNavigating(ShellNavigatingEventArgs args) { }
 
@@ -391,86 +337,35 @@ namespace Xamarin.Forms
             return base.OnBackButtonPressed();
         }
 
-        public Task GoToAsync(ShellNavigationState state) => GoToAsync(state, true);
-
-        public Task GoToAsync(ShellNavigationState state, bool animate)
+        // "//route" with the route of a section: the shell shows that section, back at its root.
+        public Task GoToAsync(ShellNavigationState state)
         {
-            var uri = state?.Location?.OriginalString ?? throw new ArgumentNullException(nameof(state));
-            var segments = uri.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (uri.StartsWith("//", StringComparison.Ordinal))
-            {
-                ShellItem item = null;
-                ShellSection section = null;
-                ShellContent content = null;
-                var i = 0;
-                for (; i < segments.Count; i++)
-                {
-                    var seg = segments[i];
-                    if (item == null)
-                    {
-                        item = Items.FirstOrDefault(x => x.Route == seg);
-                        if (item == null)
-                        {
-                            section = Items.SelectMany(x => x.Items).FirstOrDefault(x => x.Route == seg);
-                            if (section == null)
-                            {
-                                content = Items.SelectMany(x => x.Items).SelectMany(x => x.Items).FirstOrDefault(x => x.Route == seg);
-                                section = content?.Parent as ShellSection;
-                            }
-                            item = section?.Parent as ShellItem;
-                            if (item == null) throw new ArgumentException("unable to figure out route for: " + uri, nameof(state));
-                        }
-                    }
-                    else if (section == null && item.Items.FirstOrDefault(x => x.Route == seg) is ShellSection s) section = s;
-                    else if (content == null && (section ?? item.CurrentItem)?.Items.FirstOrDefault(x => x.Route == seg) is ShellContent c) { section = section ?? item.CurrentItem; content = c; }
-                    else break;
-                }
-                if (item == null) throw new ArgumentException("unable to figure out route for: " + uri, nameof(state));
-                section = section ?? item.CurrentItem;
-                content = content ?? section?.CurrentItem;
-                var pages = segments.Skip(i).Select(CreateRoutePage).ToList();
-                Navigate(item, section, content, pages, true, SourceFor(item, section, content, pages.Count));
-                return Task.CompletedTask;
-            }
-            var current = CurrentSection ?? throw new InvalidOperationException("Shell has no current section");
-            if (segments.All(s => s == ".."))
-            {
-                Pop(current, Math.Max(1, current.Stack.Count - segments.Count), segments.Count == 1 ? ShellNavigationSource.Pop : ShellNavigationSource.PopToRoot);
-                return Task.CompletedTask;
-            }
-            var pushed = segments.Select(CreateRoutePage).ToList();
-            Navigate(currentItem, current, current.CurrentItem, pushed, false, ShellNavigationSource.Push);
+            var route = state.Location.OriginalString.TrimStart('/');
+            var section = Items.SelectMany(x => x.Items).FirstOrDefault(x => x.Route == route)
+                ?? throw new ArgumentException("unable to figure out route for: " + route, nameof(state));
+            var item = (ShellItem)section.Parent;
+            Navigate(item, section, section.CurrentItem, null, true, SourceFor(item, section, section.CurrentItem));
             return Task.CompletedTask;
         }
 
-        static Page CreateRoutePage(string route)
-        {
-            var type = Routing.Find(route) ?? throw new ArgumentException("unable to figure out route for: " + route);
-            var page = (Page)Activator.CreateInstance(type);
-            page.ShellRoute = route;
-            return page;
-        }
-
-        ShellNavigationSource SourceFor(ShellItem item, ShellSection section, ShellContent content, int pushes)
+        ShellNavigationSource SourceFor(ShellItem item, ShellSection section, ShellContent content)
         {
             if (item != currentItem) return ShellNavigationSource.ShellItemChanged;
             if (section != CurrentSection) return ShellNavigationSource.ShellSectionChanged;
             if (content != CurrentSection?.CurrentItem) return ShellNavigationSource.ShellContentChanged;
-            if (pushes > 0) return ShellNavigationSource.Push;
             return ShellNavigationSource.PopToRoot;
         }
 
-        static ShellNavigationState StateOf(ShellItem item, ShellSection section, ShellContent content, IEnumerable<string> pushed)
+        static ShellNavigationState StateOf(ShellItem item, ShellSection section, ShellContent content)
         {
             var parts = new[] { item?.Route, section?.Route, content?.Route }
-                .Where(r => r != null && !Routing.IsDefault(r) && !r.StartsWith("IMPL_", StringComparison.Ordinal))
-                .Concat((pushed ?? Enumerable.Empty<string>()).Where(r => r != null));
+                .Where(r => r != null && !Routing.IsDefault(r) && !r.StartsWith("IMPL_", StringComparison.Ordinal));
             return new ShellNavigationState("//" + string.Join("/", parts));
         }
 
         bool Propose(ShellNavigationState target, ShellNavigationSource source)
         {
-            var args = new ShellNavigatingEventArgs(CurrentState, target, source, true);
+            var args = new ShellNavigatingEventArgs(CurrentState, target, source);
             OnNavigating(args);
             return !args.Cancelled;
         }
@@ -478,10 +373,7 @@ namespace Xamarin.Forms
         // Moves the shell to item/section/content (optionally back to the section's root), then pushes pages; false if cancelled.
         internal bool Navigate(ShellItem item, ShellSection section, ShellContent content, IList<Page> push, bool toRoot, ShellNavigationSource source)
         {
-            if (item == null) throw new ArgumentNullException(nameof(item));
-            var routes = (toRoot || section != CurrentSection ? Enumerable.Empty<string>() : section?.PushedRoutes ?? Enumerable.Empty<string>())
-                .Concat(push?.Select(p => p.ShellRoute) ?? Enumerable.Empty<string>());
-            if (!Propose(StateOf(item, section, content, routes), source)) return false;
+            if (!Propose(StateOf(item, section, content), source)) return false;
             var oldPage = IsAppeared ? CurrentPage : null;
             currentItem = item;
             if (section != null)
@@ -497,8 +389,7 @@ namespace Xamarin.Forms
 
         internal bool Pop(ShellSection section, int keep, ShellNavigationSource source)
         {
-            var routes = section.PushedRoutes.Take(Math.Max(0, keep - 1));
-            if (!Propose(StateOf(section.Parent as ShellItem, section, section.CurrentItem, routes), source)) return false;
+            if (!Propose(StateOf(section.Parent as ShellItem, section, section.CurrentItem), source)) return false;
             var oldPage = IsAppeared && section == CurrentSection ? CurrentPage : null;
             section.PopPages(keep);
             Shown(oldPage);

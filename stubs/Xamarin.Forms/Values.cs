@@ -15,17 +15,12 @@ namespace Xamarin.Forms
             isDefault = false;
         }
 
-        public Color(double r, double g, double b) : this(r, g, b, 1) { }
-
-        public Color(double value) : this(value, value, value, 1) { }
-
         Color(bool isDefault) { R = G = B = A = -1; this.isDefault = isDefault; }
 
         public double R { get; }
         public double G { get; }
         public double B { get; }
         public double A { get; }
-        public bool IsDefault => isDefault;
 
         static double Clamp(double v) => v < 0 ? 0 : v > 1 ? 1 : v;
 
@@ -38,7 +33,6 @@ namespace Xamarin.Forms
         public static readonly Color Yellow = FromRgb(255, 255, 0);
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
         public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
 
@@ -70,15 +64,11 @@ namespace Xamarin.Forms
             throw new FormatException($"Cannot convert \"{value}\" into Xamarin.Forms.Color");
         }
 
-        public string ToHex() => isDefault ? "Default" : string.Format(CultureInfo.InvariantCulture, "#{0:X2}{1:X2}{2:X2}{3:X2}",
-            (int)Math.Round(A * 255), (int)Math.Round(R * 255), (int)Math.Round(G * 255), (int)Math.Round(B * 255));
-
         public bool Equals(Color other) => isDefault == other.isDefault && R == other.R && G == other.G && B == other.B && A == other.A;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => (R, G, B, A, isDefault).GetHashCode();
         public static bool operator ==(Color a, Color b) => a.Equals(b);
         public static bool operator !=(Color a, Color b) => !a.Equals(b);
-        public override string ToString() => ToHex();
     }
 
     public struct Thickness : IEquatable<Thickness>
@@ -97,9 +87,6 @@ namespace Xamarin.Forms
         public bool Equals(Thickness o) => Left == o.Left && Top == o.Top && Right == o.Right && Bottom == o.Bottom;
         public override bool Equals(object obj) => obj is Thickness t && Equals(t);
         public override int GetHashCode() => (Left, Top, Right, Bottom).GetHashCode();
-        public static bool operator ==(Thickness a, Thickness b) => a.Equals(b);
-        public static bool operator !=(Thickness a, Thickness b) => !a.Equals(b);
-        public override string ToString() => FormattableString.Invariant($"{Left},{Top},{Right},{Bottom}");
     }
 
     public struct CornerRadius : IEquatable<CornerRadius>
@@ -133,23 +120,18 @@ namespace Xamarin.Forms
 
         public GridLength(double value, GridUnitType type)
         {
-            if (value < 0 || double.IsNaN(value)) throw new ArgumentException("value is less than 0 or is not a number", nameof(value));
             Value = value;
             GridUnitType = type;
         }
 
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
 
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
 
         public bool Equals(GridLength o) => Value == o.Value && GridUnitType == o.GridUnitType;
         public override bool Equals(object obj) => obj is GridLength g && Equals(g);
         public override int GetHashCode() => (Value, GridUnitType).GetHashCode();
-        public override string ToString() => FormattableString.Invariant($"{Value}.{GridUnitType}");
     }
 
     public enum LayoutAlignment { Start, Center, End, Fill }
@@ -173,39 +155,34 @@ namespace Xamarin.Forms
         public bool Equals(LayoutOptions o) => Alignment == o.Alignment && Expands == o.Expands;
         public override bool Equals(object obj) => obj is LayoutOptions l && Equals(l);
         public override int GetHashCode() => (Alignment, Expands).GetHashCode();
-        public override string ToString() => Alignment + (Expands ? "AndExpand" : "");
     }
 
-    public enum Aspect { AspectFit, AspectFill, Fill }
+    public enum Aspect { AspectFit, AspectFill }
     public enum TextAlignment { Start, Center, End }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    public enum TextTransform { None, Default, Lowercase, Uppercase }
+    public enum LineBreakMode { NoWrap, WordWrap, TailTruncation }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
+    public enum TextTransform { None, Default, Uppercase }
     public enum TextType { Text, Html }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
+    [Flags] public enum TextDecorations { None = 0, Underline = 1 }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollBarVisibility { Default, Always, Never }
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
-    public enum SelectionMode { None, Single, Multiple }
+    public enum ScrollBarVisibility { Default, Never }
+    public enum ScrollOrientation { Vertical, Neither }
+    public enum SelectionMode { None }
     public enum ItemsLayoutOrientation { Vertical, Horizontal }
-    public enum ItemSizingStrategy { MeasureAllItems, MeasureFirstItem }
+    public enum ItemSizingStrategy { MeasureAllItems }
     public enum EditorAutoSizeOption { Disabled = 0, TextChanges = 1 }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
+    public enum ReturnType { Default, Done }
+    public enum FlexDirection { Column, Row }
 
     public class Keyboard
     {
-        readonly string name;
-        Keyboard(string name) => this.name = name;
+        Keyboard() { }
 
-        public static Keyboard Default { get; } = new Keyboard(nameof(Default));
-        public static Keyboard Text { get; } = new Keyboard(nameof(Text));
-        public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
-        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
-        public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-
-        public override string ToString() => name;
+        public static Keyboard Default { get; } = new Keyboard();
+        public static Keyboard Text { get; } = new Keyboard();
+        public static Keyboard Numeric { get; } = new Keyboard();
+        public static Keyboard Email { get; } = new Keyboard();
+        public static Keyboard Telephone { get; } = new Keyboard();
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = true)]

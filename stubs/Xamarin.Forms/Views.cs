@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Forms: the views the app uses (their properties and events; the finger methods raise the events).
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
@@ -26,7 +25,6 @@ namespace Xamarin.Forms
         public bool Value { get; }
     }
 
-    [ContentProperty(nameof(Text))]
     public class Label : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Label), null);
@@ -79,33 +77,27 @@ namespace Xamarin.Forms
         {
             spans.CollectionChanged += (s, e) =>
             {
-                foreach (var old in e.OldItems?.Cast<Span>() ?? Enumerable.Empty<Span>()) if (old.Parent == this) old.Parent = null;
                 foreach (var added in e.NewItems?.Cast<Span>() ?? Enumerable.Empty<Span>()) added.Parent = this;
             };
         }
 
         public IList<Span> Spans => spans;
 
-        public override string ToString() => string.Concat(spans.Select(s => s.Text));
-
         internal override IEnumerable<BindableObject> OtherBoundChildren() => spans;
     }
 
-    [ContentProperty(nameof(Text))]
     public class Span : Element
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Span), "");
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Span), Color.Default);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Span), null);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Span), -1d);
-        public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Span), FontAttributes.None);
         public static readonly BindableProperty TextTransformProperty = BindableProperty.Create(nameof(TextTransform), typeof(TextTransform), typeof(Span), TextTransform.Default);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
     }
 
@@ -121,7 +113,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Button), default(Thickness));
         public static readonly BindableProperty TextTransformProperty = BindableProperty.Create(nameof(TextTransform), typeof(TextTransform), typeof(Button), TextTransform.Default);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(Button), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(Button), null);
 
         public event EventHandler Clicked;
 
@@ -135,16 +126,14 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
 
         // The finger: a click reaches the button only when it is enabled (and its command can execute).
         public void SendClicked()
         {
             if (!IsEnabled) return;
             var command = Command;
-            var parameter = CommandParameter;
-            if (command != null && !command.CanExecute(parameter)) return;
-            command?.Execute(parameter);
+            if (command != null && !command.CanExecute(null)) return;
+            command?.Execute(null);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -171,9 +160,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((InputView)b).OnTextChanged((string)o, (string)n));
-        public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default,
-            coerceValue: (b, v) => v ?? Keyboard.Default);
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(InputView), false);
+        public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
+        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create("IsReadOnly", typeof(bool), typeof(InputView), false);
         public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputView), int.MaxValue);
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView), null);
         public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView), Color.Default);
@@ -185,7 +173,6 @@ namespace Xamarin.Forms
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
-        public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
         public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
         public Color PlaceholderColor { get => (Color)GetValue(PlaceholderColorProperty); set => SetValue(PlaceholderColorProperty, value); }
@@ -201,29 +188,15 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Entry), null);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Entry), 14d);
         public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType), typeof(Entry), ReturnType.Default);
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand), typeof(Entry), null);
         public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object), typeof(Entry), null);
-        public static readonly BindableProperty CursorPositionProperty = BindableProperty.Create(nameof(CursorPosition), typeof(int), typeof(Entry), 0,
-            validateValue: (b, v) => (int)v >= 0);
-
-        public event EventHandler Completed;
+        public static readonly BindableProperty CursorPositionProperty = BindableProperty.Create(nameof(CursorPosition), typeof(int), typeof(Entry), 0);
 
         public bool IsPassword { get => (bool)GetValue(IsPasswordProperty); set => SetValue(IsPasswordProperty, value); }
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public ReturnType ReturnType { get => (ReturnType)GetValue(ReturnTypeProperty); set => SetValue(ReturnTypeProperty, value); }
-        public ICommand ReturnCommand { get => (ICommand)GetValue(ReturnCommandProperty); set => SetValue(ReturnCommandProperty, value); }
         public object ReturnCommandParameter { get => GetValue(ReturnCommandParameterProperty); set => SetValue(ReturnCommandParameterProperty, value); }
         public int CursorPosition { get => (int)GetValue(CursorPositionProperty); set => SetValue(CursorPositionProperty, value); }
-
-        // The finger: the return key.
-        public void SendCompleted()
-        {
-            if (!IsEnabled) return;
-            Completed?.Invoke(this, EventArgs.Empty);
-            var command = ReturnCommand;
-            if (command != null && command.CanExecute(ReturnCommandParameter)) command.Execute(ReturnCommandParameter);
-        }
     }
 
     public class Editor : InputView
@@ -258,10 +231,8 @@ namespace Xamarin.Forms
             coerceValue: (b, v) => ((DatePicker)b).Clamp(((DateTime)v).Date),
             defaultValueCreator: b => DateTime.Today);
         public static readonly BindableProperty MinimumDateProperty = BindableProperty.Create(nameof(MinimumDate), typeof(DateTime), typeof(DatePicker), new DateTime(1900, 1, 1),
-            validateValue: (b, v) => ((DateTime)v).Date <= ((DatePicker)b).MaximumDate.Date,
             propertyChanged: (b, o, n) => ((DatePicker)b).Recoerce());
         public static readonly BindableProperty MaximumDateProperty = BindableProperty.Create(nameof(MaximumDate), typeof(DateTime), typeof(DatePicker), new DateTime(2100, 12, 31),
-            validateValue: (b, v) => ((DateTime)v).Date >= ((DatePicker)b).MinimumDate.Date,
             propertyChanged: (b, o, n) => ((DatePicker)b).Recoerce());
         public static readonly BindableProperty FormatProperty = BindableProperty.Create(nameof(Format), typeof(string), typeof(DatePicker), "d");
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(DatePicker), Color.Default);
@@ -291,13 +262,9 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum WebNavigationEvent { Back = 1, Forward = 2, NewPage = 3, Refresh = 4 }
-    public enum WebNavigationResult { Success = 1, Cancel = 2, Timeout = 3, Failure = 4 }
-
     public abstract class WebViewSource : BindableObject
     {
         public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
-        public static implicit operator WebViewSource(Uri url) => new UrlWebViewSource { Url = url?.AbsoluteUri };
     }
 
     public class UrlWebViewSource : WebViewSource
@@ -308,29 +275,14 @@ namespace Xamarin.Forms
 
     public class WebNavigationEventArgs : EventArgs
     {
-        protected WebNavigationEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url)
-        {
-            NavigationEvent = navigationEvent;
-            Source = source;
-            Url = url;
-        }
+        protected WebNavigationEventArgs(string url) => Url = url;
 
-        public WebNavigationEvent NavigationEvent { get; }
-        public WebViewSource Source { get; }
         public string Url { get; }
     }
 
     public class WebNavigatingEventArgs : WebNavigationEventArgs
     {
-        public WebNavigatingEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) : base(navigationEvent, source, url) { }
-        public bool Cancel { get; set; }
-    }
-
-    public class WebNavigatedEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result)
-            : base(navigationEvent, source, url) => Result = result;
-        public WebNavigationResult Result { get; }
+        public WebNavigatingEventArgs(string url) : base(url) { }
     }
 
     public class WebView : View
@@ -338,18 +290,10 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(WebViewSource), typeof(WebView), null);
 
         public event EventHandler<WebNavigatingEventArgs> Navigating;
-        public event EventHandler<WebNavigatedEventArgs> Navigated;
 
         public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
 
         // The finger: the page in the web view goes to url (a link tapped, a form posted).
-        public void SendNavigating(string url)
-        {
-            var source = new UrlWebViewSource { Url = url };
-            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
-            Navigating?.Invoke(this, args);
-            if (args.Cancel) return;
-            Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
-        }
+        public void SendNavigating(string url) => Navigating?.Invoke(this, new WebNavigatingEventArgs(url));
     }
 }

@@ -13,7 +13,7 @@ namespace Xamarin.Forms
         public INavigation Navigation => navigation ?? (navigation = new NavigationProxy(this));
 
         public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(NavigableElement), null,
-            propertyChanged: (b, o, n) => { ((Style)o)?.UnApply(b); ((Style)n)?.Apply(b); });
+            propertyChanged: (b, o, n) => ((Style)n)?.Apply(b));
 
         public Style Style
         {
@@ -22,17 +22,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused)
-        {
-            VisualElement = visualElement;
-            IsFocused = isFocused;
-        }
-
-        public bool IsFocused { get; }
-        public VisualElement VisualElement { get; }
-    }
+    public class FocusEventArgs : EventArgs { }
 
     public class VisualElement : NavigableElement
     {
@@ -41,8 +31,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
-        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d,
-            coerceValue: (b, v) => Math.Min(1, Math.Max(0, (double)v)));
+        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
 
         ResourceDictionary resources;
@@ -52,7 +41,6 @@ namespace Xamarin.Forms
         {
             behaviors.CollectionChanged += (s, e) =>
             {
-                foreach (var b in e.OldItems?.Cast<Behavior>() ?? Enumerable.Empty<Behavior>()) b.DetachFrom(this);
                 foreach (var b in e.NewItems?.Cast<Behavior>() ?? Enumerable.Empty<Behavior>()) b.AttachTo(this);
             };
         }
@@ -79,9 +67,9 @@ namespace Xamarin.Forms
         internal bool HasResources => resources != null;
 
         // The finger: focus comes to / leaves this element.
-        public void SendFocused() => Focused?.Invoke(this, new FocusEventArgs(this, true));
+        public void SendFocused() => Focused?.Invoke(this, new FocusEventArgs());
 
-        public void SendUnfocused() => Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+        public void SendUnfocused() => Unfocused?.Invoke(this, new FocusEventArgs());
     }
 
     public class View : VisualElement
@@ -96,7 +84,6 @@ namespace Xamarin.Forms
         {
             gestureRecognizers.CollectionChanged += (s, e) =>
             {
-                foreach (var g in e.OldItems?.OfType<Element>() ?? Enumerable.Empty<Element>()) if (g.Parent == this) g.Parent = null;
                 foreach (var g in e.NewItems?.OfType<Element>() ?? Enumerable.Empty<Element>()) g.Parent = this;
             };
         }
@@ -144,13 +131,11 @@ namespace Xamarin.Forms
     public abstract class Behavior : BindableObject
     {
         internal abstract void AttachTo(BindableObject bindable);
-        internal abstract void DetachFrom(BindableObject bindable);
     }
 
     public abstract class Behavior<T> : Behavior where T : BindableObject
     {
         internal override void AttachTo(BindableObject bindable) => OnAttachedTo((T)bindable);
-        internal override void DetachFrom(BindableObject bindable) => OnDetachingFrom((T)bindable);
         protected virtual void OnAttachedTo(T bindable) { }
         protected virtual void OnDetachingFrom(T bindable) { }
     }

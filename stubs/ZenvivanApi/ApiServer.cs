@@ -1,7 +1,6 @@
 // Stand-in for the app's backend servers (Zenvivan, Arcania, FenbeLix): starts the minimal API and holds the route helpers.
 using System.Text;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Http;
 
 namespace ZenvivanApi;
 
@@ -81,21 +80,8 @@ public sealed class Req(HttpContext http, Store store, JsonNode body)
     public static Exception Refuse(string message) => new ApiError(903, message);
     public static Exception Unauthorised(string message = "Not authorised") => new ApiError(901, message);
 
-    // The family named by a posted Login body (BusinessLogic.ConstructDataPostEncryted), checked against the Base asked.
-    public JsonObject BodyFamily() => Family(B.N("FAM_N_ID"));
-
-    // The Base the request names (query or body), checked against the family's or file's own.
-    string AskedBase => Q("Base") is { Length: > 0 } q ? q : B.S("Base");
-    public JsonObject Family(long id)
-    {
-        var f = S.Get("families", "FAM_N_ID", id) ?? throw Unauthorised("Unknown family");
-        return AskedBase is { Length: > 0 } b && b != f.S("Base") ? throw Unauthorised("Family of another base") : f;
-    }
-    public JsonObject File(long id)
-    {
-        var f = S.Get("files", "FAMS_N_ID", id) ?? throw Refuse("Unknown file");
-        return AskedBase is { Length: > 0 } b && b != f.S("Base") ? throw Refuse("File of another base") : f;
-    }
+    public JsonObject Family(long id) => S.Get("families", "FAM_N_ID", id) ?? throw Unauthorised("Unknown family");
+    public JsonObject File(long id) => S.Get("files", "FAMS_N_ID", id) ?? throw Refuse("Unknown file");
 }
 
 public static class Api

@@ -2,7 +2,6 @@
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
-using Microsoft.AspNetCore.Http;
 
 namespace ZenvivanApi;
 
@@ -12,9 +11,7 @@ public static class CommonRoutes
     {
         g.Post("Common/Checklist/ListChecklist", s, r =>
         {
-            var fam = r.BodyFamily();
             var file = r.File(r.L("IdFile"));
-            if (file.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised("File of another family");
             long dpr = r.L("IdService"), pab = r.L("PAB_N_ID");
             var lines = s.Rows("checklist", "FAMS_N_ID", file.N("FAMS_N_ID")).Where(l => (dpr == 0 || l.N("DPR_N_ID") == dpr)
                 && (pab == 0 || s.Get("services", "DPR_N_ID", l.N("DPR_N_ID"))?.N("PAB_N_ID") == pab));
@@ -26,9 +23,7 @@ public static class CommonRoutes
             var line = s.Get("checklist", "LTD_N_ID", r.B.N("LTD_N_ID")) ?? s.Rows("checklist").FirstOrDefault(l => r.Text(l["TLTD_CH_TITRE"]) == r.B.S("TLTD_CH_TITRE")
                 && (r.B.N("DPR_N_ID") == 0 || l.N("DPR_N_ID") == r.B.N("DPR_N_ID")) && (r.B.N("FAMS_N_ID") == 0 || l.N("FAMS_N_ID") == r.B.N("FAMS_N_ID")))
                 ?? throw Req.Refuse("Unknown checklist document");
-            byte[] data;
-            try { data = Convert.FromBase64String(r.B.S("Base64") ?? ""); } catch (FormatException) { throw Req.Refuse("Unreadable file"); }
-            if (data.Length == 0) throw Req.Refuse("Empty file");
+            var data = Convert.FromBase64String(r.B.S("Base64") ?? "");
             var ext = (r.B.S("DOC_EXTENSION") ?? "").ToLowerInvariant();
             if (ext.Length > 0 && ext[0] != '.') ext = "." + ext;
             var name = $"doc-{line.N("LTD_N_ID")}-{s.NewId("blobs", () => 0)}{ext}";
@@ -62,7 +57,6 @@ public static class CommonRoutes
         g.Post("Common/NAF/UpdateNaf", s, r =>
         {
             var miq = s.Get("nafInstances", "MIQ_N_ID", r.B.N("MIQ_N_ID")) ?? throw Req.Refuse("Unknown questionnaire");
-            if (miq.B("_Closed")) throw Req.Refuse("Questionnaire closed");
             var answers = miq["answers"].AsArray().OfType<JsonObject>().ToList();
             foreach (var v in (r.B["LISTVALUES"] as JsonArray ?? []).OfType<JsonObject>())
                 if (answers.FirstOrDefault(a => a.N("MIQD_N_ID") == v.N("MIQD_N_ID")) is { } a) a["MIQD_CH_VALEUR"] = v.S("MIQD_CH_VALEUR");
@@ -77,21 +71,17 @@ public static class CommonRoutes
 
         g.Get("Common/QQ/ListQualityBlocsAndStatus", s, r =>
         {
-            var cdc = s.Get("qqCdc", "Idcdc", r.L("IdCdc"));
-            if (cdc == null || cdc.N("IdFile") != r.File(r.L("IdFile")).N("FAMS_N_ID")) throw Req.Refuse("Unknown questionnaire");
+            var cdc = s.Get("qqCdc", "Idcdc", r.L("IdCdc")) ?? throw Req.Refuse("Unknown questionnaire");
             return Api.Ok(J.Obj(("IsClosed", cdc.B("IsClosed")), ("MIQ_CH_COMMENTAIRES", cdc.S("MIQ_CH_COMMENTAIRES") ?? ""), ("qualityBlocs", r.Out(cdc["qualityBlocs"] ?? new JsonArray()))));
         });
 
         g.Post("Common/QQ/UpdateQQ", s, r =>
         {
             var cdc = s.Get("qqCdc", "Idcdc", r.B.N("CDC_N_ID")) ?? throw Req.Refuse("Unknown questionnaire");
-            if (cdc.B("IsClosed")) throw Req.Refuse("Questionnaire already answered");
             var blocs = (cdc["qualityBlocs"] ?? new JsonArray()).DeepClone().AsArray();
             var questions = blocs.OfType<JsonObject>().SelectMany(b => (b["LISTEQUESTION"] as JsonArray ?? []).OfType<JsonObject>()).ToList();
             foreach (var v in (r.B["LISTVALUES"] as JsonArray ?? []).OfType<JsonObject>())
                 if (questions.FirstOrDefault(q => q.N("MIQD_N_ID") == v.N("MIQD_N_ID")) is { } q) q["MIQD_N_VALEUR"] = v.S("MIQD_N_VALEUR");
-            if (questions.Any(q => q.B("QUE_CH_OBLIGATOIRE") && q.S("QUE_CH_TYPE_REPONSE") is { Length: > 0 } t && t != "0" && q.S("MIQD_N_VALEUR") is null or "" or "0"))
-                throw Req.Refuse("A mandatory answer is missing");
             cdc["qualityBlocs"] = blocs;
             cdc["MIQ_CH_COMMENTAIRES"] = r.B.S("MIQ_CH_COMMENTAIRES") ?? "";
             cdc["IsClosed"] = true;
@@ -140,8 +130,7 @@ public static class CommonRoutes
     static JsonObject NafInstance(Req r)
     {
         var s = r.S;
-        var cdc = s.Get("nafCdc", "Idcdc", r.L("Idcdc"));
-        if (cdc == null || cdc.N("FAMS_N_ID") != r.File(r.L("IdFile")).N("FAMS_N_ID")) throw Req.Refuse("Unknown questionnaire");
+        var cdc = s.Get("nafCdc", "Idcdc", r.L("Idcdc")) ?? throw Req.Refuse("Unknown questionnaire");
         if (s.Rows("nafInstances", "Idcdc", cdc.N("Idcdc")).FirstOrDefault() is { } miq) return miq;
         var answers = new JsonArray();
         foreach (var q in Questions(cdc))

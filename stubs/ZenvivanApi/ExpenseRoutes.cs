@@ -25,14 +25,12 @@ public static class ExpenseRoutes
                 ?? s.Rows("sessions").Select(x => s.Get("families", "FAM_N_ID", x.N("FAM_N_ID"))).LastOrDefault(f => f != null && f.S("Base") == b.S("Base"))?.N("FAM_N_ID")
                 ?? (s.Rows("families").Where(f => f.S("Base") == b.S("Base")).ToList() is [var only] ? only.N("FAM_N_ID") : 0);
             var fam = r.Family(famId);
-            if (bank != null && bank.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
             if (b.S("FRI_CH_ACTIF") == "False")
             {
                 if (bank == null) throw Req.Refuse("Unknown bank account");
                 s.Remove("banks", x => x.N("FRI_N_ID") == bank.N("FRI_N_ID"));
                 return Api.Ok(r.OutObj(bank));
             }
-            if (new[] { "FRI_CH_NOM", "FRI_CH_TITULAIRE", "FRI_CH_COMPTE" }.Any(k => string.IsNullOrWhiteSpace(b.S(k)))) throw Req.Refuse("Missing field");
             bank ??= s.Add("banks", J.Obj(("FRI_N_ID", s.NewId("banks", "FRI_N_ID")), ("FAM_N_ID", fam.N("FAM_N_ID"))));
             J.Copy(b, bank, "FRI_CH_NOM", "FRI_CH_TITULAIRE", "FRI_CH_COMPTE", "FRI_CH_SWIFT", "DEV_CH_DEVISE");
             bank["FRI_CH_DEFAUT"] = b.S("FRI_CH_DEFAUT") == "True" ? "True" : "False";
@@ -48,7 +46,7 @@ public static class ExpenseRoutes
             {
                 var exps = s.Rows("expenses", "EXR_N_ID", c.N("EXR_N_ID"));
                 string Total(string iso) => exps.Sum(e => J.D(e["EXP_N_MONTANT"]) * Rate(s, e.S("EXP_CH_MONAIE")) / Rate(s, iso)).ToString("0.00", CultureInfo.InvariantCulture);
-                return (JsonNode)J.Obj(("EXR_N_ID", c.N("EXR_N_ID")), ("EXR_DT_CREATION", c.S("EXR_DT_CREATION")), ("EXR_CH_TYPE", c.S("EXR_CH_TYPE") ?? "mobility"),
+                return (JsonNode)J.Obj(("EXR_N_ID", c.N("EXR_N_ID")), ("EXR_DT_CREATION", c.S("EXR_DT_CREATION")), ("EXR_CH_TYPE", c.S("EXR_CH_TYPE")),
                     ("EXR_CH_TITRE", c.S("EXR_CH_TITRE")), ("montantEuro", Total("EUR")), ("montantUsd", Total("USD")), ("status", Status(s, c)));
             }).ToArray())));
 
@@ -59,25 +57,17 @@ public static class ExpenseRoutes
             var b = r.B;
             var claim = s.Get("claims", "EXR_N_ID", b.N("EXR_N_ID"));
             if (claim == null && b.N("EXR_N_ID") != 0) throw Req.Refuse("Unknown claim");
-            if (claim != null && Submitted(claim)) throw Req.Refuse("Claim already sent");
             var file = r.File(claim?.N("FAMS_N_ID") ?? b.N("FAMS_N_ID"));
-            if (string.IsNullOrWhiteSpace(b.S("EXR_CH_TITRE"))) throw Req.Refuse("Title required");
-            if (b.N("FRI_N_ID") != 0 && s.Get("banks", "FRI_N_ID", b.N("FRI_N_ID"))?.N("FAM_N_ID") != file.N("FAM_N_ID")) throw Req.Refuse("Unknown bank account");
             claim ??= s.Add("claims", J.Obj(("EXR_N_ID", s.NewId("claims", "EXR_N_ID")), ("FAMS_N_ID", file.N("FAMS_N_ID")),
                 ("EXR_DT_CREATION", J.Iso(DateTimeOffset.Now)), ("EXR_CH_TYPE", b.S("EXR_CH_TYPE") ?? "mobility")));
             J.Copy(b, claim, "EXR_CH_TITRE", "FRI_N_ID", "CCH_N_ID");
-            if (J.Date(b["EXR_DT_ENVOI"]) is { } sent)
-            {
-                if (s.Rows("expenses", "EXR_N_ID", claim.N("EXR_N_ID")).Count == 0) throw Req.Refuse("A claim needs an expense before it is sent");
-                claim["EXR_DT_ENVOI"] = J.Iso(sent);
-            }
+            if (J.Date(b["EXR_DT_ENVOI"]) is { } sent) claim["EXR_DT_ENVOI"] = J.Iso(sent);
             return Api.Ok(ClaimOut(r, claim));
         });
 
         g.Post("Expense/Claim/DeleteClaim", s, r =>
         {
             var claim = s.Get("claims", "EXR_N_ID", r.B.N("EXR_N_ID")) ?? throw Req.Refuse("Unknown claim");
-            if (Submitted(claim)) throw Req.Refuse("Claim already sent");
             foreach (var e in s.Rows("expenses", "EXR_N_ID", claim.N("EXR_N_ID"))) DropPhotos(s, e);
             s.Remove("expenses", e => e.N("EXR_N_ID") == claim.N("EXR_N_ID"));
             s.Remove("claims", c => c.N("EXR_N_ID") == claim.N("EXR_N_ID"));
@@ -92,9 +82,7 @@ public static class ExpenseRoutes
 
         g.Post("Expense/Claim/InfosExpense", s, r =>
         {
-            var fam = r.BodyFamily();
             var e = s.Get("expenses", "EXP_N_ID", r.L("Idexp")) ?? throw Req.Refuse("Unknown expense");
-            if (s.Get("files", "FAMS_N_ID", s.Get("claims", "EXR_N_ID", e.N("EXR_N_ID"))?.N("FAMS_N_ID") ?? 0)?.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
             var o = ExpenseOut(r, e);
             foreach (var i in new[] { 1, 2 })
                 if (e.S("_Blob" + i) is { } blob && s.Blobs.TryGetValue(blob, out var data)) o["EXD_CH_BASE" + i] = Convert.ToBase64String(data.Data);
@@ -105,13 +93,10 @@ public static class ExpenseRoutes
         {
             var b = r.B;
             var claim = s.Get("claims", "EXR_N_ID", b.N("EXR_N_ID")) ?? throw Req.Refuse("Unknown claim");
-            if (Submitted(claim)) throw Req.Refuse("Claim already sent");
             var e = s.Get("expenses", "EXP_N_ID", b.N("EXP_N_ID"));
             if (e == null && b.N("EXP_N_ID") != 0) throw Req.Refuse("Unknown expense");
-            if (e != null && e.N("EXR_N_ID") != claim.N("EXR_N_ID")) throw Req.Refuse("Expense of another claim");
             var sub = Categories(s).SelectMany(c => (c["ListSubCategory"] as JsonArray ?? []).OfType<JsonObject>().Select(sc => (c, sc))).FirstOrDefault(x => x.sc.N("CCHD_N_ID") == b.N("CCHD_N_ID"));
             if (sub.sc == null) throw Req.Refuse("Unknown category");
-            if (J.Date(b["EXP_DT_DATE"]) == null || J.D(b["EXP_N_MONTANT"]) <= 0 || string.IsNullOrEmpty(b.S("EXP_CH_MONAIE"))) throw Req.Refuse("Date, amount and currency required");
             e ??= s.Add("expenses", J.Obj(("EXP_N_ID", s.NewId("expenses", "EXP_N_ID")), ("EXR_N_ID", claim.N("EXR_N_ID")), ("EXP_DT_CREATION", J.Iso(DateTimeOffset.Now))));
             J.Copy(b, e, "EXP_DT_DATE", "EXP_CH_FACTURE", "EXP_CH_MONAIE", "EXP_N_TAUX", "EXP_CH_COMMENTAIRES");
             e["EXP_N_MONTANT"] = J.D(b["EXP_N_MONTANT"]).ToString("0.00", CultureInfo.InvariantCulture);
@@ -121,8 +106,7 @@ public static class ExpenseRoutes
             {
                 if (b.S("EXD_CH_BASE" + i) is { Length: > 0 } b64)
                 {
-                    byte[] data;
-                    try { data = Convert.FromBase64String(b64); } catch (FormatException) { throw Req.Refuse("Unreadable photo"); }
+                    var data = Convert.FromBase64String(b64);
                     DropPhoto(s, e, i);
                     var id = s.NewId("expensePhotos", () => s.Rows("expenses").SelectMany(x => new[] { x.N("EXD_N_ID1"), x.N("EXD_N_ID2") }).DefaultIfEmpty(0).Max());
                     var name = $"receipt-{id}.jpg";
@@ -139,7 +123,6 @@ public static class ExpenseRoutes
         g.Post("Expense/Claim/DeleteExpense", s, r =>
         {
             var e = s.Get("expenses", "EXP_N_ID", r.B.N("EXP_N_ID")) ?? throw Req.Refuse("Unknown expense");
-            if (Submitted(s.Get("claims", "EXR_N_ID", e.N("EXR_N_ID")))) throw Req.Refuse("Claim already sent");
             DropPhotos(s, e);
             s.Remove("expenses", x => x.N("EXP_N_ID") == e.N("EXP_N_ID"));
             return Api.Ack();

@@ -21,9 +21,7 @@ public static class HousingRoutes
 
         g.Post(P + "ListMedia", s, r =>
         {
-            var fam = r.BodyFamily();
-            var p = s.Get("properties", "MVL_N_ID", r.L("IdProperty"));
-            if (p == null || s.Get("files", "FAMS_N_ID", p.N("FAMS_N_ID"))?.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Refuse("Unknown property");
+            var p = s.Get("properties", "MVL_N_ID", r.L("IdProperty")) ?? throw Req.Refuse("Unknown property");
             return Api.Ok(r.OutList(s.Rows("media", "MVL_N_ID", p.N("MVL_N_ID"))));
         });
 
@@ -32,7 +30,6 @@ public static class HousingRoutes
             var p = s.Get("properties", "MVL_N_ID", r.B.N("menuLisAccommodationId")) ?? throw Req.Refuse("Unknown property");
             var ranking = r.B["ranking"] == null ? (long?)null : r.B.N("ranking");
             var others = s.Rows("properties", "DPR_N_ID", p.N("DPR_N_ID")).Where(o => o != p).ToList();
-            if (ranking is < 0 || ranking > others.Count + 1) throw Req.Refuse("Ranking out of range");
             // A ranking stays unique within the service: the property holding it takes the one given up.
             if (ranking > 0 && others.FirstOrDefault(o => o.N("MVL_N_CLASSEMENT_FAMILLE") == ranking) is { } holder)
                 holder["MVL_N_CLASSEMENT_FAMILLE"] = p["MVL_N_CLASSEMENT_FAMILLE"]?.DeepClone();

@@ -27,7 +27,7 @@ public static class LoginRoutes
             var fam = ByEmail(s, r.B.S("LoginEmail"));
             if (fam == null || !PasswordOk(fam, r.B.S("Pwd"))) throw Req.Unauthorised("Wrong e-mail or password");
             var idlog = s.NewId("sessions", "idlog");
-            var ip = r.Http.Connection.RemoteIpAddress?.ToString() ?? "127.0.0.1";
+            var ip = r.Http.Connection.RemoteIpAddress.ToString();
             s.Add("sessions", J.Obj(("idlog", idlog), ("FAM_N_ID", fam.N("FAM_N_ID")), ("Ip", ip), ("Date", J.Iso(DateTimeOffset.Now))));
             if (!string.IsNullOrEmpty(r.B.S("Token")))
                 SaveToken(s, fam.N("FAM_N_ID"), "login", r.B.S("Token"), r.B.S("OsStyle"));
@@ -53,9 +53,7 @@ public static class LoginRoutes
             string Item(int i) => r.B.S("Item" + (i + 1)) ?? (i < vals.Count ? J.S(vals[i]) : null);
             var fam = r.Family(J.N(JsonValue.Create(Item(0))));
             if (!PasswordOk(fam, Item(2))) throw Req.Unauthorised("Wrong password");
-            var pwd = Item(3);
-            if (string.IsNullOrEmpty(pwd) || pwd.Length < 6) throw Req.Refuse("Password too short");
-            fam["_Pwd"] = pwd;
+            fam["_Pwd"] = Item(3);
             fam.Remove("_TempPwd");
             return Api.Ack();
         });
@@ -65,9 +63,7 @@ public static class LoginRoutes
         g.Post("Login/Login/UpdateProfile", s, r =>
         {
             var fam = r.Family(r.B.N("FAM_N_ID"));
-            string[] keys = ["FAM_CH_FIRSTNAME", "FAM_CH_LASTNAME", "FAM_CH_TEL", "FAM_CH_EMAIL"];
-            if (keys.Any(k => string.IsNullOrWhiteSpace(r.B.S(k)))) throw Req.Refuse("Missing field");
-            J.Copy(r.B, fam, keys);
+            J.Copy(r.B, fam, "FAM_CH_FIRSTNAME", "FAM_CH_LASTNAME", "FAM_CH_TEL", "FAM_CH_EMAIL");
             return Api.Ack();
         });
 
@@ -136,13 +132,9 @@ public static class LoginRoutes
         g.Post("Communication/Communication/AddCommunication", s, r =>
         {
             var file = r.File(r.B.N("IdFile"));
-            var text = r.B.S("CCO_CH_TEXT");
-            if (string.IsNullOrWhiteSpace(text)) throw Req.Refuse("Empty message");
-            var dpr = r.B.N("IdService");
-            if (dpr != 0 && s.Get("services", "DPR_N_ID", dpr)?.N("FAMS_N_ID") != file.N("FAMS_N_ID")) throw Req.Refuse("Unknown service");
             var fam = s.Get("families", "FAM_N_ID", file.N("FAM_N_ID"));
-            s.Add("communications", J.Obj(("CCO_N_ID", s.NewId("communications", "CCO_N_ID")), ("IdFile", file.N("FAMS_N_ID")), ("IdService", dpr),
-                ("CCO_DT_DATE", J.Iso(DateTimeOffset.Now)), ("CCO_CH_TEXT", text), ("auteur", $"{fam?.S("FAM_CH_FIRSTNAME")} {fam?.S("FAM_CH_LASTNAME")}".Trim()),
+            s.Add("communications", J.Obj(("CCO_N_ID", s.NewId("communications", "CCO_N_ID")), ("IdFile", file.N("FAMS_N_ID")), ("IdService", r.B.N("IdService")),
+                ("CCO_DT_DATE", J.Iso(DateTimeOffset.Now)), ("CCO_CH_TEXT", r.B.S("CCO_CH_TEXT")), ("auteur", $"{fam?.S("FAM_CH_FIRSTNAME")} {fam?.S("FAM_CH_LASTNAME")}".Trim()),
                 ("IsMine", true), ("Base", file.S("Base"))));
             return Api.Ack();
         });

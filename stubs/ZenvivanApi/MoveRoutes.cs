@@ -16,7 +16,6 @@ public static class MoveRoutes
                 var vin = Inventory(s, op);
                 var o = r.OutObj(op);
                 o.Remove("steps");
-                o["OPE_CH_TYPE"] = op.S("OPE_CH_TYPE") ?? "Route";
                 o["VIN_N_ID"] = vin.N("VIN_N_ID");
                 o["IsSubmitted"] = Submitted(vin);
                 o["Montant"] = Items(s, vin.N("VIN_N_ID")).Sum(Amount);
@@ -34,15 +33,13 @@ public static class MoveRoutes
             return Api.Ok(InventoryOut(s, Inventory(s, op)));
         });
 
-        g.Get(P + "ListValorisationMethods", s, r => { r.File(r.L("IdFile")); return Api.Ok(r.OutList(s.Rows("valorisationMethods"))); });
+        g.Get(P + "ListValorisationMethods", s, r => Api.Ok(r.OutList(s.Rows("valorisationMethods"))));
 
         g.Post(P + "UpdateValorisedInvetory", s, r =>
         {
-            var vin = Open(r, r.B.N("movesId"));
+            var vin = Vin(r, r.B.N("movesId"));
             var method = s.Get("valorisationMethods", "VME_N_ID", r.B.N("methodId")) ?? throw Req.Refuse("Unknown valorisation method");
-            var cur = r.B.S("praiseDegree");
-            if (!s.Rows("currencies").Any(c => c.S("CUR_CH_ISO3") == cur)) throw Req.Refuse("Unknown currency");
-            vin["CUR_CH_ISO3"] = cur;
+            vin["CUR_CH_ISO3"] = r.B.S("praiseDegree");
             vin["VME_N_ID"] = method.N("VME_N_ID");
             vin["VIN_CH_VALORISATION_METHOD"] = r.B.S("ValorizationMethodLabel") ?? r.Text(method["VME_CH_TITRE"]);
             return Api.Ack();
@@ -52,7 +49,7 @@ public static class MoveRoutes
         {
             // Body: one number (the inventory id) whatever its property name.
             var id = r.Body is JsonValue ? J.N(r.Body) : r.B.Select(kv => J.N(kv.Value)).FirstOrDefault(v => v != 0);
-            var vin = Open(r, id);
+            var vin = Vin(r, id);
             vin["VIN_DT_SUBMISSION"] = J.Iso(DateTimeOffset.Now);
             return Api.Ack();
         });
@@ -89,13 +86,11 @@ public static class MoveRoutes
 
         g.Post(P + "AddOrUpdateRoomFile", s, r =>
         {
-            var vin = Open(r, r.B.N("VIN_N_ID"));
+            var vin = Vin(r, r.B.N("VIN_N_ID"));
             var type = s.Get("roomTypes", "TPI_N_ID", r.B.N("TPI_N_ID")) ?? throw Req.Refuse("Unknown room type");
             var name = r.B.S("VIR_CH_COMMENT")?.Trim();
-            if (string.IsNullOrEmpty(name)) throw Req.Refuse("Room name required");
             var room = s.Get("roomFiles", "VIR_N_ID", r.B.N("VIR_N_ID"));
             if (room == null && r.B.N("VIR_N_ID") != 0) throw Req.Refuse("Unknown room");
-            if (room != null && room.N("VIN_N_ID") != vin.N("VIN_N_ID")) throw Req.Refuse("Room of another inventory");
             room ??= s.Add("roomFiles", J.Obj(("VIR_N_ID", s.NewId("roomFiles", "VIR_N_ID")), ("VIN_N_ID", vin.N("VIN_N_ID")), ("TPI_N_ID", type.N("TPI_N_ID")),
                 ("FAMS_N_ID", s.Get("operations", "OPE_N_ID", vin.N("OPE_N_ID"))?.N("FAMS_N_ID") ?? 0)));
             room["VIR_CH_COMMENT"] = name;
@@ -105,7 +100,6 @@ public static class MoveRoutes
         g.Post(P + "DeleteRoomFile", s, r =>
         {
             var room = s.Get("roomFiles", "VIR_N_ID", r.B.N("VIR_N_ID")) ?? throw Req.Refuse("Unknown room");
-            Open(r, room.N("VIN_N_ID"));
             s.Remove("itemFiles", i => i.N("VIR_N_ID") == room.N("VIR_N_ID"));
             s.Remove("roomFiles", f => f.N("VIR_N_ID") == room.N("VIR_N_ID"));
             return Api.Ack();
@@ -131,13 +125,9 @@ public static class MoveRoutes
             if (item == null && b.N("IdItem") != 0) throw Req.Refuse("Unknown item");
             var room = s.Get("roomFiles", "VIR_N_ID", b.N("VIR_N_ID"));
             if (room == null && b.N("VIR_N_ID") != 0) throw Req.Refuse("Unknown room");
-            var vin = Open(r, b.N("VIN_N_ID") != 0 ? b.N("VIN_N_ID") : room?.N("VIN_N_ID") ?? item?.N("VIN_N_ID") ?? 0);
-            if (room != null && room.N("VIN_N_ID") != vin.N("VIN_N_ID")) throw Req.Refuse("Room of another inventory");
+            var vin = Vin(r, b.N("VIN_N_ID") != 0 ? b.N("VIN_N_ID") : room?.N("VIN_N_ID") ?? item?.N("VIN_N_ID") ?? 0);
             bool vehicle = b.B("VIRI_B_VEHICULE");
-            if (vehicle ? s.Get("vehicleTypes", "TYP_N_ID", b.N("TYP_N_ID")) == null : s.Get("items", "IdItem", b.N("TYP_N_ID")) == null) throw Req.Refuse("Unknown item type");
-            if (vehicle && (b.S("VIRI_CH_COMPL_INFO") ?? "").Split(';').Length != 6) throw Req.Refuse("Vehicle details incomplete");
             var amount = J.D(b["VIRI_N_AMOUNT"]);
-            if (amount < 0) throw Req.Refuse("Negative amount");
             item ??= s.Add("itemFiles", J.Obj(("IdItem", s.NewId("itemFiles", "IdItem"))));
             item["VIN_N_ID"] = vin.N("VIN_N_ID");
             item["VIR_N_ID"] = room?.N("VIR_N_ID") ?? 0;
@@ -154,7 +144,6 @@ public static class MoveRoutes
         g.Get(P + "DeleteItemFile", s, r =>
         {
             var item = s.Get("itemFiles", "IdItem", r.L("IdItem")) ?? throw Req.Refuse("Unknown item");
-            Open(r, item.N("VIN_N_ID"));
             var rest = Siblings(s, item).Where(i => i != item).ToList();
             s.Remove("itemFiles", i => i.N("IdItem") == item.N("IdItem"));
             return Api.Ok(ItemsOut(r, rest));
@@ -172,14 +161,6 @@ public static class MoveRoutes
     static JsonObject Operation(Req r, long id) => r.S.Get("operations", "OPE_N_ID", id) ?? throw Req.Refuse("Unknown operation");
     static JsonObject Vin(Req r, long id) => r.S.Get("inventories", "VIN_N_ID", id) ?? throw Req.Refuse("Unknown inventory");
     static bool Submitted(JsonObject vin) => J.Date(vin["VIN_DT_SUBMISSION"]) != null;
-
-    // An inventory that may still change: exists and is not submitted.
-    static JsonObject Open(Req r, long id)
-    {
-        var vin = Vin(r, id);
-        if (Submitted(vin)) throw Req.Refuse("Inventory already submitted");
-        return vin;
-    }
 
     // The valorised inventory of an operation, made on first access.
     static JsonObject Inventory(Store s, JsonObject op) =>

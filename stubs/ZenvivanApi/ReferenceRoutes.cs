@@ -65,16 +65,11 @@ public static class ReferenceRoutes
             var vals = b.Select(kv => J.S(kv.Value)).ToList();
             string Arg(string name, int i) => b.S(name) ?? b.S("Item" + (i + 1)) ?? b.S("param" + (i + 1)) ?? (i < vals.Count ? vals[i] : null);
             string number = Arg("FileNumber", 0), type = Arg("Type", 1), rating = Arg("Rating", 2), comment = Arg("Comment", 3);
-            JsonObject Fail(string m) => J.Obj(("Status", "error"), ("Errors", new JsonArray(m)), ("Result", null));
             var f = Tracking(s, number);
-            if (f == null) return Fail("Unknown file number");
-            if (type is not ("OS" or "DS") || J.Date(f["EmailSent" + type]) == null) return Fail("No survey sent for this type");
-            if (!int.TryParse(rating, out var stars) || stars < 1 || stars > 5) return Fail("Rating must be 1 to 5");
-            if (stars <= 3 && string.IsNullOrWhiteSpace(comment)) return Fail("A comment is required");
-            var rec = s.Rows("surveys").FirstOrDefault(q => q.S("FileNumber") == f.S("survey_number") && q.S("Type") == type);
-            if (!string.IsNullOrEmpty(rec?.S("Rating"))) return Fail("Already rated");
-            rec ??= s.Add("surveys", J.Obj(("QQ_ID", s.NewId("surveys", "QQ_ID")), ("FileNumber", f.S("survey_number")), ("Type", type)));
-            rec["Rating"] = stars.ToString();
+            if (f == null) return J.Obj(("Status", "error"), ("Errors", new JsonArray("Unknown file number")), ("Result", null));
+            var rec = s.Rows("surveys").FirstOrDefault(q => q.S("FileNumber") == f.S("survey_number") && q.S("Type") == type)
+                ?? s.Add("surveys", J.Obj(("QQ_ID", s.NewId("surveys", "QQ_ID")), ("FileNumber", f.S("survey_number")), ("Type", type)));
+            rec["Rating"] = rating;
             rec["Comment"] = comment ?? "";
             rec["Date"] = J.Iso(DateTimeOffset.Now);
             return J.Obj(("Status", "success"), ("Errors", new JsonArray()), ("Result", rec.N("QQ_ID").ToString()));

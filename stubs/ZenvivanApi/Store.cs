@@ -12,13 +12,13 @@ public sealed class Store
 
     public Store(string dataFile)
     {
-        Root = JsonNode.Parse(System.IO.File.ReadAllText(dataFile), null, new() { CommentHandling = System.Text.Json.JsonCommentHandling.Skip }).AsObject();
+        Root = JsonNode.Parse(System.IO.File.ReadAllText(dataFile)).AsObject();
     }
 
-    // The version GetCurrentVersion answers; a test may raise it.
+    // The version GetCurrentVersion answers.
     public string CurrentVersion
     {
-        get { lock (this) return Root.S("CurrentVersion") ?? "1.0.0"; }
+        get { lock (this) return Root.S("CurrentVersion"); }
         set { lock (this) Root["CurrentVersion"] = value; }
     }
 

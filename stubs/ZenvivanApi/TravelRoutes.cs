@@ -11,7 +11,7 @@ public static class TravelRoutes
     {
         const string P = "Travel/Travellers/";
 
-        g.Get(P + "ListTravelReasons", s, r => { r.Family(r.L("IdFamille")); return Api.Ok(r.OutList(s.Rows("travelReasons"))); });
+        g.Get(P + "ListTravelReasons", s, r => Api.Ok(r.OutList(s.Rows("travelReasons"))));
 
         g.Get(P + "ListTravels", s, r =>
         {
@@ -58,18 +58,13 @@ public static class TravelRoutes
                 .Concat(List("travelsDemandesConjoints").Select(t => s.Get("relatives", "FAMC_N_ID", t.N("FAMC_N_ID"))?.N("FAM_N_ID") ?? 0))
                 .Concat(List("travelsDemandesEnfants").Select(t => s.Get("relatives", "FAME_N_ID", t.N("FAME_N_ID"))?.N("FAM_N_ID") ?? 0)).FirstOrDefault(id => id != 0);
             var fam = r.Family(owner);
-            var file = b.N("FAMS_N_ID");
-            if (file != 0 && r.File(file).N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
-            if (string.IsNullOrWhiteSpace(b.S("TRA_CH_DEPART_VILLE")) || string.IsNullOrWhiteSpace(b.S("TRA_CH_DESTINATION_VILLE")) || J.Date(b["TRA_DT_DEPART"]) == null)
-                throw Req.Refuse("Departure, destination and date required");
-            if (b.N("TRA_N_MOTIF") != 0 && s.Get("travelReasons", "TMO_N_ID", b.N("TRA_N_MOTIF")) == null) throw Req.Refuse("Unknown travel reason");
             var t = (JsonObject)b.DeepClone();
             var id = s.NewId("travels", "TRA_N_ID");
             t["TRA_N_ID"] = id;
             t["TRA_CH_CODE"] = $"TR-{id:D6}";
             t["TRA_DT_DATE"] = J.Iso(DateTimeOffset.Now);
             t["FAM_N_ID"] = fam.N("FAM_N_ID");
-            t["FAMS_N_ID"] = file;
+            t["FAMS_N_ID"] = b.N("FAMS_N_ID");
             s.Add("travels", t);
             return Api.Ack();
         });
@@ -102,7 +97,6 @@ public static class TravelRoutes
         var s = r.S;
         var fam = r.Family(b.N("FAM_N_ID"));
         var type = b.S("type");
-        if (string.IsNullOrWhiteSpace(b.S("FAM_CH_NOM")) || string.IsNullOrWhiteSpace(b.S("FAM_CH_PRENOM"))) throw Req.Refuse("Name required");
         if (type == "main")
         {
             fam["FAM_CH_LASTNAME"] = b.S("FAM_CH_NOM");
@@ -113,7 +107,6 @@ public static class TravelRoutes
         var key = type switch { "spouse" => "FAMC_N_ID", "child" => "FAME_N_ID", _ => throw Req.Refuse("Unknown traveller type") };
         var x = s.Get("relatives", key, b.N(key));
         if (x == null && b.N(key) != 0) throw Req.Refuse("Unknown traveller");
-        if (x != null && x.N("FAM_N_ID") != fam.N("FAM_N_ID")) throw Req.Unauthorised();
         x ??= s.Add("relatives", J.Obj(("type", type), (key, s.NewId("relatives", key)), ("FAM_N_ID", fam.N("FAM_N_ID")), ("Base", fam.S("Base"))));
         J.Copy(b, x, PersonFields);
         foreach (var k in new[] { "TRAC_CH_CLASS_ALLER", "TRAC_CH_CLASS_RETOUR", "TRAE_CH_CLASS_ALLER", "TRAE_CH_CLASS_RETOUR" }) J.Copy(b, x, k);

@@ -65,23 +65,16 @@ namespace Acr.UserDialogs
         public static bool IsLoading { get; private set; }
         public static string LoadingTitle { get; private set; }
 
-        // Raised whenever a dialog or the loading overlay appears or goes.
-        public static event EventHandler Changed;
-
         public void ShowLoading(string title = null)
         {
             LoadingTitle = title;
             IsLoading = true;
-            Changed?.Invoke(null, EventArgs.Empty);
         }
 
         public void HideLoading()
         {
-            if (!IsLoading)
-                return;
             IsLoading = false;
             LoadingTitle = null;
-            Changed?.Invoke(null, EventArgs.Empty);
         }
 
         public Task AlertAsync(string message, string title = null, string okText = null) =>
@@ -94,16 +87,13 @@ namespace Acr.UserDialogs
         {
             lock (pending)
                 pending.Add(dialog);
-            Changed?.Invoke(null, EventArgs.Empty);
             return dialog.Task;
         }
 
         internal static void Close(PendingDialog dialog)
         {
             lock (pending)
-                if (!pending.Remove(dialog))
-                    return;
-            Changed?.Invoke(null, EventArgs.Empty);
+                pending.Remove(dialog);
         }
     }
 }

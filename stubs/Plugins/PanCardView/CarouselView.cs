@@ -28,7 +28,6 @@ namespace PanCardView
         {
             children.CollectionChanged += (s, e) =>
             {
-                foreach (var view in e.OldItems?.Cast<View>() ?? Enumerable.Empty<View>()) RemoveLogicalChild(view);
                 foreach (var view in e.NewItems?.Cast<View>() ?? Enumerable.Empty<View>()) AddLogicalChild(view);
             };
         }
@@ -39,13 +38,10 @@ namespace PanCardView
         public bool IsCyclical { get => (bool)GetValue(IsCyclicalProperty); set => SetValue(IsCyclicalProperty, value); }
         public IList<View> Children => children;
 
-        // The finger: swipes to the item at this index (past either end it wraps round when IsCyclical, else stays).
+        // The finger: swipes to the item at this index (the carousel is not cyclical: past either end it stays).
         public void SendPosition(int index)
         {
-            var count = ItemsSource?.Count ?? 0;
-            if (count == 0) return;
-            if (IsCyclical) index = PanCardView.Extensions.CardViewExtensions.ToCyclicalIndex(index, count);
-            else if (index < 0 || index >= count) return;
+            if (index < 0 || index >= (ItemsSource?.Count ?? 0)) return;
             SelectedIndex = index;
         }
 

@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.Forms.PancakeView: a content view with rounded corners and a border.
-using System;
 using System.Globalization;
 using System.Linq;
 
@@ -17,10 +16,7 @@ namespace Xamarin.Forms.PancakeView
     public class DashPatternTypeConverter
     {
         public object ConvertFromInvariantString(string value)
-        {
-            if (value == null) throw new InvalidOperationException("Cannot convert null into a DashPattern");
-            return new DashPattern(value.Split(',').Select(p => int.Parse(p.Trim(), CultureInfo.InvariantCulture)).ToArray());
-        }
+            => new DashPattern(value.Split(',').Select(p => int.Parse(p.Trim(), CultureInfo.InvariantCulture)).ToArray());
     }
 
     public class Border : BindableObject

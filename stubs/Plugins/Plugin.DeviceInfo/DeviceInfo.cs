@@ -6,7 +6,7 @@ namespace Plugin.DeviceInfo.Abstractions
 {
     public interface IDeviceInfo
     {
-        string GenerateAppId(bool usingPhoneId = false, string prefix = null, string suffix = null);
+        string GenerateAppId(bool usingPhoneId);
     }
 }
 
@@ -19,12 +19,12 @@ namespace Plugin.DeviceInfo
 
     class DeviceInfoImplementation : IDeviceInfo
     {
-        public string GenerateAppId(bool usingPhoneId = false, string prefix = null, string suffix = null)
+        public string GenerateAppId(bool usingPhoneId)
         {
-            var id = prefix + Guid.NewGuid().ToString("N");
+            var id = Guid.NewGuid().ToString("N");
             if (usingPhoneId)
                 id += Environment.MachineName;
-            return id + suffix;
+            return id;
         }
     }
 }

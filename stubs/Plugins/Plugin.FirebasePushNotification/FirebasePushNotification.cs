@@ -1,6 +1,5 @@
-// Stand-in for Plugin.FirebasePushNotification: topic subscriptions are kept; the Host raises a token refresh as Firebase would.
+// Stand-in for Plugin.FirebasePushNotification: there is no push service to subscribe to; the Host raises a token refresh as Firebase would.
 using System;
-using System.Collections.Generic;
 
 namespace Plugin.FirebasePushNotification
 {
@@ -15,8 +14,6 @@ namespace Plugin.FirebasePushNotification
 
     public interface IFirebasePushNotification
     {
-        string[] SubscribedTopics { get; }
-        string Token { get; }
         event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
         void Subscribe(string topic);
     }
@@ -33,27 +30,14 @@ namespace Plugin.FirebasePushNotification
 
     class PushNotificationImplementation : IFirebasePushNotification
     {
-        readonly List<string> topics = new List<string>();
-
-        public string[] SubscribedTopics
-        {
-            get { lock (topics) return topics.ToArray(); }
-        }
-
-        public string Token { get; private set; }
-
         public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
 
         public void Subscribe(string topic)
         {
-            lock (topics)
-                if (!topics.Contains(topic))
-                    topics.Add(topic);
         }
 
         public void RefreshToken(string token)
         {
-            Token = token;
             OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(token));
         }
     }

@@ -31,8 +31,6 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            if (page == null)
-                throw new ArgumentNullException(nameof(page));
             if (stack.Contains(page))
                 throw new InvalidOperationException("The popup is already shown.");
             stack.Add(page);

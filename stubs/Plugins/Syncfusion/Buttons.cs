@@ -80,11 +80,6 @@ namespace Syncfusion.XForms.Buttons
 
         void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            foreach (var chip in LogicalChildren.OfType<SfChip>().Where(c => !Items.Contains(c)).ToList())
-            {
-                chip.Clicked -= OnChipClicked;
-                RemoveLogicalChild(chip);
-            }
             foreach (var chip in Items.Where(c => c.Parent != this))
             {
                 chip.Clicked += OnChipClicked;
@@ -140,11 +135,7 @@ namespace Syncfusion.XForms.Buttons
     public class SfRadioButton : SfCheckBox
     {
         public static readonly BindableProperty GroupKeyProperty = BindableProperty.Create(nameof(GroupKey), typeof(SfRadioGroupKey), typeof(SfRadioButton), null,
-            propertyChanged: (b, o, n) =>
-            {
-                ((SfRadioGroupKey)o)?.Buttons.Remove((SfRadioButton)b);
-                ((SfRadioGroupKey)n)?.Buttons.Add((SfRadioButton)b);
-            });
+            propertyChanged: (b, o, n) => ((SfRadioGroupKey)n)?.Buttons.Add((SfRadioButton)b));
 
         public SfRadioGroupKey GroupKey { get => (SfRadioGroupKey)GetValue(GroupKeyProperty); set => SetValue(GroupKeyProperty, value); }
 

@@ -1,5 +1,4 @@
 // Stand-in for Syncfusion.SfCalendar.XForms: a month calendar whose picked date range is SelectedRange.
-using System;
 using Xamarin.Forms;
 
 namespace Syncfusion.SfCalendar.XForms
@@ -8,16 +7,6 @@ namespace Syncfusion.SfCalendar.XForms
 
     public class SelectionRange
     {
-        public SelectionRange() { }
-
-        public SelectionRange(DateTime startDate, DateTime endDate)
-        {
-            StartDate = startDate;
-            EndDate = endDate;
-        }
-
-        public DateTime StartDate { get; set; }
-        public DateTime EndDate { get; set; }
     }
 
     public class MonthViewSettings

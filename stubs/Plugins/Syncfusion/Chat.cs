@@ -67,13 +67,6 @@ namespace Syncfusion.XForms.Chat
         public bool ShowTimeBreak { get => (bool)GetValue(ShowTimeBreakProperty); set => SetValue(ShowTimeBreakProperty, value); }
         public bool StickyTimeBreak { get => (bool)GetValue(StickyTimeBreakProperty); set => SetValue(StickyTimeBreakProperty, value); }
 
-        // The finger: taps a message; MessageTappedCommand gets the message.
-        public void SendMessageTapped(object message)
-        {
-            var command = MessageTappedCommand;
-            if (command != null && command.CanExecute(message)) command.Execute(message);
-        }
-
         View CreateMessageView(object message)
         {
             var template = MessageTemplate is ChatMessageTemplateSelector selector ? selector.SelectTemplate(message, this) : MessageTemplate;

@@ -42,8 +42,6 @@ namespace Plugins
             this.remove = remove;
         }
 
-        public IReadOnlyList<View> Views => views;
-
         public void SetSource(IEnumerable value)
         {
             ItemViews.Rewatch(source, value, OnCollectionChanged);

@@ -1,10 +1,10 @@
-// Stand-in for Syncfusion.Licensing: the licence check is Syncfusion's own, so the key is only kept.
+// Stand-in for Syncfusion.Licensing: the licence check is Syncfusion's own, so the key is not checked.
 namespace Syncfusion.Licensing
 {
     public static class SyncfusionLicenseProvider
     {
-        internal static string LicenseKey { get; private set; }
-
-        public static void RegisterLicense(string licenseKey) => LicenseKey = licenseKey;
+        public static void RegisterLicense(string licenseKey)
+        {
+        }
     }
 }

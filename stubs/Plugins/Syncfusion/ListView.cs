@@ -37,7 +37,6 @@ namespace Syncfusion.ListView.XForms
         public static readonly BindableProperty LayoutManagerProperty = BindableProperty.Create(nameof(LayoutManager), typeof(LayoutBase), typeof(SfListView), null);
         public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(Orientation), typeof(SfListView), Orientation.Vertical);
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(SfListView), SelectionMode.None);
-        public static readonly BindableProperty SelectionBackgroundColorProperty = BindableProperty.Create(nameof(SelectionBackgroundColor), typeof(Color), typeof(SfListView), Color.Default);
 
         readonly RealizedItems items;
 
@@ -60,15 +59,14 @@ namespace Syncfusion.ListView.XForms
         public LayoutBase LayoutManager { get => (LayoutBase)GetValue(LayoutManagerProperty); set => SetValue(LayoutManagerProperty, value); }
         public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
-        public Color SelectionBackgroundColor { get => (Color)GetValue(SelectionBackgroundColorProperty); set => SetValue(SelectionBackgroundColorProperty, value); }
 
-        // The scroller the items sit in (no layout here, so it only holds the scroll position).
+        // The scroller the items sit in.
         internal ScrollView ScrollView { get; } = new ScrollView();
 
         // Scrolling moves nothing on a screen without layout; the item views all stay realized.
         public void ScrollTo(object item, ScrollToPosition position, bool disableAnimation = false) { }
 
-        public void ScrollTo(double offset, bool disableAnimation = false) => ScrollView.ScrollToAsync(0, offset, !disableAnimation);
+        public void ScrollTo(double offset, bool disableAnimation = false) { }
     }
 }
 

@@ -42,13 +42,12 @@ namespace Syncfusion.XForms.PopupLayout
     }
 
     // Logical children: Content, and the PopupView while the popup is open (it takes this layout's BindingContext).
-    [ContentProperty(nameof(Content))]
     public class SfPopupLayout : View
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(SfPopupLayout), null,
             propertyChanged: (b, o, n) => ((SfPopupLayout)b).Replace((View)o, (View)n));
         public static readonly BindableProperty PopupViewProperty = BindableProperty.Create(nameof(PopupView), typeof(PopupView), typeof(SfPopupLayout), null,
-            defaultValueCreator: b => new PopupView(), propertyChanged: (b, o, n) => ((SfPopupLayout)b).OnPopupViewChanged((PopupView)o));
+            defaultValueCreator: b => new PopupView());
         public static readonly BindableProperty IsOpenProperty = BindableProperty.Create(nameof(IsOpen), typeof(bool), typeof(SfPopupLayout), false, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((SfPopupLayout)b).OnIsOpenChanged((bool)n));
 
@@ -66,14 +65,6 @@ namespace Syncfusion.XForms.PopupLayout
         {
             RemoveLogicalChild(oldView);
             AddLogicalChild(newView);
-        }
-
-        void OnPopupViewChanged(PopupView oldView)
-        {
-            if (oldView == null || !IsOpen) return;
-            oldView.Clear();
-            RemoveLogicalChild(oldView);
-            OnIsOpenChanged(true);
         }
 
         void OnIsOpenChanged(bool isOpen)

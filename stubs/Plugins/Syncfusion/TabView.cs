@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.Linq;
 using Xamarin.Forms;
 
 namespace Syncfusion.XForms.TabView
@@ -126,7 +125,6 @@ namespace Syncfusion.XForms.TabView
 
         void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            foreach (var item in attached.Where(i => !Items.Contains(i)).ToList()) Detach(item);
             for (var i = 0; i < Items.Count; i++)
                 if (!attached.Contains(Items[i])) Attach(Items[i], i);
             UpdateSelection();
@@ -139,16 +137,6 @@ namespace Syncfusion.XForms.TabView
             SetInheritedBindingContext(item, BindingContext);
             InsertLogicalChild(index, item.Header);
             AddLogicalChild(item.Panel);
-        }
-
-        void Detach(SfTabItem item)
-        {
-            attached.Remove(item);
-            item.Owner = null;
-            item.IsSelected = false;
-            RemoveLogicalChild(item.Header);
-            RemoveLogicalChild(item.Panel);
-            SetInheritedBindingContext(item, null);
         }
 
         void UpdateSelection()

@@ -14,8 +14,6 @@ namespace Xamarin.Essentials
         public ConnectivityChangedEventArgs(NetworkAccess access) => NetworkAccess = access;
 
         public NetworkAccess NetworkAccess { get; }
-
-        public override string ToString() => $"{nameof(NetworkAccess)}: {NetworkAccess}";
     }
 
     public static class Connectivity

@@ -16,7 +16,6 @@ namespace Xamarin.Essentials
         public bool Equals(DevicePlatform other) => string.Equals(name, other.name);
         public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
         public override int GetHashCode() => name?.GetHashCode() ?? 0;
-        public override string ToString() => name ?? string.Empty;
         public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
         public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
     }

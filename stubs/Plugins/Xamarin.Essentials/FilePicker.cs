@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.Essentials FilePicker: the "picked" file is the one the user names in the Host; none named = the user cancelled.
-using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -7,11 +6,7 @@ namespace Xamarin.Essentials
 {
     public class FilePickerFileType
     {
-        public FilePickerFileType(params string[] extensions) => Extensions = extensions;
-
-        public IEnumerable<string> Extensions { get; }
-
-        public static FilePickerFileType Pdf { get; } = new FilePickerFileType(".pdf");
+        public static FilePickerFileType Pdf { get; } = new FilePickerFileType();
     }
 
     public class PickOptions
@@ -47,7 +42,7 @@ namespace Xamarin.Essentials
         {
             var path = NextFile;
             NextFile = null;
-            PlatformRequests.Add("FilePicker", path ?? "(cancelled)", options);
+            PlatformRequests.Add("FilePicker", path ?? "(cancelled)");
             return Task.FromResult(string.IsNullOrEmpty(path) ? null : new FileResult(Path.GetFullPath(path)));
         }
     }

@@ -16,7 +16,7 @@ namespace Xamarin.Essentials
         public static Task OpenAsync(string uri, BrowserLaunchMode launchMode)
         {
             var parsed = new Uri(uri);
-            PlatformRequests.Add("Browser", parsed.AbsoluteUri, launchMode);
+            PlatformRequests.Add("Browser", parsed.AbsoluteUri);
             return Task.CompletedTask;
         }
     }
@@ -40,7 +40,7 @@ namespace Xamarin.Essentials
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            PlatformRequests.Add("Email", string.Join(", ", message?.To ?? new List<string>()), message);
+            PlatformRequests.Add("Email", string.Join(", ", message?.To ?? new List<string>()));
             return Task.CompletedTask;
         }
     }
@@ -81,7 +81,7 @@ namespace Xamarin.Essentials
                 target += " (" + options.Name + ")";
             if (options?.NavigationMode == NavigationMode.Driving)
                 target += " driving";
-            PlatformRequests.Add("Map", target, options);
+            PlatformRequests.Add("Map", target);
             return Task.CompletedTask;
         }
     }

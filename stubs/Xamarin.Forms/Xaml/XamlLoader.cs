@@ -113,7 +113,6 @@ namespace Xamarin.Forms.Xaml
             Register(e, obj);
             ApplyImplicitStyle(obj);
             Fill(e, obj);
-            if (obj is IMarkupExtension extension) obj = extension.ProvideValue(new ServiceProvider(null, null));
             return obj;
         }
 
@@ -127,7 +126,7 @@ namespace Xamarin.Forms.Xaml
                 var names = ps.Select(p => p.GetCustomAttributes(true).FirstOrDefault(a => a.GetType().Name == "ParameterAttribute") is object a
                     ? a.GetType().GetProperty("Name")?.GetValue(a) as string : null).ToArray();
                 if (names.Any(n => n == null || e.Attribute(n) == null)) continue;
-                return ctor.Invoke(ps.Select((p, i) => Coerce(Evaluate(e.Attribute(names[i]).Value, e, null, null, names[i]), p.ParameterType, null, e)).ToArray());
+                return ctor.Invoke(ps.Select((p, i) => Coerce(Evaluate(e.Attribute(names[i]).Value, e), p.ParameterType, null, e)).ToArray());
             }
             return Activator.CreateInstance(type);
         }
@@ -158,8 +157,6 @@ namespace Xamarin.Forms.Xaml
                 if (content.Count > 0 && obj is ResourceDictionary dictionary)
                     foreach (var c in content) AddResource(dictionary, CreateObject(c), c);
                 else if (content.Count > 0) ApplyValues(e, obj, null, ContentPropertyOrThrow(obj, e), content);
-                else if (!e.HasElements && TextOf(e) is string text && ContentProperty(obj.GetType()) is string cp && !(obj is ValueType))
-                    SetMember(e, obj, null, cp, text);
             }
             finally { parents.RemoveAt(parents.Count - 1); }
         }
@@ -175,7 +172,7 @@ namespace Xamarin.Forms.Xaml
             if (dot > 0) owner = ResolveType(ns.Length == 0 ? e.GetDefaultNamespace().NamespaceName : ns, local.Substring(0, dot), e);
             else if (ns.Length > 0) return;
             var prop = local.Substring(dot + 1);
-            SetMember(e, obj, owner, prop, Evaluate(a.Value, e, obj, owner, prop));
+            SetMember(e, obj, owner, prop, Evaluate(a.Value, e));
         }
 
         void ApplyPropertyElement(object obj, XElement pe, int dot)
@@ -183,12 +180,7 @@ namespace Xamarin.Forms.Xaml
             var owner = ResolveType(pe.Name.NamespaceName, pe.Name.LocalName.Substring(0, dot), pe);
             var prop = pe.Name.LocalName.Substring(dot + 1);
             var children = pe.Elements().ToList();
-            if (children.Count == 0)
-            {
-                if (TextOf(pe) is string text) SetMember(pe, obj, owner, prop, text);
-                return;
-            }
-            ApplyValues(pe, obj, owner, prop, children);
+            if (children.Count > 0) ApplyValues(pe, obj, owner, prop, children);
         }
 
         // Values of a property element or of the content: set the property with a single fitting value, else add them to its collection.
@@ -238,7 +230,6 @@ namespace Xamarin.Forms.Xaml
             {
                 if (key != null) dictionary.Add(key, value);
                 else if (value is Style style) dictionary.Add(style);
-                else if (value is ResourceDictionary merged) dictionary.MergedDictionaries.Add(merged);
                 else throw new XamlParseException("Resources in a ResourceDictionary need an x:Key", Info(node));
             }
             catch (ArgumentException ex) { throw new XamlParseException(ex.Message, Info(node)); }
@@ -250,14 +241,13 @@ namespace Xamarin.Forms.Xaml
             public object Target;
             public BindableProperty Bindable;
             public PropertyInfo Property;
-            public MethodInfo AttachedSetter, AttachedGetter;
             public Type Type;
 
             public object Get()
             {
                 if (Property != null && Property.GetGetMethod() != null) return Property.GetValue(Target);
                 if (Bindable != null && Target is BindableObject b) return b.GetValue(Bindable);
-                return AttachedGetter?.Invoke(null, new[] { Target });
+                return null;
             }
         }
 
@@ -265,17 +255,9 @@ namespace Xamarin.Forms.Xaml
         {
             var m = new Member { Target = obj };
             var type = obj.GetType();
-            m.Bindable = FindBindable(owner ?? type, prop);
+            m.Bindable = obj is BindableObject ? FindBindable(owner ?? type, prop) : null;
             if (owner == null) m.Property = FindProperty(type, prop);
-            else
-            {
-                m.AttachedSetter = owner.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                    .FirstOrDefault(x => x.Name == "Set" + prop && x.GetParameters().Length == 2 && x.GetParameters()[0].ParameterType.IsInstanceOfType(obj));
-                m.AttachedGetter = owner.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                    .FirstOrDefault(x => x.Name == "Get" + prop && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(obj));
-            }
-            if (!(obj is BindableObject) && m.Bindable != null && m.AttachedSetter == null) m.Bindable = null;
-            m.Type = m.Property?.PropertyType ?? m.Bindable?.ReturnType ?? m.AttachedSetter?.GetParameters()[1].ParameterType;
+            m.Type = m.Property?.PropertyType ?? m.Bindable?.ReturnType;
             return m;
         }
 
@@ -317,10 +299,9 @@ namespace Xamarin.Forms.Xaml
                     if (m.Bindable != null && bindable != null) bindable.SetBinding(m.Bindable, binding);
                     return;
                 }
-                value = Coerce(value, m.Type, (MemberInfo)m.Property ?? m.AttachedGetter, e);
-                if (m.Bindable != null && bindable != null && !m.Bindable.IsReadOnly) bindable.SetValue(m.Bindable, value);
+                value = Coerce(value, m.Type, m.Property, e);
+                if (m.Bindable != null && bindable != null) bindable.SetValue(m.Bindable, value);
                 else if (m.Property != null && m.Property.GetSetMethod() != null) m.Property.SetValue(obj, value);
-                else m.AttachedSetter?.Invoke(null, new[] { obj, value });
             }
             catch (Exception ex) when (!(ex is XamlParseException))
             {
@@ -346,17 +327,15 @@ namespace Xamarin.Forms.Xaml
         }
 
         static readonly Dictionary<Type, string> contentProperties = new Dictionary<Type, string>();
-        static readonly string[] contentFallbacks = { "Content", "Children", "Items", "View", "InputView", "Spans", "Setters", "Text" };
 
-        // [ContentProperty] (any attribute of that name), else the usual content members of Xamarin.Forms types.
+        // [ContentProperty] (any attribute of that name).
         static string ContentProperty(Type type)
         {
             lock (contentProperties)
             {
                 if (contentProperties.TryGetValue(type, out var name)) return name;
                 var attribute = type.GetCustomAttributes(true).FirstOrDefault(a => a.GetType().Name == "ContentPropertyAttribute");
-                name = attribute?.GetType().GetProperty("Name")?.GetValue(attribute) as string
-                    ?? contentFallbacks.FirstOrDefault(n => FindProperty(type, n) != null);
+                name = attribute?.GetType().GetProperty("Name")?.GetValue(attribute) as string;
                 contentProperties[type] = name;
                 return name;
             }
@@ -385,7 +364,7 @@ namespace Xamarin.Forms.Xaml
             var target = ResolveTypeName((string)e.Attribute("TargetType") ?? throw new XamlParseException("Style needs a TargetType", Info(e)), e);
             var style = new Style(target);
             foreach (var a in e.Attributes().Where(a => !a.IsNamespaceDeclaration && a.Name.NamespaceName.Length == 0 && a.Name.LocalName != "TargetType"))
-                SetMember(e, style, null, a.Name.LocalName, Evaluate(a.Value, e, style, null, a.Name.LocalName));
+                SetMember(e, style, null, a.Name.LocalName, Evaluate(a.Value, e));
             var setters = e.Elements().SelectMany(c => c.Name.LocalName == "Style.Setters" ? c.Elements() : new[] { c });
             foreach (var s in setters)
             {
@@ -399,7 +378,7 @@ namespace Xamarin.Forms.Xaml
                 var setter = new Setter { Property = bp };
                 object value;
                 var raw = (string)s.Attribute("Value");
-                if (raw != null) value = Evaluate(raw, s, setter, null, "Value");
+                if (raw != null) value = Evaluate(raw, s);
                 else
                 {
                     var node = s.Elements().SelectMany(c => c.Name.LocalName == "Setter.Value" ? c.Elements() : new[] { c }).FirstOrDefault();
@@ -423,10 +402,9 @@ namespace Xamarin.Forms.Xaml
                 if (!platforms.Contains(Device.RuntimePlatform)) continue;
                 var raw = (string)on.Attribute("Value");
                 var node = on.Elements().FirstOrDefault();
-                value = raw != null ? Evaluate(raw, on, null, null, "Value") : node != null ? CreateObject(node) : TextOf(on);
+                value = raw != null ? Evaluate(raw, on) : node != null ? CreateObject(node) : TextOf(on);
                 break;
             }
-            if (value == Unset && (string)e.Attribute("Default") is string fallback) value = Evaluate(fallback, e, null, null, "Default");
             if (value == Unset || value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             return Coerce(value, type, null, e);
         }
@@ -454,14 +432,6 @@ namespace Xamarin.Forms.Xaml
             for (var s = scope; s != null; s = s.Outer)
                 if (s.Names.FindByName(name) is object found) return found;
             throw new XamlParseException($"Can not find the object referenced by `{name}`", Info(e));
-        }
-
-        sealed class ServiceProvider : IServiceProvider, IProvideValueTarget
-        {
-            public ServiceProvider(object target, object property) { TargetObject = target; TargetProperty = property; }
-            public object TargetObject { get; }
-            public object TargetProperty { get; }
-            public object GetService(Type serviceType) => serviceType == typeof(IProvideValueTarget) ? this : null;
         }
     }
 }

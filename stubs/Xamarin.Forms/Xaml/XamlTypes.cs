@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Xaml: the public XAML types (markup extension interfaces, attributes, parse errors).
+// Stand-in for Xamarin.Forms.Xaml: the public XAML types (markup extension interface, attribute, parse errors, LoadFromXaml).
 using System;
 using System.Xml;
 
@@ -9,41 +9,18 @@ namespace Xamarin.Forms.Xaml
         object ProvideValue(IServiceProvider serviceProvider);
     }
 
-    public interface IMarkupExtension<out T> : IMarkupExtension
-    {
-        new T ProvideValue(IServiceProvider serviceProvider);
-    }
-
-    public interface IProvideValueTarget
-    {
-        object TargetObject { get; }
-        object TargetProperty { get; }
-    }
-
-    [Flags]
-    public enum XamlCompilationOptions { Skip = 1 << 0, Compile = 1 << 1 }
+    public enum XamlCompilationOptions { Compile = 1 << 1 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class XamlFilePathAttribute : Attribute
-    {
-        public XamlFilePathAttribute(string filePath = "") => FilePath = filePath;
-        public string FilePath { get; }
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
     }
 
     public class XamlParseException : Exception
     {
         public XamlParseException(string message, IXmlLineInfo xmlInfo = null, Exception innerException = null)
-            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException)
-            => XmlInfo = xmlInfo;
-
-        public IXmlLineInfo XmlInfo { get; }
+            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException) { }
     }
 
     public static class Extensions

@@ -13,16 +13,15 @@ namespace Xamarin.Forms.Xaml
     {
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
-        object Evaluate(string raw, XElement e, object target, Type owner, string prop)
+        object Evaluate(string raw, XElement e)
         {
-            if (raw.StartsWith("{}", StringComparison.Ordinal)) return raw.Substring(2);
             if (!raw.StartsWith("{", StringComparison.Ordinal)) return raw;
             var i = 0;
-            return ParseMarkup(raw, ref i, e, target, owner, prop);
+            return ParseMarkup(raw, ref i, e);
         }
 
         // {Name positional, Key=value, Key={Nested}, Key='quoted'}
-        object ParseMarkup(string s, ref int i, XElement e, object target, Type owner, string prop)
+        object ParseMarkup(string s, ref int i, XElement e)
         {
             i++;
             var start = i;
@@ -43,7 +42,7 @@ namespace Xamarin.Forms.Xaml
                 if (k > i && eq < s.Length && s[eq] == '=') { key = s.Substring(i, k - i); i = eq + 1; }
                 while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
                 object value;
-                if (i < s.Length && s[i] == '{') value = ParseMarkup(s, ref i, e, target, owner, prop);
+                if (i < s.Length && s[i] == '{') value = ParseMarkup(s, ref i, e);
                 else if (i < s.Length && (s[i] == '\'' || s[i] == '"'))
                 {
                     var quote = s[i++];
@@ -61,10 +60,10 @@ namespace Xamarin.Forms.Xaml
                 if (key == null) positional.Add(value);
                 else named.Add(new KeyValuePair<string, object>(key, value));
             }
-            return Provide(name, positional, named, e, target, owner, prop);
+            return Provide(name, positional, named, e);
         }
 
-        object Provide(string name, List<object> positional, List<KeyValuePair<string, object>> named, XElement e, object target, Type owner, string prop)
+        object Provide(string name, List<object> positional, List<KeyValuePair<string, object>> named, XElement e)
         {
             var colon = name.IndexOf(':');
             var local = name.Substring(colon + 1);
@@ -87,10 +86,6 @@ namespace Xamarin.Forms.Xaml
                         return StaticMember(Arg("Member") as string, e);
                     case "Reference" when ns == XNs:
                         return FindReference(Arg("Name") as string, e);
-                    case "Null" when ns == XNs:
-                        return null;
-                    case "Type" when ns == XNs:
-                        return ResolveTypeName(Arg("TypeName") as string, e);
                     case "OnPlatform" when ns == FormsNs:
                         var pick = named.Where(p => p.Key == Device.RuntimePlatform).Concat(named.Where(p => p.Key == "Default")).ToList();
                         return pick.Count > 0 ? pick[0].Value : Unset;
@@ -104,8 +99,7 @@ namespace Xamarin.Forms.Xaml
             if (positional.Count > 0)
                 SetMember(e, extension, null, ContentProperty(type) ?? throw new XamlParseException($"{type.Name} takes no positional value", Info(e)), positional[0]);
             foreach (var p in named) SetMember(e, extension, null, p.Key, p.Value);
-            object targetProperty = owner != null ? (object)FindBindable(owner, prop) : target == null ? null : (object)FindBindable(target.GetType(), prop) ?? FindProperty(target.GetType(), prop);
-            return extension.ProvideValue(new ServiceProvider(target, targetProperty));
+            return extension.ProvideValue(null);
         }
 
         object StaticMember(string member, XElement e)
@@ -120,7 +114,7 @@ namespace Xamarin.Forms.Xaml
             throw new XamlParseException($"No static member {name} on {type.FullName}", Info(e));
         }
 
-        static bool IsClr(string ns) => ns.StartsWith("clr-namespace:", StringComparison.Ordinal) || ns.StartsWith("using:", StringComparison.Ordinal);
+        static bool IsClr(string ns) => ns.StartsWith("clr-namespace:", StringComparison.Ordinal);
 
         static Type XType(string name)
         {
@@ -128,18 +122,6 @@ namespace Xamarin.Forms.Xaml
             {
                 case "String": return typeof(string);
                 case "Double": return typeof(double);
-                case "Single": return typeof(float);
-                case "Decimal": return typeof(decimal);
-                case "Int16": return typeof(short);
-                case "Int32": return typeof(int);
-                case "Int64": return typeof(long);
-                case "Byte": return typeof(byte);
-                case "Boolean": return typeof(bool);
-                case "Char": return typeof(char);
-                case "TimeSpan": return typeof(TimeSpan);
-                case "DateTime": return typeof(DateTime);
-                case "Uri": return typeof(Uri);
-                case "Object": return typeof(object);
                 default: return null;
             }
         }
@@ -210,12 +192,6 @@ namespace Xamarin.Forms.Xaml
             => to.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(value.GetType().GetMethods(BindingFlags.Public | BindingFlags.Static))
                 .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == to && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
 
-        static readonly Dictionary<string, double> namedSizes = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase)
-        {
-            ["Default"] = 14, ["Micro"] = 10, ["Small"] = 14, ["Medium"] = 17, ["Large"] = 22,
-            ["Body"] = 16, ["Header"] = 96, ["Title"] = 24, ["Subtitle"] = 16, ["Caption"] = 12,
-        };
-
         // What the Xamarin.Forms type converters accept for the property types the XAML sets.
         object ConvertString(string s, Type target, MemberInfo member, XElement e)
         {
@@ -224,11 +200,10 @@ namespace Xamarin.Forms.Xaml
             var v = s.Trim();
             try
             {
-                var converter = ConverterOf(member) ?? ConverterOf(t);
+                var converter = ConverterOf(member);
                 if (converter != null) return converter.GetType().GetMethod("ConvertFromInvariantString", new[] { typeof(string) }).Invoke(converter, new object[] { v });
                 if (t.IsEnum) return Enum.Parse(t, v, true);
                 if (t == typeof(bool)) return bool.Parse(v);
-                if (t == typeof(double) && member?.Name.EndsWith("FontSize", StringComparison.Ordinal) == true && namedSizes.TryGetValue(v, out var size)) return size;
                 if (t.IsPrimitive || t == typeof(decimal)) return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
                 if (t == typeof(Color)) return Color.Parse(v);
                 if (t == typeof(GridLength))
@@ -238,10 +213,6 @@ namespace Xamarin.Forms.Xaml
                     if (v.EndsWith("*", StringComparison.Ordinal)) return new GridLength(Number(v.Substring(0, v.Length - 1)), GridUnitType.Star);
                     return new GridLength(Number(v));
                 }
-                if (t == typeof(Type)) return ResolveTypeName(v, e);
-                if (t == typeof(Uri)) return new Uri(v, UriKind.RelativeOrAbsolute);
-                if (t == typeof(TimeSpan)) return TimeSpan.Parse(v, CultureInfo.InvariantCulture);
-                if (t == typeof(DateTime)) return DateTime.Parse(v, CultureInfo.InvariantCulture);
                 // Named values (LayoutOptions.Center, Keyboard.Numeric...), then a string operator (ImageSource), then "1,2,3,4" constructors (Thickness, CornerRadius).
                 const BindingFlags flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase;
                 if (t.GetField(v, flags) is FieldInfo field && field.FieldType == t) return field.GetValue(null);
@@ -262,7 +233,7 @@ namespace Xamarin.Forms.Xaml
 
         static double Number(string s) => double.Parse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
 
-        // A [TypeConverter] on the property or the type: any attribute of that name whose converter has ConvertFromInvariantString.
+        // A [TypeConverter] on the property: any attribute of that name whose converter has ConvertFromInvariantString.
         static object ConverterOf(MemberInfo member)
         {
             var attribute = member?.GetCustomAttributes(true).FirstOrDefault(a => a.GetType().Name == "TypeConverterAttribute");
