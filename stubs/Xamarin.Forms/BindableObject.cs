@@ -147,17 +147,21 @@ namespace Xamarin.Forms
         {
             // As in Xamarin.Forms, a value that does not convert is dropped (the real one logs a warning).
             if (!property.TryConvertSafe(ref value)) return;
+            var asked = value;
             if (property.CoerceValue != null) value = property.CoerceValue(this, value);
+            // A value that a binding set and the coercion changed goes back to the source, as one the target changed itself.
+            var coerced = fromBinding && !Equals(asked, value);
             var slot = GetSlot(property, true);
             var old = slot.Value;
             slot.IsSet = true;
             if (property == BindingContextProperty ? ReferenceEquals(old, value) : Equals(old, value))
             {
                 slot.Value = value;
+                if (coerced) slot.Binding?.TargetChanged();
                 return;
             }
             slot.Value = value;
-            if (!fromBinding) slot.Binding?.TargetChanged();
+            if (!fromBinding || coerced) slot.Binding?.TargetChanged();
             property.PropertyChanged?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
         }

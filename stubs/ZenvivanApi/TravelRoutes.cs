@@ -28,6 +28,15 @@ public static class TravelRoutes
                     o["CountryHotel"] = Country(r, t.S("PA_CH_CODE_HOTEL"));
                     o["StatusColor"] = J.Date(t["TRA_DT_DEPART"]) < DateTimeOffset.Now ? "#41B983" : "#FBB32D";
                     foreach (var k in new[] { "travelTravellers", "travelsDemandesConjoints", "travelsDemandesEnfants" }) o[k] ??= new JsonArray();
+                    // The spouse and children of the request travel too: each as ListTravellers gives it, with the request's classes.
+                    foreach (var (list, key, cls) in new[] { ("travelsDemandesConjoints", "FAMC_N_ID", "TRAC_CH_CLASS_"), ("travelsDemandesEnfants", "FAME_N_ID", "TRAE_CH_CLASS_") })
+                        foreach (var d in ((JsonArray)o[list]).OfType<JsonObject>())
+                            if (s.Get("relatives", key, d.N(key)) is { } x)
+                            {
+                                var p = (JsonObject)Person(r, x);
+                                J.Copy(d, p, cls + "ALLER", cls + "RETOUR");
+                                ((JsonArray)o["travelTravellers"]).Add(p);
+                            }
                     return (JsonNode)o;
                 }).ToArray()));
         });

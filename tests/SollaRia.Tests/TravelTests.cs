@@ -64,7 +64,7 @@ namespace SollaRia.Tests
             Assert.Contains("Label: Luc", screen);
             Assert.Contains("Label: Emma", screen);
 
-            screen = run.Do("tap Anna", "pick Class (outward) 0", "pick Class (return) 1", "tap Next");
+            screen = run.Do("tap Anna", "pick Class (outward) 0", "pick Class (return) 1", "tap Emma", "pick Class (outward)#2 0", "pick Class (return)#2 0", "tap Next");
             Assert.Contains("Label: Departure", screen);
             Assert.Contains("France", Offered(run, "Country"));
             run.Do("pick Country 0", "pick Country#2 6");
@@ -84,6 +84,7 @@ namespace SollaRia.Tests
 
             screen = run.Do("tap Next");
             Assert.Contains("Label: Anna Martin - Economy", screen);
+            Assert.Contains("Label: Emma Martin - Economy", screen);
             Assert.Contains("Label: (CDG)", screen);
             Assert.Contains("Label: (LHR)", screen);
             Assert.Contains("Label: 08/03/2027", screen);
@@ -100,6 +101,8 @@ namespace SollaRia.Tests
                 trip.S("PA_CH_CODE_HOTEL"), trip.S("TRA_CH_CLASS_ALLER"), trip.S("TRA_CH_CLASS_RETOUR")));
             Assert.Equal("Anna", ((JsonArray)trip["travelTravellers"]).Single()["FAM_CH_PRENOM"].GetValue<string>());
             Assert.Empty((JsonArray)trip["travelsDemandesConjoints"]);
+            Assert.Equal(3201, ((JsonArray)trip["travelsDemandesEnfants"]).Single()["FAME_N_ID"].GetValue<long>());
+            Assert.Contains("Label: Emma Martin - Economy", run.Do("tap More info"));
         }
 
         [Fact]
@@ -124,6 +127,7 @@ namespace SollaRia.Tests
 
             screen = run.Do("tap Close", "pick Class (outward) 0", "pick Class (return) 0", "tap Next", "tap Next");
             Assert.Contains("City ! Required", screen);
+            Assert.Contains("Departure date ! Required", screen);
             Assert.DoesNotContain("Airport", screen);
             screen = run.Do("pick Country 0", "type City Paris", "type DatePicker 2027-03-01", "pick Time of day 0",
                 "pick Country#2 6", "type City#2 London", "tap Switch", "tap Next");
@@ -157,6 +161,8 @@ namespace SollaRia.Tests
             Assert.Contains("lblTitle: Summary", screen);
             Assert.Contains("Label: TR-018002", screen);
             Assert.Contains("Label: Anna Martin - Premium", screen);
+            Assert.Contains("Label: Luc Martin - Premium", screen);
+            Assert.Contains("Label: Emma Martin - Premium", screen);
             Assert.Contains("Label: Final relocation", screen);
             Assert.Contains("Label: (CDG)", screen);
             Assert.Contains("Label: N/A", screen);
