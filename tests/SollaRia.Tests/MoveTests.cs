@@ -34,7 +34,7 @@ namespace SollaRia.Tests
             var screen = run.Do("tap Move");
             Assert.StartsWith("== MovesListPage", screen);
             Assert.Contains("Volume : 38.5 m3", screen);
-            Assert.Contains("Amount : 24450 EUR", screen);
+            Assert.Contains("Amount : 24450 €", screen);
             Assert.Contains("Le Havre", screen);
             Assert.Contains("Pre-move survey", screen);
 
@@ -279,7 +279,7 @@ namespace SollaRia.Tests
 
             // Later: the submitted operation shows its summary only, the other one still asks for a currency.
             screen = run.Do("pick ServicesLvValueInventory 0");
-            Assert.Contains("Living room (EUR)", screen);
+            Assert.Contains("Living room (€)", screen);
             Assert.DoesNotContain("Gbp", screen);
             Assert.StartsWith("! nothing called option", run.Phone.Do("tap option"));
             screen = run.Do("pick ServicesLvValueInventory 1");

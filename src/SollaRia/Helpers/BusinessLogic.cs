@@ -996,8 +996,8 @@ namespace SollaRia.Helpers
         public string GetCurrencySymbol(string currencyShortTxt)
         {
             var CurrencySymbol = currencyShortTxt;
-            GetCurrencyList().Where(c => c.CurrencyShortTxt?.ToLower()
-                == currencyShortTxt?.ToLower()).FirstOrDefault();
+            CurrencySymbol = GetCurrencyList().Where(c => c.CurrencyShortTxt?.ToLower()
+                == currencyShortTxt?.ToLower()).FirstOrDefault()?.CurrencySymbol ?? CurrencySymbol;
             return CurrencySymbol;
         }
 
