@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -215,7 +216,8 @@ namespace SollaRia.Host
             {
                 case Entry entry: return "[" + entry.Text + "]" + (string.IsNullOrEmpty(entry.Text) && !string.IsNullOrEmpty(entry.Placeholder) ? " (" + entry.Placeholder + ")" : "");
                 case Editor editor: return "[" + editor.Text + "]" + (string.IsNullOrEmpty(editor.Text) && !string.IsNullOrEmpty(editor.Placeholder) ? " (" + editor.Placeholder + ")" : "");
-                case Label label: return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : Empty(label.Text);
+                case Label label: return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text))
+                        : label.TextType == TextType.Html ? Html(label.Text) : Empty(label.Text);
                 case Switch toggle: return toggle.IsToggled ? "on" : "off";
                 case DatePicker date: return date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case WebView web: return Empty((web.Source as UrlWebViewSource)?.Url);
@@ -238,6 +240,14 @@ namespace SollaRia.Host
             if (!text.StartsWith("%PDF")) return "(not a PDF)";
             var lines = Regex.Matches(text, @"\(((?:\\.|[^\\)])*)\)\s*Tj").Select(m => Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"));
             return "PDF, " + Regex.Matches(text, @"/Type\s*/Page\b").Count + " page(s): " + string.Join(" ", lines);
+        }
+
+        // What the phone shows of an Html text: <br> breaks the line (the next lines indented under the first), other tags are left out.
+        static string Html(string html)
+        {
+            var text = Regex.Replace(Regex.Replace((html ?? "").Replace("\n", " "), @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", "");
+            text = WebUtility.HtmlDecode(text).Trim();
+            return text.Length == 0 ? null : string.Join(Environment.NewLine + "    ", text.Split('\n').Select(l => l.Trim()));
         }
 
         static string TextOf(object target, string property)
@@ -351,7 +361,8 @@ namespace SollaRia.Host
             var visual = input as VisualElement;
             visual?.SendFocused();
             var property = input.GetType().GetProperty("Text") ?? throw new InvalidOperationException(name + " takes no text");
-            property.SetValue(input, text);
+            // "\n" in the text is the Enter key: a new line in an editor.
+            property.SetValue(input, text.Replace("\\n", "\n"));
             visual?.SendUnfocused();
         }
 

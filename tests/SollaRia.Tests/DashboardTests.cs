@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using SollaRia.Helpers;
 using SollaRia.Models;
@@ -197,6 +198,7 @@ namespace SollaRia.Tests
             var screen = run.Do("tap Messages");
             Assert.StartsWith("== MessagesListPage", screen);
             Assert.Contains("Label: Thank you, that works for us.", screen);
+            Assert.Contains("Label: Hello Anna," + Environment.NewLine + "    I have scheduled three visits", screen);
             Assert.Contains("Label: The packing team will arrive at 8:00 on 12 January.", screen);
 
             screen = run.Do("tap Immigration");
@@ -209,12 +211,12 @@ namespace SollaRia.Tests
             Assert.Contains("SfTextInputLayout: Service ! Required", screen);
             Assert.Equal(count, run.Api.Store.Rows("communications").Count);
 
-            screen = run.Do("pick SfComboBox 4", "tap send");
+            screen = run.Do("type Editor Could we move the appointment?\\nThe 16th suits us.", "pick SfComboBox 4", "tap send");
             Assert.StartsWith("== MessagesListPage", screen);
-            Assert.Contains("Label: Could we move the appointment?", screen);
+            Assert.Contains("Label: Could we move the appointment?" + Environment.NewLine + "    The 16th suits us.", screen);
             var sent = run.Api.Store.Rows("communications").Last();
             Assert.Equal(4005, sent.N("IdService"));
-            Assert.Equal("Could we move the appointment?", sent.S("CCO_CH_TEXT"));
+            Assert.Equal("Could we move the appointment?<br>The 16th suits us.", sent.S("CCO_CH_TEXT"));
         }
 
         [Fact]
