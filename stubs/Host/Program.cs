@@ -10,6 +10,8 @@ namespace SollaRia.Host
         {
             using (var phone = Phone.Start())
             {
+                if (Syncfusion.Licensing.SyncfusionLicenseProvider.Refused)
+                    Console.WriteLine("Syncfusion licence refused: the controls run unlicensed.");
                 Console.WriteLine(phone.Show());
                 string line;
                 while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
