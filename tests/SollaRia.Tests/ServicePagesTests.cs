@@ -117,6 +117,12 @@ namespace SollaRia.Tests
         public void J30_ProposedAndScheduledAccommodations()
         {
             using var run = new AppRun();
+            // A proposed property with no visit date yet.
+            var undated = (JsonObject)run.Api.Store.Get("properties", "MVL_N_ID", 6001).DeepClone();
+            undated["MVL_N_ID"] = 6004;
+            undated["MVL_CH_ADRESSE1"] = "3 Ladbroke Grove";
+            undated.Remove("MVL_DT_DATE");
+            run.Api.Store.Add("properties", undated);
             var screen = SkipNaf(run, "Accommodation");
             Assert.StartsWith("== AccommodationListPage", screen);
             Assert.DoesNotContain("No data found", screen);
@@ -124,6 +130,7 @@ namespace SollaRia.Tests
             screen = run.Do("pick ServicesListSelection 1");
             Assert.Contains("Label: 14 Elgin Crescent", screen);
             Assert.Contains("Label: 7 Kelmscott Road", screen);
+            Assert.Contains("Label: 3 Ladbroke Grove", screen);
             Assert.DoesNotContain("Canonbury", screen);
 
             screen = run.Do("tap Scheduled", "pick ServicesListV 1").Replace("\r", "");
