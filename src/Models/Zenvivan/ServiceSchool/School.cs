@@ -25,7 +25,8 @@ namespace SollaRia.Models.Zenvivan.ServiceSchool
         {
             get
             {
-                return DateTimeOffset.Parse(FIT_DT_DEBUT);
+                DateTimeOffset result;
+                return DateTimeOffset.TryParse(FIT_DT_DEBUT, out result) ? result : (DateTimeOffset?)null;
             }
         }
 
