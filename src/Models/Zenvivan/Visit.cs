@@ -21,6 +21,8 @@ namespace SollaRia.Models.Zenvivan
         {
             get
             {
+                if (string.IsNullOrEmpty(dt_debut))
+                    return null;
                 return DateTimeOffset.Parse(dt_debut);
             }
         }
