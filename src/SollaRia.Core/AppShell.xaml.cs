@@ -54,8 +54,16 @@ namespace SollaRia
                             Page _page = this.Navigation?.NavigationStack[this.Navigation.NavigationStack.Count - 1];
                             if (_page is not null)
                             {
-                                bool canLeave = await Helpers.BusinessLogic.SharedInstance().ConfirmLeavePage(_page, true);
-                                if (canLeave) args.Cancel();
+                                ShellNavigatingDeferral deferral = args.GetDeferral();
+                                try
+                                {
+                                    bool canLeave = await Helpers.BusinessLogic.SharedInstance().ConfirmLeavePage(_page, true);
+                                    if (canLeave) args.Cancel();
+                                }
+                                finally
+                                {
+                                    deferral.Complete();
+                                }
                             }
                         }
                     }

@@ -31,11 +31,32 @@ namespace Xamarin.Forms
         public ShellNavigationState Target { get; }
         public ShellNavigationSource Source { get; }
         internal bool Cancelled { get; private set; }
+        internal int Deferrals;
+        internal Action Resume;
 
         public bool Cancel()
         {
             Cancelled = true;
             return true;
+        }
+
+        public ShellNavigatingDeferral GetDeferral()
+        {
+            Deferrals++;
+            return new ShellNavigatingDeferral(this);
+        }
+    }
+
+    // Holds a navigation until Complete; then it goes on unless it was cancelled.
+    public class ShellNavigatingDeferral
+    {
+        readonly ShellNavigatingEventArgs args;
+
+        internal ShellNavigatingDeferral(ShellNavigatingEventArgs args) => this.args = args;
+
+        public void Complete()
+        {
+            if (--args.Deferrals == 0 && !args.Cancelled) args.Resume?.Invoke();
         }
     }
 
@@ -363,37 +384,42 @@ namespace Xamarin.Forms
             return new ShellNavigationState("//" + string.Join("/", parts));
         }
 
-        bool Propose(ShellNavigationState target, ShellNavigationSource source)
+        // Runs go now unless a handler cancels; a deferred navigation runs go when its deferrals complete.
+        bool Propose(ShellNavigationState target, ShellNavigationSource source, Action go)
         {
             var args = new ShellNavigatingEventArgs(CurrentState, target, source);
             OnNavigating(args);
-            return !args.Cancelled;
+            if (args.Deferrals > 0) args.Resume = go;
+            else if (!args.Cancelled) go();
+            return args.Deferrals == 0 && !args.Cancelled;
         }
 
-        // Moves the shell to item/section/content (optionally back to the section's root), then pushes pages; false if cancelled.
+        // Moves the shell to item/section/content (optionally back to the section's root), then pushes pages; false if cancelled or deferred.
         internal bool Navigate(ShellItem item, ShellSection section, ShellContent content, IList<Page> push, bool toRoot, ShellNavigationSource source)
         {
-            if (!Propose(StateOf(item, section, content), source)) return false;
-            var oldPage = IsAppeared ? CurrentPage : null;
-            currentItem = item;
-            if (section != null)
+            return Propose(StateOf(item, section, content), source, () =>
             {
-                item.SetCurrent(section);
-                if (content != null) section.SetCurrent(content);
-                if (toRoot) section.PopPages(1);
-                foreach (var page in push ?? Array.Empty<Page>()) section.PushPage(page);
-            }
-            Shown(oldPage);
-            return true;
+                var oldPage = IsAppeared ? CurrentPage : null;
+                currentItem = item;
+                if (section != null)
+                {
+                    item.SetCurrent(section);
+                    if (content != null) section.SetCurrent(content);
+                    if (toRoot) section.PopPages(1);
+                    foreach (var page in push ?? Array.Empty<Page>()) section.PushPage(page);
+                }
+                Shown(oldPage);
+            });
         }
 
         internal bool Pop(ShellSection section, int keep, ShellNavigationSource source)
         {
-            if (!Propose(StateOf(section.Parent as ShellItem, section, section.CurrentItem), source)) return false;
-            var oldPage = IsAppeared && section == CurrentSection ? CurrentPage : null;
-            section.PopPages(keep);
-            Shown(oldPage);
-            return true;
+            return Propose(StateOf(section.Parent as ShellItem, section, section.CurrentItem), source, () =>
+            {
+                var oldPage = IsAppeared && section == CurrentSection ? CurrentPage : null;
+                section.PopPages(keep);
+                Shown(oldPage);
+            });
         }
 
         void Shown(Page oldPage)
