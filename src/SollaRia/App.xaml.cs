@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Http;
@@ -29,6 +30,7 @@ namespace SollaRia
     public partial class App : Application
     {
         private static HttpClient httpClient;
+        private static readonly ConcurrentDictionary<string, HttpClient> httpClients = new ConcurrentDictionary<string, HttpClient>();
         private static string deviceId;
         public static NavigationPage np;
         private bool canCheckVersion = false;
@@ -126,18 +128,22 @@ namespace SollaRia
 
         public static HttpClient HttpClient(string urlUse)
         {
-            var pass = "";
             ServicePointManager.DefaultConnectionLimit = 30;
-            httpClient = new HttpClient
-            {
-                MaxResponseContentBufferSize = 9999999,
-                Timeout = TimeSpan.FromSeconds(60)
-            };
             var baseServer = TextUtils.GetBaseUrl(urlUse);
-            Constants.urlCredentials.TryGetValue(baseServer, out pass);
-            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", pass);
-            httpClient.DefaultRequestHeaders.Accept.Clear();
-            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            httpClient = httpClients.GetOrAdd(baseServer, key =>
+            {
+                var pass = "";
+                var client = new HttpClient
+                {
+                    MaxResponseContentBufferSize = 9999999,
+                    Timeout = TimeSpan.FromSeconds(60)
+                };
+                Constants.urlCredentials.TryGetValue(key, out pass);
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", pass);
+                client.DefaultRequestHeaders.Accept.Clear();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                return client;
+            });
 
             return httpClient;
         }
