@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms: Device (the platform is Android; main-thread dispatch through Forms.Init's context).
 using System;
+using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
@@ -16,6 +17,18 @@ namespace Xamarin.Forms
             var main = Forms.MainThread;
             if (main == null) action();
             else main.Post(_ => action(), null);
+        }
+
+        // Runs the action on the main thread; the task ends when it has run.
+        public static Task InvokeOnMainThreadAsync(Action action)
+        {
+            var done = new TaskCompletionSource<bool>();
+            BeginInvokeOnMainThread(() =>
+            {
+                try { action(); done.SetResult(true); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
         }
     }
 }

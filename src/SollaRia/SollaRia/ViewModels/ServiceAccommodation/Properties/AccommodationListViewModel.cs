@@ -211,7 +211,7 @@ namespace SollaRia.ViewModels.ServiceAccommodation.Properties
                 string error = AppPostAndGetApiRequestUtils.GetErrorMsg(result.ReferenceErrorCode);
                 if (error == "")
                 {
-                    Device.BeginInvokeOnMainThread(() =>
+                    await Device.InvokeOnMainThreadAsync(() =>
                     {
                         string prefix = nameof(result.Result);
                         ClassUtils.GetAllFieldList(result.Result, prefix);
