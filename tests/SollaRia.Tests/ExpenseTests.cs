@@ -126,7 +126,7 @@ namespace SollaRia.Tests
             Assert.Equal(14002, Claim(run, DecemberVisits).N("FRI_N_ID"));
             Assert.Single(Expenses(run, DecemberVisits));
 
-            screen = run.Do("back", "tap New expense report", "tap Submit later");
+            screen = run.Do("back", "tap New expense report", "tap Add an expense", "tap Submit later");
             Assert.Contains("Title ! Required", screen);
             Assert.Equal(3, run.Api.Store.Rows("claims").Count);
 

@@ -267,6 +267,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
 
             GotoExpenses = true;
             await OnTapValidateAndSubmitLater();
+            GotoExpenses = false;
 
             CanInitiateOnTapAddExpense(true);
         }
@@ -277,7 +278,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
 
             AppCenterUtils.TrackEvent("ExpenseClaimViewModel.OnTapViewExpense", new Dictionary<string, string> {
                 { "selectedExpense?.EXR_N_ID", "" + selectedExpense?.EXR_N_ID },
-                { "SelectedExpenseCategory", "" + SelectedExpenseCategory.ToString() },
+                { "SelectedExpenseCategory", "" + SelectedExpenseCategory?.ToString() },
                 { "selectedExpense?.EXP_N_ID", "" + selectedExpense?.EXP_N_ID }
                 });
 
@@ -292,7 +293,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
 
             AppCenterUtils.TrackEvent("ExpenseClaimViewModel.OnTapOptionEdit", new Dictionary<string, string> {
                 { "selectedExpense?.EXR_N_ID", "" + selectedExpense?.EXR_N_ID },
-                { "SelectedExpenseCategory", "" + SelectedExpenseCategory.ToString() },
+                { "SelectedExpenseCategory", "" + SelectedExpenseCategory?.ToString() },
                 { "selectedExpense?.EXP_N_ID", "" + selectedExpense?.EXP_N_ID }
                 });
 
