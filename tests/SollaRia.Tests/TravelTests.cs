@@ -119,7 +119,10 @@ namespace SollaRia.Tests
             Assert.Contains("Who is travelling?", screen);
 
             screen = run.Do("type Surname Martin", "type Phone +33 6 12 34 56 78", "type Email anna.martin@example.com",
-                "pick Mode of transport 1", "pick Reason for the trip 0", "tap Next", "tap Next");
+                "pick Mode of transport 1", "pick Reason for the trip 0", "pick Title -1", "tap Next");
+            Assert.Contains("Title ! Required", screen);
+            Assert.Contains("Who is travelling?", screen);
+            screen = run.Do("pick Title 0", "tap Next", "tap Next");
             Assert.StartsWith("== popup AlertPopup", screen);
             Assert.Contains("Please select at least one traveller.", screen);
             screen = run.Do("tap Close", "tap Luc", "tap Next");

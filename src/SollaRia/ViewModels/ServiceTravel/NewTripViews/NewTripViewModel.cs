@@ -755,8 +755,9 @@ namespace SollaRia.ViewModels.ServiceTravel.NewTripViews
             if (_currentStep == 1)
             {
                 if (!ValidateFAM_CH_PRENOM() || !ValidateFAM_CH_TEL() || !ValidateFAM_CH_EMAIL() ||
-                    !ValidateTransportMode() || !ValidateTravelReason() || !ValidateFAM_CH_NOM())
+                    !ValidateTransportMode() || !ValidateTravelReason() || !ValidateFAM_CH_NOM() || !ValidateTIT_N_ID())
                 {
+                    IsTIT_N_IDInvalid = !ValidateTIT_N_ID();
                     IsFAM_CH_NOMInvalid = !ValidateFAM_CH_NOM();
                     IsFAM_CH_PRENOMInvalid = !ValidateFAM_CH_PRENOM();
                     IsFAM_CH_TELInvalid = !ValidateFAM_CH_TEL();
