@@ -33,7 +33,7 @@ namespace SollaRia.Utils
         public static bool CheckChangesInObjects<T>(T firstObj, T secondObj)
         {
             var returnProperty = false;
-            var result = CompareObjectsAndGetDifferences(firstObj, secondObj).ToList().Where(c => c.FirstValue != null && c.SecondValue != "").ToList();
+            var result = CompareObjectsAndGetDifferences(firstObj, secondObj).ToList().Where(c => c.FirstValue != null || !string.Empty.Equals(c.SecondValue)).ToList();
             if (result.Count > 0)
             {
                 returnProperty = true;
