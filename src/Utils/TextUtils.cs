@@ -141,7 +141,7 @@ namespace SollaRia.Utils
         public static string GetMobileNumberOnly(string _mobilenumber)
         {
             string Number = null;
-            var prefix = GetPrefixOnly(_mobilenumber);
+            var prefix = _mobilenumber != null ? GetPrefixOnly(_mobilenumber) : null;
             if (prefix != null)
             {
                 var xmobile = _mobilenumber.Replace(" ", string.Empty);
