@@ -15,6 +15,7 @@ using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -254,6 +255,9 @@ namespace SollaRia.ViewModels.NAF
                                             ques.isTitreDisplayed = true;
                                         }
 
+                                        if (string.IsNullOrEmpty(ques.QUE_CH_TYPE_REPONSE))
+                                            continue;
+
                                         if (ques.QUE_CH_TYPE_REPONSE.ToLower() == "liste")
                                         {
                                             ques.isDropdown = true;
@@ -326,7 +330,7 @@ namespace SollaRia.ViewModels.NAF
 
                                             if (!string.IsNullOrEmpty(ques.MIQD_CH_VALEUR))
                                             {
-                                                ques.SelectedDate = DateTime.Parse(ques.MIQD_CH_VALEUR);
+                                                ques.SelectedDate = DateTime.TryParseExact(ques.MIQD_CH_VALEUR, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var storedDate) ? storedDate : DateTime.Parse(ques.MIQD_CH_VALEUR);
                                             }
                                             else
                                             {
@@ -361,16 +365,16 @@ namespace SollaRia.ViewModels.NAF
                                     new Dictionary<string, string>
                                     {
                                         { "itm?.BLO_N_ID", item?.BLO_N_ID.ToString() },
-                                        { "itm?.TBLO_CH_TITRE", item?.TBLO_CH_TITRE.ToString() }
+                                        { "itm?.TBLO_CH_TITRE", item?.TBLO_CH_TITRE }
                                     }
                                 );
 
                                 AllNafBlocs.Add(item);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-
+                            await Utils.Utils.HandleError(ex);
                         }
                     }
                 }
@@ -393,6 +397,8 @@ namespace SollaRia.ViewModels.NAF
                 foreach (var item in AllNafBlocs)
                 {
                     miqNId = item.MIQ_N_ID;
+                    if (item.LISTEQUESTION == null)
+                        continue;
                     foreach (var ques in item.LISTEQUESTION)
                     {
                         if (ques.isCheckbox)
