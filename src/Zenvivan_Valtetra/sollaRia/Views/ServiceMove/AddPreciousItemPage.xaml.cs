@@ -94,7 +94,7 @@ namespace SollaRia.Views.ServiceMove
             topNavBar.Init(this, true,
                 SelectedItemFile != null ? SelectedItemFile?.TYPT_CH_TITRE.ToUpper() : "", false);
 
-            isPrecious = SelectedItemFile.VIRI_B_PRECIOUS;
+            isPrecious = SelectedItemFile?.VIRI_B_PRECIOUS ?? false;
         }
 
        
