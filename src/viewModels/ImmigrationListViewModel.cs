@@ -286,7 +286,7 @@ namespace SollaRia.ViewModels
         async Task<double> GetCommonListSteps()
         {
             var responseBase = await _apiService.GetListSteps(SelectedDprNId);
-            var resultList = responseBase.Result;
+            var resultList = responseBase?.Result ?? new List<Step>();
             var listCount = resultList.Count;
             HasNoMsg = listCount == 0;
             if (listCount > 0)
