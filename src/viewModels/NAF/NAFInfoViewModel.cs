@@ -109,7 +109,7 @@ namespace SollaRia.ViewModels.NAF
         public void LoadDataOnPage(ObservableCollection<NafCDC> listOfnafCDCs)
         {
             NafCDCs = listOfnafCDCs;
-            if (listOfnafCDCs != null)
+            if (listOfnafCDCs != null && listOfnafCDCs.Count > 0)
             {
                 SelectedNafCDC = NafCDCs[0];
                 if (NafCDCs.Count > 1)
