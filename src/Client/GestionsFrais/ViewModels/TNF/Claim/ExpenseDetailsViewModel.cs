@@ -937,7 +937,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
 
         private bool ValidateSubCategoryExpense()
         {
-            if (SelectedExpenseCategory.ListSubCategory.Count > 0)
+            if (SelectedExpenseCategory?.ListSubCategory?.Count > 0)
             {
                 if (SelectedSubCategoryExpense != null)
                 {
@@ -966,7 +966,7 @@ namespace SollaRia.ViewModels.ServiceExpense.Claim
 
         public async Task SetSubCategoryVisibility()
         {
-            if (SelectedExpenseCategory.ListSubCategory.Count > 0)
+            if (SelectedExpenseCategory?.ListSubCategory?.Count > 0)
             {
                 await Task.Delay(500);
                 IsSubCatVisible = true;
