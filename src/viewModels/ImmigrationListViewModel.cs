@@ -377,7 +377,7 @@ namespace SollaRia.ViewModels
 
             async Task<double> onSuccess(ApiResponseBase<List<Step>> data)
             {
-                var count = data.Result.Count;
+                var count = data.Result?.Count ?? 0;
                 HasNoMsg = count == 0;
                 if (count > 0)
                 {
