@@ -21,7 +21,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J14_DashboardShowsTheCurrentFileItsServicesAndTheNewMessages()
+        public void DashboardShowsTheCurrentFileItsServicesAndTheNewMessages()
         {
             using var run = new AppRun();
             var screen = run.LogIn();
@@ -37,7 +37,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J15_SwitchingFileShowsItsServicesAndLaterCallsUseIt()
+        public void SwitchingFileShowsItsServicesAndLaterCallsUseIt()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -56,7 +56,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J16_EachServiceTileOpensItsPage()
+        public void EachServiceTileOpensItsPage()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -73,7 +73,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J17_TheHiddenToDosOpenTheirPageWhenTheCommandRuns()
+        public void TheHiddenToDosOpenTheirPageWhenTheCommandRuns()
         {
             using var run = new AppRun();
             var screen = run.LogIn();
@@ -83,7 +83,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J18_AnswerTheQualityQuestionnaire()
+        public void AnswerTheQualityQuestionnaire()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -129,7 +129,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J19_ScheduleOfAllServicesAndOfOne()
+        public void ScheduleOfAllServicesAndOfOne()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -151,7 +151,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J20_J23_DocumentsListFilterHelpOpenAndUpload()
+        public void DocumentsListFilterHelpOpenAndUpload()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -191,7 +191,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J24_J25_MessagesListFilterAndSend()
+        public void MessagesListFilterAndSend()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -220,7 +220,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J26_TheMockMessageThreadShowsWhenPushed()
+        public void TheMockMessageThreadShowsWhenPushed()
         {
             using var run = new AppRun();
             run.LogIn();

@@ -38,7 +38,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J50_TheBankGate()
+        public void TheBankGate()
         {
             using (var run = new AppRun())
             {
@@ -58,7 +58,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J51_ListViewAddEditAndDeleteBankAccounts()
+        public void ListViewAddEditAndDeleteBankAccounts()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -113,7 +113,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J52_EditAClaimAndMakeANewOne()
+        public void EditAClaimAndMakeANewOne()
         {
             using var run = new AppRun();
             var screen = FollowUp(run);
@@ -140,7 +140,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J53_AddViewAndEditAnExpenseWithAReceipt()
+        public void AddViewAndEditAnExpenseWithAReceipt()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -193,7 +193,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J54_DeleteAnExpenseFromTheClaimAndFromItsPage()
+        public void DeleteAnExpenseFromTheClaimAndFromItsPage()
         {
             using (var run = new AppRun())
             {
@@ -218,7 +218,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J55_SubmitAClaim()
+        public void SubmitAClaim()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -242,7 +242,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J56_DeleteAClaim()
+        public void DeleteAClaim()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -260,7 +260,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J57_FollowUpByStatus()
+        public void FollowUpByStatus()
         {
             using var run = new AppRun();
             var screen = FollowUp(run);

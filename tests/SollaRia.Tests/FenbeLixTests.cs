@@ -8,7 +8,7 @@ namespace SollaRia.Tests
     public class FenbeLixTests
     {
         [Fact]
-        public void J59_FenbeLixDashboardShowsTheFirstFileAndReloadsAnother()
+        public void FenbeLixDashboardShowsTheFirstFileAndReloadsAnother()
         {
             using var run = new AppRun();
             var screen = run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
@@ -33,7 +33,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J60_FenbeLixInfosFromTheSideMenuShowTheFileContacts()
+        public void FenbeLixInfosFromTheSideMenuShowTheFileContacts()
         {
             using var run = new AppRun();
             run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
@@ -50,7 +50,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J61_FenbeLixMoveShowsTheStagesOfTheChosenFile()
+        public void FenbeLixMoveShowsTheStagesOfTheChosenFile()
         {
             using var run = new AppRun();
             run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
@@ -63,7 +63,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J62_RateTheDepartureServiceWithACommentThenReadOnly()
+        public void RateTheDepartureServiceWithACommentThenReadOnly()
         {
             using var run = new AppRun();
             run.LogIn(AppRun.Carla, AppRun.CarlaPwd);
@@ -98,7 +98,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J64_SamplePageIsBuiltButNothingOpensIt()
+        public void SamplePageIsBuiltButNothingOpensIt()
         {
             using var run = new AppRun();
             Assert.DoesNotContain("Sample", run.LogIn());

@@ -27,7 +27,7 @@ namespace SollaRia.Tests
         static int TabOf(Phone phone) => Phone.Visible(phone.CurrentPage).OfType<SfTabView>().Single().SelectedIndex;
 
         [Fact]
-        public void J36_OperationsAndTheirSteps()
+        public void OperationsAndTheirSteps()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -57,7 +57,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J37_StartAValuedInventory()
+        public void StartAValuedInventory()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -85,7 +85,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J38_PreciousItems()
+        public void PreciousItems()
         {
             using var run = new AppRun();
             var screen = OpenValuableItems(run);
@@ -138,7 +138,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J39_Vehicles()
+        public void Vehicles()
         {
             using var run = new AppRun();
             OpenValuableItems(run);
@@ -168,7 +168,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J40_Rooms()
+        public void Rooms()
         {
             using var run = new AppRun();
             OpenValuableItems(run);
@@ -198,7 +198,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J41_ItemsOfARoom()
+        public void ItemsOfARoom()
         {
             using var run = new AppRun();
             OpenValuableItems(run);
@@ -226,7 +226,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J42_SummaryByRoom()
+        public void SummaryByRoom()
         {
             using var run = new AppRun();
             OpenValuableItems(run);
@@ -260,7 +260,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J43_J44_SubmitTheInventoryThenItIsReadOnly()
+        public void SubmitTheInventoryThenItIsReadOnly()
         {
             using var run = new AppRun();
             OpenValuableItems(run);
@@ -289,7 +289,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J45_UnreachableMovePagesStillLoad()
+        public void UnreachableMovePagesStillLoad()
         {
             using var run = new AppRun();
             run.LogIn();

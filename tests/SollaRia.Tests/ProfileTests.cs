@@ -16,7 +16,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J09_SideMenuShowsTheProfileAndJumpsToATab()
+        public void SideMenuShowsTheProfileAndJumpsToATab()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -33,7 +33,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J10_CallTheCoordinator()
+        public void CallTheCoordinator()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -41,7 +41,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J11_MailTheCoordinator()
+        public void MailTheCoordinator()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -60,7 +60,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J12_EditTheProfileAndTheMenuShowsTheNewName()
+        public void EditTheProfileAndTheMenuShowsTheNewName()
         {
             using var run = new AppRun();
             var screen = OpenProfile(run);
@@ -95,7 +95,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J13_ChangePasswordAndTheNextLoginNeedsTheNewOne()
+        public void ChangePasswordAndTheNextLoginNeedsTheNewOne()
         {
             using var run = new AppRun();
             OpenProfile(run);
@@ -132,7 +132,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J63_LeavingTheProfileWithUnsavedChangesAsksFirst()
+        public void LeavingTheProfileWithUnsavedChangesAsksFirst()
         {
             using var run = new AppRun();
             OpenProfile(run);

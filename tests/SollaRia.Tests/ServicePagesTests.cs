@@ -37,7 +37,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J27_NeedsAssessmentFormOfTheChosenOrderThenTheList()
+        public void NeedsAssessmentFormOfTheChosenOrderThenTheList()
         {
             using var run = new AppRun();
             var second = run.Api.Store.Get("nafCdc", "Idcdc", 8001).DeepClone().AsObject();
@@ -82,7 +82,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J29_ImmigrationShowsDatedStepsMediaAndChecklist()
+        public void ImmigrationShowsDatedStepsMediaAndChecklist()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -114,7 +114,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J30_ProposedAndScheduledAccommodations()
+        public void ProposedAndScheduledAccommodations()
         {
             using var run = new AppRun();
             // A proposed property with no visit date yet.
@@ -140,7 +140,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J31_DirectionsOpenTheMapAtTheProperty()
+        public void DirectionsOpenTheMapAtTheProperty()
         {
             using var run = new AppRun();
             var flat = run.Api.Store.Get("properties", "MVL_N_ID", 6002);
@@ -153,7 +153,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J32_AccommodationDetailsWithItsMedia()
+        public void AccommodationDetailsWithItsMedia()
         {
             using var run = new AppRun();
             SkipNaf(run, "Accommodation");
@@ -170,7 +170,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J33_RankAndCommentAreStoredAndTheSameRankSendsNothing()
+        public void RankAndCommentAreStoredAndTheSameRankSendsNothing()
         {
             using var run = new AppRun();
             SkipNaf(run, "Accommodation");
@@ -196,7 +196,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J34_SchoolVisitsAndChecklist()
+        public void SchoolVisitsAndChecklist()
         {
             using var run = new AppRun();
             var screen = SkipNaf(run, "School search").Replace("\r", "");
@@ -208,7 +208,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J35_SchoolDetailsPhotosWebsiteAndDirections()
+        public void SchoolDetailsPhotosWebsiteAndDirections()
         {
             using var run = new AppRun();
             SkipNaf(run, "School search");
@@ -225,7 +225,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J58_DepartureInfoLeadsToTheDepartureListAndItsServiceFilter()
+        public void DepartureInfoLeadsToTheDepartureListAndItsServiceFilter()
         {
             using var run = new AppRun();
             run.LogIn();

@@ -9,7 +9,7 @@ namespace SollaRia.Tests
     public class SessionTests
     {
         [Fact]
-        public void J01_IntroCarouselLeadsToLogin()
+        public void IntroCarouselLeadsToLogin()
         {
             using var run = new AppRun();
             Assert.StartsWith("== IntroCarousel", run.Screen);
@@ -20,7 +20,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J02_ChosenLanguageChangesTheTextsAndReloadsTheApp()
+        public void ChosenLanguageChangesTheTextsAndReloadsTheApp()
         {
             using var run = new AppRun();
             Assert.StartsWith("== popup ChooseLanguagePopup", run.Do("tap IconFlag"));
@@ -52,7 +52,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J03_LoginOpensTheDashboardAndIsKeptForTheNextStart()
+        public void LoginOpensTheDashboardAndIsKeptForTheNextStart()
         {
             using var run = new AppRun();
             var screen = run.LogIn();
@@ -85,7 +85,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J04_ForgottenPasswordMailsANewOneThatLogsIn()
+        public void ForgottenPasswordMailsANewOneThatLogsIn()
         {
             using var run = new AppRun();
             run.Do("pick CarouselView 1", "tap SKIP", "tap Forgot password?");
@@ -114,7 +114,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J05_LogoutClearsTheSessionAndShowsTheIntro()
+        public void LogoutClearsTheSessionAndShowsTheIntro()
         {
             using var run = new AppRun();
             run.LogIn();
@@ -129,7 +129,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J06_NewerVersionLeadsToTheStore()
+        public void NewerVersionLeadsToTheStore()
         {
             using var run = new AppRun();
             Assert.StartsWith("== DashboardPage", run.LogIn());
@@ -146,7 +146,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J07_OfflineShowsTheNoConnectionPopupUntilBackOnline()
+        public void OfflineShowsTheNoConnectionPopupUntilBackOnline()
         {
             using var run = new AppRun();
             run.Do("pick CarouselView 1", "tap SKIP", "type Email " + AppRun.Anna, "type Password " + AppRun.AnnaPwd);
@@ -162,7 +162,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J08_TokenRefreshWhileLoggedInIsStored()
+        public void TokenRefreshWhileLoggedInIsStored()
         {
             using var run = new AppRun();
             run.LogIn();

@@ -36,7 +36,7 @@ namespace SollaRia.Tests
         static JsonObject Relative(AppRun run, string firstName) => run.Api.Store.Rows("relatives").Single(r => r.S("FAM_CH_PRENOM") == firstName);
 
         [Fact]
-        public void J46_TheThreeTilesOpenTheirPages()
+        public void TheThreeTilesOpenTheirPages()
         {
             using var run = new AppRun();
             var screen = OpenTravel(run);
@@ -50,7 +50,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J47_NewTripInFiveStepsIsStoredAndListed()
+        public void NewTripInFiveStepsIsStoredAndListed()
         {
             using var run = new AppRun();
             OpenTravel(run);
@@ -142,7 +142,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J48_PreviousRequestsAndTheRecapOfOne()
+        public void PreviousRequestsAndTheRecapOfOne()
         {
             using var run = new AppRun();
             OpenTravel(run);
@@ -176,7 +176,7 @@ namespace SollaRia.Tests
         }
 
         [Fact]
-        public void J49_AddASpouseAndAChildAndEditOne()
+        public void AddASpouseAndAChildAndEditOne()
         {
             using var run = new AppRun();
             OpenTravel(run);
