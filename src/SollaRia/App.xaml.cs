@@ -182,7 +182,7 @@ namespace SollaRia
                 Helpers.Settings.FirebaseToken = p.Token;
                 if (Helpers.Settings.FamNId != 0)
                 {
-                    // #55096. Error if the user is logged in to the application, and also the famNId is properly saved
+                    // Error if the user is logged in to the application, and also the famNId is properly saved
                     BusinessLogic.SharedInstance().RefreshToken(PopupNavigation.Instance, UserDialogs.Instance, p.Token).DoNotWait();
                 }
             };
