@@ -92,7 +92,7 @@ namespace SollaRia.Views.ServiceMove
                 Orientation = Syncfusion.ListView.XForms.Orientation.Vertical,
                 ItemSpacing = new Thickness(8),
                 IsScrollBarVisible = false,
-                ItemTemplate = new DataTemplate(new de.df().LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new RoomGroupTemplate.RoomItemTemplate().LoadDataTemplate)
             };
             Grid.SetRow(roomsListView, 1);
             Grid.SetColumn(roomsListView, 0);

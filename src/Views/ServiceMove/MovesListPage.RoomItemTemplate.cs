@@ -5,9 +5,9 @@ namespace SollaRia.Views.ServiceMove {
 
     public partial class MovesListPage : ContentPage, MovesListViewModel.IHasSfListView {
 
-        private sealed partial class de {
+        private sealed partial class RoomGroupTemplate {
 
-            internal sealed partial class df {
+            internal sealed partial class RoomItemTemplate {
 
                 internal object LoadDataTemplate() {
                     var grid = new Grid {
