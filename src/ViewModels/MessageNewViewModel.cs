@@ -227,7 +227,7 @@ namespace SollaRia.ViewModels
             {
                 AppCenterUtils.TrackEvent(nameof(MessageNewViewModel) + "." + nameof(LeavePg), new Dictionary<string, string> { { "PushAsync(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, Constants.CONFIRMATION, null, Constants.CONFIRMATION_LEAVE_PG, options), false))", "before" } });
 
-                await PopupNavigationUtils.PushPopupPage(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, "confirmation", null, 2, options), false);
+                await PopupNavigationUtils.PushPopupPage(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, Constants.CONFIRMATION, null, Constants.CONFIRMATION_LEAVE_PG, options), false);
 
                 AppCenterUtils.TrackEvent(nameof(MessageNewViewModel) + "." + nameof(LeavePg), new Dictionary<string, string> { { $"{nameof(PopupNavigation)}?.{nameof(PopupNavigation.PopupStack)}?.{nameof(PopupNavigation.PopupStack.Count)}", PopupNavigation.PopupStack?.Count.ToString() } });
             }

@@ -826,7 +826,7 @@ namespace SollaRia.ViewModels
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigationUtils.PushPopupPage(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, "confirmation", null, 2, _popupOptions));
+                    await PopupNavigationUtils.PushPopupPage(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, Constants.CONFIRMATION, null, Constants.CONFIRMATION_LEAVE_PG, _popupOptions));
                 });
             }
             catch (Exception ex)

@@ -629,7 +629,7 @@ namespace SollaRia.ViewModels.ServiceTravel.Traveller
                     AppCenterUtils.TrackEvent("TravellerDetailsViewModel.LeavePg ConfirmationPopup", new Dictionary<string, string>() { { "PushAsync(new ConfirmationPopup(CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG, string.Empty, Constants.CONFIRMATION, null, Constants.CONFIRMATION_LEAVE_PG, options), false))", "before" } });
 
                     await PopupNavigationUtils.PushPopupPage(new ConfirmationPopup(this.CurrentPage, AppResource.COMMON_ARE_YOU_WANT_TO_LEAVE_THIS_PG,
-                        string.Empty, "confirmation", null, 2, options), false);
+                        string.Empty, Constants.CONFIRMATION, null, Constants.CONFIRMATION_LEAVE_PG, options), false);
 
                     AppCenterUtils.TrackEvent("TravellerDetailsViewModel.LeavePg ConfirmationPopup", new Dictionary<string, string>() { { "PopupNavigation?.PopupStack?.Count", PopupNavigation.PopupStack?.Count.ToString() } });
                     return;
