@@ -21,7 +21,7 @@ namespace SollaRia.Views.NavBars
     {
         private Page currentDisplayedPage;
         private bool _canTapMenu = false;
-        private bool _canTapBack = false;
+        private bool _isTappingBack = false;
         
         public TopNavBar()
         {
@@ -61,11 +61,11 @@ namespace SollaRia.Views.NavBars
 
         private async void OnTapBack(object sender, EventArgs e)
         {
-            if (_canTapBack)
+            if (_isTappingBack)
             {
                 return;
             }
-            _canTapBack = true;
+            _isTappingBack = true;
             
             AppCenterUtils.TrackEvent("TopNavBar.OnTapBack");
 
@@ -96,7 +96,7 @@ namespace SollaRia.Views.NavBars
                         }
                         
                         await Navigation?.PopAsync();
-                        _canTapBack = false;
+                        _isTappingBack = false;
                         return;
                     }
 
@@ -125,7 +125,7 @@ namespace SollaRia.Views.NavBars
                 await Utils.Utils.HandleError(ex);
             }
             
-            _canTapBack = false;
+            _isTappingBack = false;
         }
     }
 }
