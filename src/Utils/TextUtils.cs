@@ -126,8 +126,7 @@ namespace SollaRia.Utils
         public static string SubStringText(string text, int index, int length)
         {
 
-            var firstName = text.Substring(index, length);
-            return firstName;
+            return text.Substring(index, length);
         }
         public static string GetPrefixOnly(string mobilenumber)
         {

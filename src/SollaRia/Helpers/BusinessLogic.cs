@@ -621,8 +621,7 @@ namespace SollaRia.Helpers
         {
             Settings.ClearUserData();
 
-            var np = new NavigationPage(new IntroCarousel());
-            return np;
+            return new NavigationPage(new IntroCarousel());
         }
 
         public async Task<List<FileRoomItems>> GetServiceMoveSummaryList(

@@ -25,8 +25,7 @@ namespace SollaRia.Models.Zenvivan.ServiceSchool
         {
             get
             {
-                DateTimeOffset result;
-                return DateTimeOffset.TryParse(FIT_DT_DEBUT, out result) ? result : (DateTimeOffset?)null;
+                return DateTimeOffset.TryParse(FIT_DT_DEBUT, out var result) ? result : null;
             }
         }
 

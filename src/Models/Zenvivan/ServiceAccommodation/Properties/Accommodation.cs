@@ -31,7 +31,7 @@ namespace SollaRia.Models.Zenvivan.ServiceAccommodation.Properties
         {
             get
             {
-                return string.IsNullOrEmpty(MVL_DT_DATE) ? (DateTimeOffset?)null : DateTimeOffset.Parse(MVL_DT_DATE);
+                return string.IsNullOrEmpty(MVL_DT_DATE) ? null : DateTimeOffset.Parse(MVL_DT_DATE);
             }
         }
 
