@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseClaimPage : ContentPage
     {
         public ExpenseClaimPage()
