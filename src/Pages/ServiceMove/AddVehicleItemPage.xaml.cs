@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SollaRia.Views.ServiceMove
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddVehicleItemPage : ContentPage
     {
         public AddVehicleItemPage()

@@ -9,7 +9,6 @@ using Xamarin.Forms.Internals;
 
 namespace SollaRia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SchoolListPage : ContentPage, SchoolListViewModel.IHasSfListView
     {
 

@@ -6,7 +6,6 @@ using SollaRia.Enum;
 
 namespace SollaRia.Views.ServiceAccommodation.Properties
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccommodationDetailsPage : ContentPage
     {
         public AccommodationDetailsPage()
