@@ -13,13 +13,17 @@ namespace SollaRia
         public static readonly string ARCANIA_URL = $"http://127.0.0.1:{ApiPort}/arcania/api/";
         public static readonly string ARCANIA_TEST_URL = $"http://127.0.0.1:{ApiPort}/arcaniatest/api/";
 
-        // Basic credential of each server, keyed by TextUtils.GetBaseUrl(url)
+        // Basic credential of each server, keyed by TextUtils.GetBaseUrl(url); given as user:password in SOLLARIA_<SERVER>_CREDENTIAL
         public static readonly Dictionary<string, string> urlCredentials = new Dictionary<string, string>
         {
-            { ZENVIVAN_URL, TextUtils.ConvertCredentialToBase64String("sollaria", "zenvivan") },
-            { ARCANIA_URL, TextUtils.ConvertCredentialToBase64String("sollaria", "arcania") },
-            { ARCANIA_TEST_URL, TextUtils.ConvertCredentialToBase64String("sollaria", "arcaniatest") },
+            { ZENVIVAN_URL, Credential("ZENVIVAN") },
+            { ARCANIA_URL, Credential("ARCANIA") },
+            { ARCANIA_TEST_URL, Credential("ARCANIA_TEST") },
         };
+
+        private static string Credential(string server) =>
+            Environment.GetEnvironmentVariable($"SOLLARIA_{server}_CREDENTIAL")?.Split(new[] { ':' }, 2) is string[] pair && pair.Length == 2
+                ? TextUtils.ConvertCredentialToBase64String(pair[0], pair[1]) : null;
 
         public static readonly bool isTesting = false;
 
